@@ -1,0 +1,8 @@
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+[StructLayout(LayoutKind.Sequential, Size=8), NativeCppClass]
+internal struct IAssureIDSessionEvents
+{
+    private long reserved;
+}
