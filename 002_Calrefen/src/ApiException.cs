@@ -36,7 +36,7 @@ namespace Calrefen
 
             internal static void Assert(Result result, String message)
             {
-                if (result != Calrefen.Scan.Result.Ok)
+                if (result != Calrefen.Scan.Result.Success)
                 {
                     throw new ApiException(result, message);
                 }

@@ -706,3 +706,7 @@ namespace Calrefen.FullPage
     }
     #endregion
 }
+
+namespace Calrefen.PageScanNet.Corona
+{
+}

@@ -188,6 +188,32 @@ namespace Calrefen.Scan
     Face
   }
   
+  /// <summary>
+  /// Event types returned by the event loop (values of the native Event* constants).
+  /// </summary>
+  public enum EventType : uint
+  {
+    None = 0,
+    DeviceState = 1 << 0,
+    DocumentState = 1 << 1,
+    Mrz = 1 << 2,
+    SnapshotData = 1 << 3,
+    Progress = 1 << 4,
+    SnapshotCompleted = 1 << 5,
+    MrzAutoTrigger = 1 << 6,
+    MrzOnRequest = 1 << 7
+  }
+
+  /// <summary>
+  /// Format of snapshot data (values of the native Light* constants).
+  /// </summary>
+  public enum ScanFormat : uint
+  {
+    Infrared = 0,
+    Visible = 1,
+    Ultraviolet = 2
+  }
+
   public enum Light
   {
     /// <summary>Infrared scanned image</summary>

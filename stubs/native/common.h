@@ -1,0 +1,53 @@
+/* Shared helpers of the native device stand-ins (see README.md). Not the makers' code. */
+#ifndef STUB_COMMON_H
+#define STUB_COMMON_H
+#include <stdlib.h>
+#include <string.h>
+#include <stdio.h>
+#include <stdint.h>
+
+/* STUB_DEVICES lists the plugged stand-in devices, comma separated (unset: all are plugged). */
+static int stub_plugged(const char *name)
+{
+    const char *list = getenv("STUB_DEVICES");
+    size_t n = strlen(name);
+    if (!list)
+        return 1;
+    for (const char *p = list; (p = strstr(p, name)) != NULL; p += n)
+        if ((p == list || p[-1] == ',') && (p[n] == 0 || p[n] == ','))
+            return 1;
+    return 0;
+}
+
+/* Reads a whole file; returns NULL when it can't. */
+static unsigned char *stub_read_file(const char *path, long *size)
+{
+    FILE *f = path ? fopen(path, "rb") : NULL;
+    unsigned char *data;
+    if (!f)
+        return NULL;
+    fseek(f, 0, SEEK_END);
+    *size = ftell(f);
+    fseek(f, 0, SEEK_SET);
+    data = malloc(*size + 1);
+    if (fread(data, 1, *size, f) != (size_t)*size) { free(data); data = NULL; }
+    else data[*size] = 0;
+    fclose(f);
+    return data;
+}
+
+/* Finds "key" in a firmware file's text ("FirmwareVersion=2.5" ...); copies its value. */
+static int stub_find_value(const unsigned char *data, long size, const char *key, char *out, size_t outSize)
+{
+    size_t n = strlen(key);
+    for (long i = 0; i + (long)n < size; i++)
+        if (memcmp(data + i, key, n) == 0 && data[i + n] == '=') {
+            size_t k = 0;
+            for (i += n + 1; i < size && k + 1 < outSize && data[i] > ' '; i++)
+                out[k++] = data[i];
+            out[k] = 0;
+            return 1;
+        }
+    return 0;
+}
+#endif
