@@ -907,7 +907,7 @@ namespace DeviceUpdater
                 // The schema is loaded from a path relative to the process's working directory on
                 // every click, before the dialog opens. A missing file ends the handler in the
                 // catch.
-                XmlTextReader schemaXml = new XmlTextReader("Model\\RfidConfig.xsd");
+                XmlTextReader schemaXml = new XmlTextReader(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Model\\RfidConfig.xsd"));
                 XmlSchema schema = XmlSchema.Read(schemaXml, null);
 
                 OpenFileDialog dialog = new OpenFileDialog();
@@ -985,7 +985,7 @@ namespace DeviceUpdater
 
                 // The reset file is checked against the same RfidConfig.xsd as user-selected
                 // files.
-                XmlTextReader schemaXml = new XmlTextReader("Model\\RfidConfig.xsd");
+                XmlTextReader schemaXml = new XmlTextReader(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Model\\RfidConfig.xsd"));
                 XmlSchema schema = XmlSchema.Read(schemaXml, null);
 
                 // The resource name is built from the table entry for the device's ProdId. For

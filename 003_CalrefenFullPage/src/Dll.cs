@@ -512,6 +512,9 @@ namespace Calrefen.FullPage
         internal static extern Result ShowDisplayImageNoStoreAndText([In]byte[] ImageBuffer, UInt32 Width, UInt32 Height, [MarshalAs(UnmanagedType.LPStr)] string Text);
 
         [DllImport("PageScanApi.native.dll", CallingConvention = CallingConvention.StdCall)]
+        internal static extern Result SetDisplayFont([In]byte[] FontData, UInt32 DataSize);
+
+        [DllImport("PageScanApi.native.dll", CallingConvention = CallingConvention.StdCall)]
         internal static extern Result CheckDocumentPresentPc (LightSource Light, [MarshalAs(UnmanagedType.I1)] out Boolean DocInPlace);
 
         [DllImport("PageScanApi.native.dll", CallingConvention = CallingConvention.StdCall)]

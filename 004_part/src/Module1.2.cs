@@ -96,6 +96,33 @@ internal partial class Module1
 	/// <param name="this">A pointer to the structure.</param>
 	internal static unsafe void ForwardToHandle(ATL.ForwardingHandleA* @this) => ForwardToHandle((ATL.ForwardTargetHandleA*)@this);
 
+	/// <summary>
+	/// The targets of the forwards: each ends the forward and reads nothing through the pointer.
+	/// </summary>
+	internal static unsafe void ForwardToHandle(ATL.ForwardTargetHandleA* @this)
+	{
+	}
+
+	internal static unsafe void ForwardToHandle(ATL.ForwardTargetHandleB* @this)
+	{
+	}
+
+	internal static unsafe void ForwardToHandle(ATL.ForwardTargetHandleC* @this)
+	{
+	}
+
+	internal static unsafe void ForwardToHandle(ATL.ForwardTargetHandleD* @this)
+	{
+	}
+
+	internal static unsafe void ForwardToHandle(ATL.NativeBlock12* @this)
+	{
+	}
+
+	internal static unsafe void ForwardToHandle(ATL.NativeBlock21* @this)
+	{
+	}
+
 	#endregion
 
 	/// <summary>

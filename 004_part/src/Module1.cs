@@ -14,7 +14,7 @@ using CaldaVel.AssureID.SDK.TransactionDocument;
 /// use it, and Free releases it and writes 0 back. Any native code that builds or copies these
 /// structs must keep that eight-byte slot at offset zero.
 /// </summary>
-internal class Module1
+internal partial class Module1
 {
 
     #region E_AssureIDSession

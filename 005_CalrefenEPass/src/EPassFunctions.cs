@@ -1224,15 +1224,15 @@ namespace Calrefen.EPass
 					out Handle));
 
 				Calrefen.EPass.Types.EIDSamPersonalDetails result = new Calrefen.EPass.Types.EIDSamPersonalDetails(
-					documentToken: documentToken != IntPtr.Zero ? StringFromNativeUtf8(documentToken) : "",
-					prefixName: prefixName != IntPtr.Zero ? StringFromNativeUtf8(prefixName) : "",
-					title: title != IntPtr.Zero ? StringFromNativeUtf8(title) : "",
-					affiliation: affiliation != IntPtr.Zero ? StringFromNativeUtf8(affiliation) : "",
-					pseudonym: pseudonym != IntPtr.Zero ? StringFromNativeUtf8(pseudonym) : "",
-					postNominal: postNominal != IntPtr.Zero ? StringFromNativeUtf8(postNominal) : "",
-					officialTitle: officialTitle != IntPtr.Zero ? StringFromNativeUtf8(officialTitle) : "",
-					singleName: singleName != IntPtr.Zero ? StringFromNativeUtf8(singleName) : "",
-					iD: iD != IntPtr.Zero ? StringFromNativeUtf8(iD) : ""
+					documentToken != IntPtr.Zero ? StringFromNativeUtf8(documentToken) : "",
+					prefixName != IntPtr.Zero ? StringFromNativeUtf8(prefixName) : "",
+					title != IntPtr.Zero ? StringFromNativeUtf8(title) : "",
+					affiliation != IntPtr.Zero ? StringFromNativeUtf8(affiliation) : "",
+					pseudonym != IntPtr.Zero ? StringFromNativeUtf8(pseudonym) : "",
+					postNominal != IntPtr.Zero ? StringFromNativeUtf8(postNominal) : "",
+					officialTitle != IntPtr.Zero ? StringFromNativeUtf8(officialTitle) : "",
+					singleName != IntPtr.Zero ? StringFromNativeUtf8(singleName) : "",
+					iD != IntPtr.Zero ? StringFromNativeUtf8(iD) : ""
 				);
 
 				return result;

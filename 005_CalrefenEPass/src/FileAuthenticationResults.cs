@@ -43,15 +43,15 @@ namespace Calrefen.EPass
         {
             // Each test returns false at the first value that differs from its success value, so
             // any other enum value counts as failure. For example, if all four
-            // AuthenticationResult checks are Success but the country signer certificate is not
+            // AuthenticationResult checks are Valid but the country signer certificate is not
             // Valid, the method only returns false at the last test.
-            if (documentSignerTrustStatus != AuthenticationResult.Success) return false;
-            if (documenttSignerCertificateSignatureCheck != AuthenticationResult.Success) return false;
-            if (fileSignatureCheck != AuthenticationResult.Success) return false;
-            if (fileMessageDigestCheck != AuthenticationResult.Success) return false;
+            if (documentSignerTrustStatus != AuthenticationResult.Valid) return false;
+            if (documenttSignerCertificateSignatureCheck != AuthenticationResult.Valid) return false;
+            if (fileSignatureCheck != AuthenticationResult.Valid) return false;
+            if (fileMessageDigestCheck != AuthenticationResult.Valid) return false;
             if (documentSignerCertificateValidity != CertificateValidity.Valid) return false;
             if (countrySignerCertificateValidity != CertificateValidity.Valid) return false;
-            // This line is reached only when all four checks equal Success and both certificates
+            // This line is reached only when all four checks equal Valid and both certificates
             // equal Valid.
             return true;
         }

@@ -507,9 +507,11 @@ namespace Calrefen.Scan
             Exception.AssertTrue(CalrefenScanNative.Dev_SetProximity(Handle, active? 1 : 0, threshold, interval));
         }
 
+        private OnDsmLog currentDsmLogHandler;
         public void SetDsmLogHandler(OnDsmLog handler)
         {
-            Exception.AssertTrue(CalrefenScanNative.Dev_SetDsmLogHandler(Handle, handler));
+            currentDsmLogHandler = handler;
+            Exception.AssertTrue(CalrefenScanNative.Dev_SetDsmLogHandler(Handle, currentDsmLogHandler));
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Calrefen.Scan
                 {
                     unmanagedData = Marshal.AllocHGlobal(length);
                     CalrefenScanNative.Dev_EepromGetValue(handle, key, unmanagedData, (uint)length);
-                    str = Marshal.PtrToStringAnsi(unmanagedData);
+                    str = Marshal.PtrToStringAnsi(unmanagedData, length);
                 }
             }
             catch (System.Exception cause)

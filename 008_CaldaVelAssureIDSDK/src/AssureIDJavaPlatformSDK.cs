@@ -179,7 +179,7 @@ namespace CaldaVel.AssureID.SDK
 }
 namespace CaldaVel.AssureID.SDK
 {
-	internal sealed class NativeInterop
+	internal sealed partial class NativeInterop
 	{
 		private static Dictionary<string, IntPtr> typeCache;
 

@@ -50,4 +50,44 @@ static int stub_find_value(const unsigned char *data, long size, const char *key
         }
     return 0;
 }
+
+/* With STUB_STATE_DIR set, a device's state outlives the process: <dir>/<device>.state holds
+   "key=value" lines. stub_state_get copies a value (returns 0 when absent). */
+static int stub_state_get(const char *device, const char *key, char *out, size_t outSize)
+{
+    char path[1024];
+    long size;
+    unsigned char *data;
+    int found;
+    if (!getenv("STUB_STATE_DIR"))
+        return 0;
+    snprintf(path, sizeof(path), "%s/%s.state", getenv("STUB_STATE_DIR"), device);
+    if (!(data = stub_read_file(path, &size)))
+        return 0;
+    found = stub_find_value(data, size, key, out, outSize);
+    free(data);
+    return found;
+}
+
+/* Stores one value (no white space in it) for stub_state_get, keeping the other keys. */
+static void stub_state_set(const char *device, const char *key, const char *value)
+{
+    char path[1024], line[1024];
+    long size = 0;
+    unsigned char *data;
+    FILE *f;
+    size_t n = strlen(key);
+    if (!getenv("STUB_STATE_DIR"))
+        return;
+    snprintf(path, sizeof(path), "%s/%s.state", getenv("STUB_STATE_DIR"), device);
+    data = stub_read_file(path, &size);
+    if (!(f = fopen(path, "wb"))) { free(data); return; }
+    for (char *p = data ? strtok((char *)data, "\n") : NULL; p; p = strtok(NULL, "\n"))
+        if (!(strncmp(p, key, n) == 0 && p[n] == '='))
+            fprintf(f, "%s\n", p);
+    snprintf(line, sizeof(line), "%s=%s\n", key, value);
+    fputs(line, f);
+    fclose(f);
+    free(data);
+}
 #endif

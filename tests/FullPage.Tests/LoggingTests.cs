@@ -4,6 +4,7 @@ using Xunit;
 
 namespace FullPage.Tests
 {
+    [Collection("pagescan")]
     public class LoggingTests
     {
         [Fact]

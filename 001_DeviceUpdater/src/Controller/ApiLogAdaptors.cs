@@ -115,6 +115,7 @@ namespace DeviceUpdater.Controller
     public static void Initialize()
     {
       PageScanApiLogAdaptor.theAdaptor = new PageScanApiLogAdaptor();
+      Calrefen.FullPage.PageScanApi.SetupDebugHandler(theAdaptor, Calrefen.FullPage.PageScanApi.debugError);
     }
     #endregion
 

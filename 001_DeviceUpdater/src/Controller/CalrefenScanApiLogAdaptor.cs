@@ -47,7 +47,7 @@ namespace DeviceUpdater.Controller
                         log.Debug(message);
                     break;
 
-                case LogLevel.Warning:
+                case LogLevel.Warn:
                     if (log.IsWarnEnabled)
                         log.Warn(message);
                     break;

@@ -223,6 +223,11 @@ namespace DeviceUpdater.Controller
                 // update
                 foreach (DeviceUpdateStep du in this.deviceUpdateSteps)
                 {
+                    if (du is DeviceUpdateStepFirmware)
+                    {
+                        ((DeviceUpdateStepFirmware)du).ForceUpdate = originalDeviceSetup.ForceFwUpdate;
+                        ((DeviceUpdateStepFirmware)du).UpdateTimeout = originalDeviceSetup.FwUpdateTimeout;
+                    }
                     if (string.IsNullOrEmpty(du.Value) == false && du.Value.StartsWith(packageLocation) == false)
                     {
                         if (typeof(DeviceUpdateStepFirmware).IsAssignableFrom(du.GetType()))

@@ -139,7 +139,7 @@ namespace DeviceUpdater.Controller
                 // init DDA for this application
                 Calrefen.DDA.DDALib.Initialize();
                 // filter plugable devices
-                Calrefen.DDA.DDADeviceManager.DeviceFilter = @"^(BGR|SR)\";
+                Calrefen.DDA.DDADeviceManager.DeviceFilter = @"^(BGR|SR)\\";
 
                 Model.Device.DDevApiDevice.apiName = "CalrefenDeviceApi";
                 Model.Device.DDevApiDevice.apiVersionMajor = Calrefen.DDA.DDALib.ApiVersion.Substring(0, Calrefen.DDA.DDALib.ApiVersion.IndexOf("."));

@@ -30,3 +30,15 @@ namespace Calrefen.EPass.Types
         }
     }
 }
+
+namespace Calrefen.EPass.Utils
+{
+}
+
+namespace Calrefen.EPass.Driving
+{
+}
+
+namespace Calrefen.EPass.Constants
+{
+}

@@ -151,7 +151,7 @@ namespace DeviceUpdater.Model.Device
                 String[] readers = WinSCard.ListReaders(contextHandle);
                 if (readers.Contains(readerName))
                 {
-                    if (MainController.Instance.DeviceUpdatePackageHandlingProgress || MainController.Instance.ExecutionMode != ExecutionModes.NormalMode)
+                    if (MainController.Instance.DeviceUpdatePackageHandlingProgress || MainController.Instance.ExecutionMode != ExecModes.Normal)
                     {
                         readerHandle = WinSCard.Connect(contextHandle, readerName);
                         connection = ConnectionTypes.Pcsc;
@@ -679,7 +679,7 @@ namespace DeviceUpdater.Model.Device
                     ConfigUpdateFinished(this, new UpdateFinishedEventArgs(false));
                 }
             }
-            if (!MainController.Instance.DeviceUpdatePackageHandlingProgress && MainController.Instance.ExecutionMode == ExecutionModes.NormalMode)
+            if (!MainController.Instance.DeviceUpdatePackageHandlingProgress && MainController.Instance.ExecutionMode == ExecModes.Normal)
             {
                 MainController.Instance.GuiMessage("Please note: To connect the SmartCard reader device again with the DeviceUpdater, please turn the device off an on again first.", 
                     "Note", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -793,7 +793,7 @@ namespace DeviceUpdater.Model.Device
                     FirmwareUpdateFinished(this, new UpdateFinishedEventArgs(false));
                 }
             }
-            if (!MainController.Instance.DeviceUpdatePackageHandlingProgress && MainController.Instance.ExecutionMode == ExecutionModes.NormalMode)
+            if (!MainController.Instance.DeviceUpdatePackageHandlingProgress && MainController.Instance.ExecutionMode == ExecModes.Normal)
             {
                 MainController.Instance.GuiMessage("Please note: To connect the SmartCard reader device again with the DeviceUpdater, please unplugg and re-plugg the device first.",
                     "Note", MessageBoxButtons.OK, MessageBoxIcon.Information);

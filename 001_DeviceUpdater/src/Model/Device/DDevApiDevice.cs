@@ -197,7 +197,7 @@ namespace DeviceUpdater.Model.Device
                     if (device.IsPlugged(this.startOfDevicePath) && !this.device.IsConnected())
                     {
                         log.Debug(this.deviceType + " device is plugged but not connected. Connecting device...");
-                        if (MainController.Instance.DeviceUpdatePackageHandlingProgress || MainController.Instance.ExecutionMode != MainController.EExecutionMode.Gui ||
+                        if (MainController.Instance.DeviceUpdatePackageHandlingProgress || MainController.Instance.ExecutionMode != ExecModes.Normal ||
                             MainController.Instance.GuiMessage("NORVEX DDA device detected.\r\n\r\nDDA device type represents following NORVEX devices:\r\n\r\n-" + string.Join("\r\n-", deviceTypeNames) + "\r\n\r\nConnect to device? \r\n\r\nYes = connect to device\r\nNo = continue searching devices", "PageScan device detected", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                         {
                             try
@@ -648,6 +648,71 @@ namespace DeviceUpdater.Model.Device
         }
 
         #endregion
+
+        #endregion
+
+        #region public override bool SetFont(byte[] fontData)
+
+        public override bool SetFont(byte[] fontData)
+        {
+            if (log.IsDebugEnabled)
+            {
+                log.Debug(LogUtils.GetEnterLog(MethodBase.GetCurrentMethod()));
+                log.Debug(LogUtils.GetParamLog("fontData", fontData));
+            }
+
+            bool status = false;
+            try
+            {
+                this.device.UpdateDeviceData(new DDADeviceData { Font = fontData, Flags = DDADeviceDataFlag.Font }, null);
+                status = true;
+            }
+            catch (Exception exc)
+            {
+                log.Error(exc);
+            }
+
+            if (log.IsDebugEnabled)
+                log.Debug(LogUtils.GetLeaveLog(MethodBase.GetCurrentMethod(), status));
+
+            return status;
+        }
+
+        #endregion
+
+        #region Not supported
+
+        public override DateTime GetDeviceClock()
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SetDeviceClock(DateTime deviceClockDateTime)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void SwitchScrMode(bool maintenance)
+        {
+            throw new NotSupportedException();
+        }
+
+        #endregion
+
+        #region public override byte[] GetKeyValue(EepromKeys key)
+
+        public override byte[] GetKeyValue(EepromKeys key)
+        {
+            switch (key)
+            {
+                case EepromKeys.SerialNo:
+                    return System.Text.Encoding.ASCII.GetBytes(this.device.SerialNumber);
+                case EepromKeys.ProdId:
+                    return System.Text.Encoding.ASCII.GetBytes(this.device.ProductionId);
+                default:
+                    return this.device.PcbRevision;
+            }
+        }
 
         #endregion
 

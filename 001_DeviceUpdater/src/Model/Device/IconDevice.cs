@@ -2,6 +2,7 @@ using Calrefen.Scan;
 using DeviceUpdater.Controller;
 using DeviceUpdater.Utils;
 using System;
+using Exception = System.Exception;
 using System.Collections.Generic;
 using System.Text;
 using System.Reflection;
@@ -124,7 +125,7 @@ namespace DeviceUpdater.Model.Device
 
             try
             {
-                updateSuccess = (Result == Calrefen.Scan.Result.SUCCESS);
+                updateSuccess = (Result == Calrefen.Scan.Result.Success);
                 progress = (int)(((float)CurrentStep / (float)MaximumStep) * 100.0f);
 
                 switch (deviceProgressType)
@@ -137,7 +138,7 @@ namespace DeviceUpdater.Model.Device
                         break;
                 }
 
-                if (Result != Calrefen.Scan.Result.PROGRESS)
+                if (Result != Calrefen.Scan.Result.Pending)
                 {
                     switch (deviceProgressType)
                     {
@@ -192,7 +193,7 @@ namespace DeviceUpdater.Model.Device
                             }
                             break;
                         }
-                    case CommState.Idle:
+                    case CommState.Good:
                         {
                             lock (ConnectMutex)
                             {
@@ -228,11 +229,11 @@ namespace DeviceUpdater.Model.Device
 
             try
             {
-                    if (device.State != CommState.Idle)
+                    if (device.State != CommState.Good)
                     {
                         lock (ConnectMutex)
                         {
-                            if (device.State != CommState.Idle && device.State != CommState.Busy)
+                            if (device.State != CommState.Good && device.State != CommState.Pending)
                             {
                                 lock (PluggedMutex)
                                 {
@@ -248,7 +249,7 @@ namespace DeviceUpdater.Model.Device
                             if (waitSuccessful)
                             {
                                 if (MainController.Instance.DeviceUpdatePackageHandlingProgress || 
-                                    MainController.Instance.ExecutionMode != MainController.ExecutionModes.InterfaceMode || 
+                                    MainController.Instance.ExecutionMode != ExecModes.Normal || 
                                     MainController.Instance.GuiMessage("CALREFEN Icon device detected.\r\n\r\nIcon device type represents following CALREFEN devices:\r\n\r\n-ICON Scanner\r\n\r\nConnect to device? \r\n\r\nYes = connect to device\r\nNo = continue searching devices", "Icon device detected",
                                         System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes)
                                 {
@@ -278,7 +279,9 @@ namespace DeviceUpdater.Model.Device
                     }
                     else
                     {
+                        GetDeviceInfo();
                         connected = true;
+                        waitSuccessful = true;
                     }                
             }
             catch (Exception exception)

@@ -95,7 +95,7 @@ namespace DeviceUpdater.Model.Device
                     int retCode = 0;
                     if ((MainController.Instance.DeviceUpdatePackageHandlingProgress == true)
                         ||
-                        (MainController.Instance.ExecutionMode != PrgAutomationExecutionMode.Manual)
+                        (MainController.Instance.ExecutionMode != ExecModes.Normal)
                         ||
                         (MainController.Instance.GuiMessage("CALREFEN PageScan device detected.\r\n\r\nPageScan device type represents following CALREFEN devices:\r\n\r\n-PENTA\r\n-BGR05 GRSK/BPV/SBG\r\n-BGR06 BGR 50X pro\r\n-Device on boot loader\r\n\r\nConnect to device? \r\n\r\nYes = connect to device\r\nNo = continue searching devices", "PageScan device detected", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                         )

@@ -101,7 +101,7 @@ namespace DeviceUpdater.Model.Device
                     log.Debug(deviceType + " device detected in VCOM mode. Switching to vendor mode...");
 
                     if (MainController.Instance.DeviceUpdatePackageHandlingProgress 
-                        || MainController.Instance.ExecutionMode != ExecutionModes.GUI || MainController.Instance.GuiMessage("NORVEX SwipeReader device detected.\r\n\r\nSwipeReader device type represents following NORVEX devices:\r\n\r\n-MPR\r\n-mini MPR\r\n-IDenty chrom\r\n-NEPTUN chrom" +
+                        || MainController.Instance.ExecutionMode != ExecModes.Normal || MainController.Instance.GuiMessage("NORVEX SwipeReader device detected.\r\n\r\nSwipeReader device type represents following NORVEX devices:\r\n\r\n-MPR\r\n-mini MPR\r\n-IDenty chrom\r\n-NEPTUN chrom" +
                         "\r\n-Keyboard\r\n-TabletKiosk\r\n-BGR04 GRSK/BPV/SBG\r\n\r\nConnect to device? \r\n\r\nYes = connect to device" +
                         "\r\nNo = continue searching devices", "SwipeReader device detected", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     {
@@ -145,7 +145,7 @@ namespace DeviceUpdater.Model.Device
                 else if (ApiIntf.OpenDevice(vid, pid))
                 {
                     if (MainController.Instance.DeviceUpdatePackageHandlingProgress 
-                        || MainController.Instance.ExecutionMode != ExecutionModes.GUI || MainController.Instance.GuiMessage("NORVEX SwipeReader device detected.\r\n\r\nSwipeReader device type represents following NORVEX devices:\r\n\r\n-MPR\r\n-mini MPR\r\n-IDenty chrom\r\n-NEPTUN chrom" +
+                        || MainController.Instance.ExecutionMode != ExecModes.Normal || MainController.Instance.GuiMessage("NORVEX SwipeReader device detected.\r\n\r\nSwipeReader device type represents following NORVEX devices:\r\n\r\n-MPR\r\n-mini MPR\r\n-IDenty chrom\r\n-NEPTUN chrom" +
                         "\r\n-Keyboard\r\n-TabletKiosk\r\n-BGR04 GRSK/BPV/SBG\r\n\r\nConnect to device? \r\n\r\nYes = connect to device" +
                         "\r\nNo = continue searching devices", "SwipeReader device detected", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     {

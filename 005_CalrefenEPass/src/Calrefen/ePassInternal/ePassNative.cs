@@ -1,6 +1,9 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Resources;
+using System.IO;
+using System.Reflection;
+using System.Security.Cryptography;
 using ResultCode = Calrefen.ePass.Result;
 using Calrefen.ePass;
 
@@ -859,5 +862,97 @@ namespace Calrefen.ePassInternal
 			throw new ePassException(result);
 		}
 
+	}
+	/// <summary>
+	/// Extracts the native libraries embedded in this assembly to a temporary folder and loads them,
+	/// so that the P/Invoke calls of ePassNative find ePassApi3Native.dll.
+	/// </summary>
+	static class EPassNativeResources
+	{
+		private const string ENTRY_DLL_NAME = "ePassApi3Native.dll";
+
+		[DllImport("kernel32", CharSet = CharSet.Unicode)]
+		static extern IntPtr LoadLibrary(string lpLibFileName);
+
+		private static bool loaded;
+		private static readonly object padlock = new object();
+
+		internal static void LoadDll()
+		{
+			lock (padlock)
+			{
+				if (loaded)
+					return;
+
+				bool is64Bit = IntPtr.Size == 8;
+				string arch = is64Bit ? "x64" : "x86";
+				string targetDir = Path.Combine(Path.GetTempPath(), "epassapi3." + arch + "." + Assembly.GetExecutingAssembly().GetName().Version.ToString());
+				if (!Directory.Exists(targetDir))
+					Directory.CreateDirectory(targetDir);
+
+				ResourceExtractor extractor = new ResourceExtractor("Calrefen.EPass.Resources." + arch + ".", targetDir);
+				extractor.ExtractAndLoad(ENTRY_DLL_NAME);
+				loaded = true;
+			}
+		}
+
+		private class ResourceExtractor
+		{
+			public string resourcePrefix;
+			public string targetDir;
+
+			public ResourceExtractor(string resourcePrefix, string targetDir)
+			{
+				this.resourcePrefix = resourcePrefix;
+				this.targetDir = targetDir;
+			}
+
+			// targetname optional, if not specified target will have filename
+			public void ExtractAndLoad(string filename, string targetname = null)
+			{
+				if (targetname == null)
+					targetname = filename;
+				string resourceName = resourcePrefix + filename;
+				string targetPath = Path.Combine(targetDir, targetname);
+
+				string resourceHash;
+				using (Stream resource = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
+				{
+					if (resource == null)
+						throw new IOException("Missing embedded library " + resourceName);
+					resourceHash = Hash(resource);
+				}
+
+				using (Stream resource = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
+				{
+					try
+					{
+						using (Stream target = File.Create(targetPath))
+							resource.CopyTo(target);
+					}
+					catch (Exception)
+					{
+						// it probably exists already, maybe another program just wrote it.
+						// The checksum comparison below covers this case.
+					}
+				}
+
+				// Compare checksums while holding the file open with read-only sharing,
+				// so it cannot be replaced until it has been loaded.
+				using (FileStream fs = new FileStream(targetPath, FileMode.Open, FileAccess.Read, FileShare.Read))
+				{
+					if (Hash(fs) != resourceHash)
+						throw new IOException("Failed loading library " + targetPath + ". Consistency check failed.");
+					if (LoadLibrary(targetPath) == IntPtr.Zero)
+						throw new IOException("LoadLibrary() failed on loading library " + targetPath);
+				}
+			}
+
+			private static string Hash(Stream stream)
+			{
+				using (SHA256 sha = SHA256.Create())
+					return BitConverter.ToString(sha.ComputeHash(new BufferedStream(stream, 120000))).Replace("-", String.Empty);
+			}
+		}
 	}
 }

@@ -1,0 +1,7 @@
+namespace Calrefen.ePass
+{
+    public class AuthenticationInfo : MapObject
+    {
+        internal AuthenticationInfo(PropertyInfo info) : base(info) { }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the ID-document SDK's managed assembly CaldaVel.AssureID.SDK (namespace
+// CaldaVel.AssureID.SDK): only the types that the bridges 004_part and 008_CaldaVelAssureIDSDK use.
+// A collection keeps the items it is given and gives them back by index.
+using System.Collections.ObjectModel;
+
+namespace CaldaVel.AssureID.SDK
+{
+    public class AssureIDSession { }
+    public class LicenseInfo { }
+    public class ReaderInfo { }
+    public class ReaderInfoCollection : Collection<ReaderInfo> { }
+}
