@@ -1376,15 +1376,14 @@ static int changed(const char *name, char **seen)
     return 1;
 }
 
-/* A thread that called into Mono stays attached, and Mono waits for it at exit: the watcher
-   detaches itself after it has raised events. */
-static void leave_runtime(void)
+/* Callbacks attach the watcher thread to Mono: it joins the root domain up front, so that
+   the domains whose handlers it calls can unload. */
+static void join_runtime(void)
 {
-    void *(*current)(void) = (void *(*)(void))dlsym(RTLD_DEFAULT, "mono_thread_current");
-    void (*detach)(void *) = (void (*)(void *))dlsym(RTLD_DEFAULT, "mono_thread_detach");
-    if (getenv("STUB_NODETACH")) return;
-    if (current && detach)
-        detach(current());
+    void *(*root)(void) = (void *(*)(void))dlsym(RTLD_DEFAULT, "mono_get_root_domain");
+    void *(*attach)(void *) = (void *(*)(void *))dlsym(RTLD_DEFAULT, "mono_thread_attach");
+    if (root && attach)
+        attach(root());
 }
 
 static int plugged;
@@ -1392,28 +1391,22 @@ static int plugged;
 static void *watch(void *arg)
 {
     float tx = 0, ty = 0;
+    join_runtime();
     for (;;) {
-        int p, doc, newBarcode = 0, newMsr = 0, touch = 0, events = 0;
+        int p, doc, newBarcode = 0, newMsr = 0, touch = 0;
         usleep(10000);
         if ((p = stub_plugged(DEV)) != plugged) {
             TOnPlug cb = onPlug;
             plugged = p;
-            events = 1;
             if (!p)
                 connected = 0;
             logf_(L_INFO, "watch", "device %s", p ? "plugged" : "unplugged");
-            fprintf(stderr, "WATCH plug %d cb=%p\n", p, (void*)cb);
             if (cb) cb((unsigned char)p);
-            fprintf(stderr, "WATCH plug done\n");
         }
-        if (!connected) {
-            if (events)
-                leave_runtime();
+        if (!connected)
             continue;
-        }
         if ((doc = page_present()) != seenDocument) {
             seenDocument = doc;
-            events = 1;
             logf_(L_INFO, "watch", "document %s", doc ? "placed" : "removed");
             if (doc) {
                 TOnDocument cb = onDocument;
@@ -1458,8 +1451,6 @@ static void *watch(void *arg)
             if (newMsr && m) m();
             if (touch && t) t(touch == 1, tx, ty);
         }
-        if (events || newBarcode || newMsr || touch)
-            leave_runtime();
     }
     return NULL;
 }

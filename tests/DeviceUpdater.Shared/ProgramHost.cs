@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DeviceUpdater.Controller;
+using DeviceUpdater.Model.Device;
+using DeviceUpdater.Utils;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+namespace DeviceUpdater.Tests
+{
+    /// <summary>
+    /// Runs the program's own start (Program.Main) on a thread of the test process, with the given
+    /// stand-in devices plugged; answers its message boxes as a user would and records their texts.
+    /// One program per test process: the program keeps its state in static fields.
+    /// </summary>
+    internal sealed class ProgramHost : IDisposable
+    {
+        private readonly Thread thread;
+        private readonly Thread boxAnswerer;
+        private volatile bool running = true;
+
+        public int ExitCode { get; private set; } = -1;
+
+        /// <summary>Answers for the next message boxes ("Yes", "No", "OK", "Cancel"); "Yes"/"OK" when empty.</summary>
+        public readonly Queue<string> Answers = new Queue<string>();
+
+        /// <summary>Texts of the message boxes shown so far.</summary>
+        public readonly List<string> Messages = new List<string>();
+
+        public ProgramHost(string devices, params string[] args)
+        {
+            Environment.SetEnvironmentVariable("STUB_DEVICES", devices);
+            thread = new Thread(() => ExitCode = (int)typeof(Main).Assembly.EntryPoint.Invoke(null, new object[] { args }));
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            WaitFor(() => Form != null && Form.IsHandleCreated && Form.Visible);
+            boxAnswerer = new Thread(AnswerMessageBoxes) { IsBackground = true };
+            boxAnswerer.Start();
+            WaitFor(() => OnUi(() => Field<ToolStripItem>("tsmiConnection").Enabled));
+        }
+
+        public Main Form { get { return MainController.MainForm; } }
+
+        public MainController Controller { get { return MainController.Instance; } }
+
+        public string Status { get { return OnUi(() => Field<ToolStripItem>("tsslStatus").Text); } }
+
+        public T OnUi<T>(Func<T> code)
+        {
+            return (T)Form.Invoke(code);
+        }
+
+        public void OnUi(Action code)
+        {
+            Form.Invoke(code);
+        }
+
+        /// <summary>A private field of the main window, e.g. a control of the designer.</summary>
+        public T Field<T>(string name)
+        {
+            return (T)typeof(Main).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Form);
+        }
+
+        public void SetField(string name, object value)
+        {
+            typeof(Main).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Form, value);
+        }
+
+        /// <summary>Text of a control of the main window.</summary>
+        public string Text(string control)
+        {
+            return OnUi(() => Field<Control>(control).Text);
+        }
+
+        /// <summary>Runs a private event handler of the main window (a click) on the UI thread.</summary>
+        public void Click(string handler)
+        {
+            OnUi(() => typeof(Main).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { Form, EventArgs.Empty }));
+        }
+
+        /// <summary>Connects as the program does between update steps: one scan, waiting for its end.</summary>
+        public bool Connect(CalrefenDeviceTypes type)
+        {
+            lock (Sync.ScanAndConnectFinishMutex)
+            {
+                Controller.ScanAndConnect(type);
+                Monitor.Wait(Sync.ScanAndConnectFinishMutex, 60000);
+            }
+            return Controller.Device != null && Controller.Device.Connected;
+        }
+
+        /// <summary>Waits until an update has finished; true when it was successful.</summary>
+        public bool WaitForFinished(Action<EventHandler<UpdateFinishedEventArgs>> subscribe, Action start)
+        {
+            UpdateFinishedEventArgs finished = null;
+            subscribe((s, e) => finished = e);
+            start();
+            WaitFor(() => finished != null, 60000);
+            return finished.Successfull;
+        }
+
+        public static void WaitFor(Func<bool> condition, int timeoutMs = 30000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                    throw new TimeoutException("Condition not reached in " + timeoutMs + " ms");
+                Thread.Sleep(100);
+            }
+        }
+
+        private void AnswerMessageBoxes()
+        {
+            while (running)
+            {
+                Thread.Sleep(200);
+                try
+                {
+                    OnUi(() =>
+                    {
+                        foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                        {
+                            FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                            lock (Messages)
+                                Messages.Add(box.Text + ": " + text.GetValue(box));
+                            string answer = Answers.Count > 0 ? Answers.Dequeue() : null;
+                            Button button = box.Controls.OfType<Button>().FirstOrDefault(b => answer != null ? b.Text.Replace("&", "") == answer : (b.Text.Replace("&", "") == "Yes" || b.Text.Replace("&", "") == "OK"));
+                            button.PerformClick();
+                        }
+                    });
+                }
+                catch (Exception)
+                {
+                    // the window is closing
+                }
+            }
+        }
+
+        /// <summary>Closes the window as the user does and waits for the program's end.</summary>
+        public int Close()
+        {
+            if (thread.IsAlive)
+            {
+                OnUi(() => Form.Close());
+                thread.Join(60000);
+            }
+            running = false;
+            return ExitCode;
+        }
+
+        public void Dispose()
+        {
+            Close();
+        }
+    }
+
+    /// <summary>Runs the tests of a class in the order of their names (they share one program).</summary>
+    public class ByName : ITestCaseOrderer
+    {
+        public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase
+        {
+            return testCases.OrderBy(t => t.TestMethod.Method.Name);
+        }
+    }
+}
