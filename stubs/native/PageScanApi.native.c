@@ -17,7 +17,6 @@
 #include <unistd.h>
 #include <math.h>
 #include <stdarg.h>
-#include <dlfcn.h>
 
 #define DEV "pagescan"
 enum { OK = 0, FAIL = 1, NOT_FOUND = 0x33, NOT_CONNECTED = 0x34, ALREADY_CONNECTED = 0x35,
@@ -71,7 +70,7 @@ static int fail(int code, const char *function, const char *message)
     return code;
 }
 #define FAIL_IF(cond, code, msg) do { if (cond) return fail(code, __func__, msg); } while (0)
-#define NEED_CONNECTION() FAIL_IF(!connected, NOT_CONNECTED, "device not connected")
+#define NEED_CONNECTION() FAIL_IF(!is_connected(), NOT_CONNECTED, "device not connected")
 
 void GetLastPSAError(int *error, char *message, int maxLength)
 {
@@ -91,6 +90,14 @@ typedef struct { uint8_t Volume; int32_t Duration, HighTime, LowTime; } TPSABuzz
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static volatile int connected;
+
+/* unplugging ends the connection */
+static int is_connected(void)
+{
+    if (connected && !stub_plugged(DEV))
+        connected = 0;
+    return connected;
+}
 static int autoReset = 1, stateLoaded;
 static char fwVersion[32] = "1.0", fwDate[12], fwTime[9], bootVersion[32], fpgaVersion[32];
 static unsigned char *config;
@@ -291,6 +298,7 @@ static int resolution_info(int resolution, int *w, int *h, int *ppm)
 static pthread_t watcher;
 static int watching;
 static void start_watcher(void);
+static int look_readers(void);
 static char *seenBarcode, *seenMsr, *seenTouch;
 static int seenDocument;
 
@@ -301,7 +309,7 @@ static char *dup_setting(const char *name)
 }
 
 unsigned char IsDevicePlugged(void) { return stub_plugged(DEV); }
-unsigned char IsDeviceConnected(void) { return connected && stub_plugged(DEV); }
+unsigned char IsDeviceConnected(void) { return is_connected(); }
 
 int ConnectToDevice(void)
 {
@@ -1187,6 +1195,7 @@ int ReadBarcode(unsigned char *found, int *length, size_t *size)
 {
     NEED_CONNECTION();
     pthread_mutex_lock(&lock);
+    look_readers();
     free(barcodeOut);
     barcodeOut = barcodeCount ? barcodes[0] : NULL;
     if (barcodeCount)
@@ -1222,6 +1231,7 @@ int ReadMsr(unsigned char *found, int *length, size_t *size)
 {
     NEED_CONNECTION();
     pthread_mutex_lock(&lock);
+    look_readers();
     free(msrOut);
     msrOut = msr;
     msr = NULL;
@@ -1345,7 +1355,9 @@ int LicenseRetrieve(const char *serial, char *buffer, int size) { return fail(FA
 int LicenseRemove(const char *serial) { return fail(FAIL, __func__, "no licence stored"); }
 int LicenseExists(const char *serial, int *exists) { *exists = 0; return OK; }
 
-/* ---- events: a watcher thread raises them when what the device sees changes ---- */
+/* ---- events: while connected or while a handler is set, a watcher thread looks at what the
+   device sees and raises the events on each change. A thread that called a handler is ended
+   when the last handler is removed (a fresh one goes on), so that Mono can unload its domains. */
 typedef void (*TOnPlug)(unsigned char plugged);
 typedef void (*TOnDocument)(int *mode);
 typedef void (*TOnSignal)(void);
@@ -1354,14 +1366,17 @@ static TOnPlug onPlug;
 static TOnDocument onDocument;
 static TOnSignal onRemove, onOcr, onBarcode, onMsr;
 static TOnTouch onTouch;
+static int plugged;
+static float touchX, touchY;
 
-void SetupOnDevicePlugCallback(TOnPlug cb) { onPlug = cb; if (cb) start_watcher(); }
-void SetupOnDocumentCallback(TOnDocument cb) { onDocument = cb; }
-void SetupOnDocumentRemoveCallback(TOnSignal cb) { onRemove = cb; }
-void SetupOnOcrCallback(TOnSignal cb) { onOcr = cb; }
-void SetupOnBarcodeCallback(TOnSignal cb) { onBarcode = cb; }
-void SetupOnMsrCallback(TOnSignal cb) { onMsr = cb; }
-void SetupOnTouchDisplayCallback(TOnTouch cb) { onTouch = cb; }
+#define HANDLERS (onPlug || onDocument || onRemove || onOcr || onBarcode || onMsr || onTouch)
+void SetupOnDevicePlugCallback(TOnPlug cb) { onPlug = cb; start_watcher(); }
+void SetupOnDocumentCallback(TOnDocument cb) { onDocument = cb; start_watcher(); }
+void SetupOnDocumentRemoveCallback(TOnSignal cb) { onRemove = cb; start_watcher(); }
+void SetupOnOcrCallback(TOnSignal cb) { onOcr = cb; start_watcher(); }
+void SetupOnBarcodeCallback(TOnSignal cb) { onBarcode = cb; start_watcher(); }
+void SetupOnMsrCallback(TOnSignal cb) { onMsr = cb; start_watcher(); }
+void SetupOnTouchDisplayCallback(TOnTouch cb) { onTouch = cb; start_watcher(); }
 
 /* 1 when the setting differs from the value last seen (which it then becomes) */
 static int changed(const char *name, char **seen)
@@ -1376,93 +1391,105 @@ static int changed(const char *name, char **seen)
     return 1;
 }
 
-/* Callbacks attach the watcher thread to Mono: it joins the root domain up front, so that
-   the domains whose handlers it calls can unload. */
-static void join_runtime(void)
+/* The barcode and magnetic stripe readers and the touch screen: takes in what was presented
+   since the last look (with the lock held). Bit 1: new barcode, 2: new swipe, 4: touch down, 8: up. */
+static int look_readers(void)
 {
-    void *(*root)(void) = (void *(*)(void))dlsym(RTLD_DEFAULT, "mono_get_root_domain");
-    void *(*attach)(void *) = (void *(*)(void *))dlsym(RTLD_DEFAULT, "mono_thread_attach");
-    if (root && attach)
-        attach(root());
+    int found = 0;
+    if (changed("STUB_BARCODE", &seenBarcode) && seenBarcode) {
+        char *data = read_text("STUB_BARCODE");
+        if (data) {
+            if (barcodeCount == barcodeQueueSize) { /* a full queue drops its oldest */
+                free(barcodes[0]);
+                memmove(barcodes, barcodes + 1, --barcodeCount * sizeof(*barcodes));
+            }
+            barcodes[barcodeCount++] = data;
+            found |= 1;
+        }
+    }
+    if (changed("STUB_MSR", &seenMsr) && seenMsr) {
+        char *data = read_text("STUB_MSR");
+        if (data) {
+            free(msr);
+            msr = data;
+            found |= 2;
+        }
+    }
+    if (changed("STUB_TOUCH", &seenTouch))
+        found |= seenTouch && sscanf(seenTouch, "%f,%f", &touchX, &touchY) == 2 ? 4 : 8;
+    return found;
 }
 
-static int plugged;
+static volatile int unloading;
 
 static void *watch(void *arg)
 {
-    float tx = 0, ty = 0;
-    join_runtime();
+    int called = 0;
     for (;;) {
-        int p, doc, newBarcode = 0, newMsr = 0, touch = 0;
+        int p, doc, found;
         usleep(10000);
+        pthread_mutex_lock(&lock);
+        if (unloading || (!HANDLERS && (called || !connected))) {
+            watching = 0;
+            pthread_mutex_unlock(&lock);
+            if (!unloading)
+                start_watcher();
+            return NULL;
+        }
+        pthread_mutex_unlock(&lock);
         if ((p = stub_plugged(DEV)) != plugged) {
             TOnPlug cb = onPlug;
             plugged = p;
-            if (!p)
-                connected = 0;
-            logf_(L_INFO, "watch", "device %s", p ? "plugged" : "unplugged");
-            if (cb) cb((unsigned char)p);
+            if (cb) cb((unsigned char)p), called = 1;
         }
-        if (!connected)
+        if (!is_connected())
             continue;
         if ((doc = page_present()) != seenDocument) {
             seenDocument = doc;
-            logf_(L_INFO, "watch", "document %s", doc ? "placed" : "removed");
             if (doc) {
                 TOnDocument cb = onDocument;
                 TOnSignal ocr = onOcr;
                 char *mrz = read_text("STUB_MRZ");
                 int mode = 0;
-                if (cb) cb(&mode);
-                if (mrz && ocr) ocr();
+                if (cb) cb(&mode), called = 1;
+                if (mrz && ocr) ocr(), called = 1;
                 free(mrz);
             } else {
                 TOnSignal cb = onRemove;
-                if (cb) cb();
+                if (cb) cb(), called = 1;
             }
         }
         pthread_mutex_lock(&lock);
-        if (changed("STUB_BARCODE", &seenBarcode) && seenBarcode) {
-            char *data = read_text("STUB_BARCODE");
-            if (data) {
-                if (barcodeCount == barcodeQueueSize) { /* a full queue drops its oldest */
-                    free(barcodes[0]);
-                    memmove(barcodes, barcodes + 1, --barcodeCount * sizeof(*barcodes));
-                }
-                barcodes[barcodeCount++] = data;
-                newBarcode = 1;
-            }
-        }
-        if (changed("STUB_MSR", &seenMsr) && seenMsr) {
-            char *data = read_text("STUB_MSR");
-            if (data) {
-                free(msr);
-                msr = data;
-                newMsr = 1;
-            }
-        }
-        if (changed("STUB_TOUCH", &seenTouch))
-            touch = seenTouch && sscanf(seenTouch, "%f,%f", &tx, &ty) == 2 ? 1 : 2;
+        found = look_readers();
         pthread_mutex_unlock(&lock);
         {
             TOnSignal b = onBarcode, m = onMsr;
             TOnTouch t = onTouch;
-            if (newBarcode && b) b();
-            if (newMsr && m) m();
-            if (touch && t) t(touch == 1, tx, ty);
+            if ((found & 1) && b) b(), called = 1;
+            if ((found & 2) && m) m(), called = 1;
+            if ((found & 12) && t) t((found & 4) != 0, touchX, touchY), called = 1;
         }
     }
-    return NULL;
 }
 
 static void start_watcher(void)
 {
     pthread_mutex_lock(&lock);
-    if (!watching)
+    if (!watching && !unloading && (HANDLERS || connected)) {
         plugged = stub_plugged(DEV);
-    if (!watching && pthread_create(&watcher, NULL, watch, NULL) == 0) {
-        pthread_detach(watcher);
-        watching = 1;
+        seenDocument = page_present();
+        if (pthread_create(&watcher, NULL, watch, NULL) == 0) {
+            pthread_detach(watcher);
+            watching = 1;
+        }
     }
     pthread_mutex_unlock(&lock);
+}
+
+/* the watcher ends before this library is unloaded (at exit) */
+__attribute__((destructor)) static void stop_watcher(void)
+{
+    unloading = 1;
+    for (int i = 0; i < 100 && watching; i++)
+        usleep(1000);
 }

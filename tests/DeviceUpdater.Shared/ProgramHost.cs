@@ -37,10 +37,11 @@ namespace DeviceUpdater.Tests
             thread = new Thread(() => ExitCode = (int)typeof(Main).Assembly.EntryPoint.Invoke(null, new object[] { args }));
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            WaitFor(() => Form != null && Form.IsHandleCreated && Form.Visible);
+            WaitFor(() => Form != null && Form.IsHandleCreated);
             boxAnswerer = new Thread(AnswerMessageBoxes) { IsBackground = true };
             boxAnswerer.Start();
-            WaitFor(() => OnUi(() => Field<ToolStripItem>("tsmiConnection").Enabled));
+            if (args.Length == 0)
+                WaitFor(() => OnUi(() => Form.Visible && Field<ToolStripItem>("tsmiConnection").Enabled));
         }
 
         public Main Form { get { return MainController.MainForm; } }
@@ -123,11 +124,11 @@ namespace DeviceUpdater.Tests
                 {
                     OnUi(() =>
                     {
-                        foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+                        foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" || f is DeviceUpdatePackageNotification).ToList())
                         {
                             FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                             lock (Messages)
-                                Messages.Add(box.Text + ": " + text.GetValue(box));
+                                Messages.Add(box.Text + ": " + (text != null ? text.GetValue(box) : box.Controls[0].Text));
                             string answer = Answers.Count > 0 ? Answers.Dequeue() : null;
                             Button button = box.Controls.OfType<Button>().FirstOrDefault(b => answer != null ? b.Text.Replace("&", "") == answer : (b.Text.Replace("&", "") == "Yes" || b.Text.Replace("&", "") == "OK"));
                             button.PerformClick();

@@ -1005,7 +1005,7 @@ namespace DeviceUpdater.Controller
 
                 List<Model.Device.CalrefenDeviceTypes> processedDeviceTypes = new List<Model.Device.CalrefenDeviceTypes>();
 
-                string dirPath = System.IO.Path.GetDirectoryName(dumpFileName);
+                string dirPath = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(dumpFileName));
                 System.IO.Directory.CreateDirectory(dirPath);
 
                 try
@@ -1203,6 +1203,7 @@ namespace DeviceUpdater.Controller
                 {
                     log.Error("File does not exist: " + updatePackageFileFullName);
                     dupExitCode = DupReturnCodes.DUP_ERROR_NO_FILE;
+                    mainForm.BeginInvoke(new MethodInvoker(Application.Exit));
                 }
             }
             catch (Exception e)

@@ -509,7 +509,7 @@ namespace DeviceUpdater.Model.Device
                 try
                 {
                     DriveInfo[] drives = DriveInfo.GetDrives();
-                    isDetected = drives.Any(d => d.IsReady && d.VolumeLabel == driveName);
+                    isDetected = drives.Any(d => d.IsReady && Path.GetFileName(d.VolumeLabel) == driveName);
                 }
                 catch (Exception)
                 {
@@ -535,7 +535,7 @@ namespace DeviceUpdater.Model.Device
             try
             {
                 DriveInfo[] drives = DriveInfo.GetDrives();
-                deviceDrive = drives.FirstOrDefault(d => d.IsReady && d.VolumeLabel == driveName);
+                deviceDrive = drives.FirstOrDefault(d => d.IsReady && Path.GetFileName(d.VolumeLabel) == driveName);
             }
             catch (Exception)
             {

@@ -1,0 +1,185 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Schema;
+using DeviceUpdater.Controller;
+using DeviceUpdater.Model.Device;
+using DeviceUpdater.Utils;
+using Xunit;
+
+namespace DeviceUpdater.Tests
+{
+    /// <summary>The smart-card reader's jobs and the RFID reader configuration of a scanner, in one program.</summary>
+    [TestCaseOrderer("DeviceUpdater.Tests.ByName", "DeviceUpdater.SmartCard.Tests")]
+    public class SmartCardAndRfidTests : IClassFixture<SmartCardAndRfidTests.Program>
+    {
+        /// <summary>One program for the class, started when a test first needs it.</summary>
+        public sealed class Program : IDisposable
+        {
+            public readonly string Dir = Path.Combine(Path.GetTempPath(), "DeviceUpdater.SmartCard.Tests." + Process.GetCurrentProcess().Id);
+            private ProgramHost host;
+
+            internal ProgramHost Host(string devices)
+            {
+                if (host == null)
+                {
+                    Directory.CreateDirectory(Dir);
+                    Environment.SetEnvironmentVariable("STUB_STATE_DIR", Dir);
+                    Environment.SetEnvironmentVariable("STUB_RFID_LOG", Path.Combine(Dir, "rfid.log"));
+                    host = new ProgramHost(devices);
+                }
+                return host;
+            }
+
+            public void Dispose()
+            {
+                if (host != null)
+                    Assert.Equal(0, host.Close());
+            }
+        }
+
+        private readonly Program program;
+
+        public SmartCardAndRfidTests(Program program)
+        {
+            this.program = program;
+        }
+
+        private string RfidLog
+        {
+            get { return Path.Combine(program.Dir, "rfid.log"); }
+        }
+
+        /// <summary>The Icon scanner instead of the smart-card reader: unplug, disconnect, one scan.</summary>
+        private ProgramHost IconConnected()
+        {
+            ProgramHost host = program.Host("icon");
+            if (host.Controller.Device == null || host.Controller.Device.DeviceType != CalrefenDeviceTypes.IconDevice)
+            {
+                Environment.SetEnvironmentVariable("STUB_DEVICES", "icon");
+                if (host.Controller.Device != null)
+                    host.Click("tsmiConnection_Click");
+                Assert.True(host.Connect(CalrefenDeviceTypes.IconDevice));
+            }
+            Assert.True(host.Controller.Device.HasRfidReader);
+            File.Delete(RfidLog);
+            return host;
+        }
+
+        /// <summary>What btnRfidSetConfig_Click does with the file chosen in its dialog.</summary>
+        private static XDocument LoadAndValidate(string file, out bool valid)
+        {
+            XmlSchema schema = XmlSchema.Read(new XmlTextReader(Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), "Model\\RfidConfig.xsd")), null);
+            using (FileStream stream = new FileStream(file, FileMode.Open))
+            {
+                XmlTextReader reader = new XmlTextReader(stream);
+                reader.XmlResolver = null;
+                XDocument document = XDocument.Load(reader);
+                valid = document.Validate(schema);
+                return document;
+            }
+        }
+
+        [Fact]
+        public void A_SmartCardReaderTakesFirmwareOnItsUsbDrive()
+        {
+            string drive = Environment.GetEnvironmentVariable("STUB_SCR_DRIVE");
+            if (drive == null || !DriveInfo.GetDrives().Any(d => d.Name == drive))
+            {
+                // The program finds the reader's USB drive among the mounted drives: this test runs
+                // again in a private mount namespace where the stand-in's drive folder is mounted.
+                drive = Path.Combine(program.Dir, "CALREFEN_SC_R");
+                Environment.SetEnvironmentVariable("STUB_SCR_DRIVE", drive);
+                ProcessStartInfo start = new ProcessStartInfo("unshare", "-rm sh -c 'mkdir -p \"$STUB_SCR_DRIVE\" && mount --bind \"$STUB_SCR_DRIVE\" \"$STUB_SCR_DRIVE\" && exec mono xunit.console.exe DeviceUpdater.SmartCard.Tests.dll -noshadow -parallel none -method DeviceUpdater.Tests.SmartCardAndRfidTests.A_SmartCardReaderTakesFirmwareOnItsUsbDrive'");
+                start.UseShellExecute = false;
+                start.RedirectStandardOutput = true;
+                start.WorkingDirectory = Path.GetDirectoryName(typeof(SmartCardAndRfidTests).Assembly.Location);
+                using (Process child = Process.Start(start))
+                {
+                    string output = child.StandardOutput.ReadToEnd();
+                    child.WaitForExit();
+                    Assert.True(child.ExitCode == 0 && output.Contains("Total: 1, Errors: 0, Failed: 0"), output);
+                }
+                return;
+            }
+
+            ProgramHost host = program.Host("scr");
+            Assert.Equal("1.0", host.Text("txtDeviceFwVersion"));
+            string file = Path.Combine(program.Dir, "CRP_0205.BIN");
+            File.WriteAllText(file, "FirmwareVersion=2.5\nCompileDate=2024-05-01\nCompileTime=12:30:00\n");
+
+            // what btnDeviceSetFw_Click checks after its dialog, then the controller call it makes
+            Assert.Equal(ValidationResult.Valid, host.OnUi(() => host.Field<UpdateValidator>("updateValidator").ValidateFirmware(host.Form.CurrentVid, host.Form.CurrentPid, host.Form.CurrentFirmwareHex, Path.GetFileName(file))));
+            Assert.True(host.WaitForFinished(h => host.Controller.FirmwareUpdateFinished += h, () => Assert.True(host.Controller.SetFirmware(File.ReadAllBytes(file)))));
+            Assert.Equal(File.ReadAllText(file), File.ReadAllText(Path.Combine(drive, "CRP_00.BIN")));
+            Assert.True(File.Exists(Path.Combine(drive, "CRPSTA_0")));
+            ProgramHost.WaitFor(() => host.Controller.Device == null && host.Messages.Any(m => m.Contains("please unplugg and re-plugg")));
+            Assert.Contains(host.Messages, m => m.Contains("Device firmware successfully updated!"));
+
+            // re-plugged, the reader reports the new firmware
+            Environment.SetEnvironmentVariable("STUB_DEVICES", "");
+            Assert.False(host.Connect(CalrefenDeviceTypes.CalrefenSmartCardReaderDevice));
+            Environment.SetEnvironmentVariable("STUB_DEVICES", "scr");
+            Assert.True(host.Connect(CalrefenDeviceTypes.CalrefenSmartCardReaderDevice));
+            ProgramHost.WaitFor(() => host.Text("txtDeviceFwVersion") == "2.5");
+            Assert.Equal("2024-05-01 12:30:00", host.Text("txtDeviceFwCompileDate"));
+        }
+
+        [Fact]
+        public void B_SmartCardReaderConnectsAndShowsItsInfo()
+        {
+            ProgramHost host = program.Host("scr");
+            Assert.Equal(CalrefenDeviceTypes.CalrefenSmartCardReaderDevice, host.Controller.Device.DeviceType);
+            Assert.Contains(host.Messages, m => m.Contains("SmartCard reader device detected"));
+            Assert.Equal("1.0", host.Text("txtDeviceFwVersion"));
+            Assert.Equal("2020-01-01 00:00:00", host.Text("txtDeviceFwCompileDate"));
+            Assert.Equal("SCR0000001", host.Text("txtDeviceSerialNo"));
+            Assert.Equal("P0300", host.Text("txtDeviceProdId"));
+            Assert.Equal("1.0", host.Text("txtDevicePcbRev"));
+            Assert.Equal("SmartCard Reader", host.Text("txtDeviceType"));
+        }
+
+        [Fact]
+        public void C_RfidConfigFromAFileReachesTheScannersReader()
+        {
+            ProgramHost host = IconConnected();
+            string file = Path.Combine(program.Dir, "rfid.xml");
+            File.WriteAllText(file, "<RfidConfig><Apdus><Apdu><Name>Baud rate</Name><CommandBytes>FF7001020106</CommandBytes></Apdu>"
+                + "<Apdu><Name>Field strength</Name><CommandBytes>ff70010401c8</CommandBytes></Apdu></Apdus></RfidConfig>");
+            bool valid;
+            XDocument document = LoadAndValidate(file, out valid);
+            Assert.True(valid);
+            Assert.True(host.WaitForFinished(h => host.Controller.RfidConfigUpdateFinished += h, () => Assert.True(host.Controller.SetRfidConfig(document))));
+            Assert.Equal(new[] { "FF7001020106", "FF70010401C8" }, File.ReadAllLines(RfidLog));
+            ProgramHost.WaitFor(() => host.Messages.Any(m => m.Contains("Device RFID config successfully updated!")));
+        }
+
+        [Fact]
+        public void D_RfidConfigFileNotMatchingTheSchemaIsRefused()
+        {
+            ProgramHost host = IconConnected();
+            string file = Path.Combine(program.Dir, "rfid-invalid.xml");
+            File.WriteAllText(file, "<RfidConfig><Apdus><Apdu><Name>Odd</Name><CommandBytes>FF700</CommandBytes></Apdu></Apdus></RfidConfig>");
+            bool valid;
+            LoadAndValidate(file, out valid);
+            Assert.False(valid);
+            // the controller's own file entry (update packages) refuses it too
+            Exception refused = Assert.ThrowsAny<Exception>(() => host.Controller.SetRfidConfig(file));
+            Assert.Equal("XML file is not valid!", refused.Message);
+            Assert.False(File.Exists(RfidLog));
+        }
+
+        [Fact]
+        public void E_RfidResetSendsTheFactoryConfigOfTheScanner()
+        {
+            ProgramHost host = IconConnected();
+            Assert.Equal("ICON-2000", host.Text("txtDeviceProdId"));
+            Assert.True(host.WaitForFinished(h => host.Controller.RfidConfigUpdateFinished += h, () => host.Click("btnRfidResetConfig_Click")));
+            Assert.Contains(host.Messages, m => m.Contains("The RFID configuration will be reset to factory defaults."));
+            Assert.Equal(new[] { "FF70000000" }, File.ReadAllLines(RfidLog));
+        }
+    }
+}
