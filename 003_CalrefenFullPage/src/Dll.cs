@@ -54,14 +54,6 @@ namespace Calrefen.FullPage
                     }
                 }
 
-                // A library already written is not rewritten: rewriting it in place would truncate
-                // it under the processes that have it loaded (nothing locks it outside Windows).
-                bool written = false;
-                if (System.IO.File.Exists(fqfilename))
-                    using (Stream existing = System.IO.File.OpenRead(fqfilename))
-                        written = BitConverter.ToString(new SHA256Managed().ComputeHash(existing)).Replace("-", String.Empty).Equals(sha256sum);
-
-                if (!written)
                 using (System.IO.Stream resource = Assembly.GetExecutingAssembly().GetManifestResourceStream(fqrname))
                 {
                     try

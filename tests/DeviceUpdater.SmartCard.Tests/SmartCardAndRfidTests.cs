@@ -53,17 +53,11 @@ namespace DeviceUpdater.Tests
             get { return Path.Combine(program.Dir, "rfid.log"); }
         }
 
-        /// <summary>The Icon scanner instead of the smart-card reader: unplug, disconnect, one scan.</summary>
+        /// <summary>The program started with the Icon scanner plugged, connected to it.</summary>
         private ProgramHost IconConnected()
         {
             ProgramHost host = program.Host("icon");
-            if (host.Controller.Device == null || host.Controller.Device.DeviceType != CalrefenDeviceTypes.IconDevice)
-            {
-                Environment.SetEnvironmentVariable("STUB_DEVICES", "icon");
-                if (host.Controller.Device != null)
-                    host.Click("tsmiConnection_Click");
-                Assert.True(host.Connect(CalrefenDeviceTypes.IconDevice));
-            }
+            Assert.Equal(CalrefenDeviceTypes.IconDevice, host.Controller.Device.DeviceType);
             Assert.True(host.Controller.Device.HasRfidReader);
             File.Delete(RfidLog);
             return host;
@@ -120,7 +114,7 @@ namespace DeviceUpdater.Tests
             Assert.Contains(host.Messages, m => m.Contains("Device firmware successfully updated!"));
 
             // re-plugged, the reader reports the new firmware
-            Environment.SetEnvironmentVariable("STUB_DEVICES", "");
+            Environment.SetEnvironmentVariable("STUB_DEVICES", "none");
             Assert.False(host.Connect(CalrefenDeviceTypes.CalrefenSmartCardReaderDevice));
             Environment.SetEnvironmentVariable("STUB_DEVICES", "scr");
             Assert.True(host.Connect(CalrefenDeviceTypes.CalrefenSmartCardReaderDevice));
@@ -129,21 +123,7 @@ namespace DeviceUpdater.Tests
         }
 
         [Fact]
-        public void B_SmartCardReaderConnectsAndShowsItsInfo()
-        {
-            ProgramHost host = program.Host("scr");
-            Assert.Equal(CalrefenDeviceTypes.CalrefenSmartCardReaderDevice, host.Controller.Device.DeviceType);
-            Assert.Contains(host.Messages, m => m.Contains("SmartCard reader device detected"));
-            Assert.Equal("1.0", host.Text("txtDeviceFwVersion"));
-            Assert.Equal("2020-01-01 00:00:00", host.Text("txtDeviceFwCompileDate"));
-            Assert.Equal("SCR0000001", host.Text("txtDeviceSerialNo"));
-            Assert.Equal("P0300", host.Text("txtDeviceProdId"));
-            Assert.Equal("1.0", host.Text("txtDevicePcbRev"));
-            Assert.Equal("SmartCard Reader", host.Text("txtDeviceType"));
-        }
-
-        [Fact]
-        public void C_RfidConfigFromAFileReachesTheScannersReader()
+        public void B_RfidConfigFromAFileReachesTheScannersReader()
         {
             ProgramHost host = IconConnected();
             string file = Path.Combine(program.Dir, "rfid.xml");
@@ -158,7 +138,7 @@ namespace DeviceUpdater.Tests
         }
 
         [Fact]
-        public void D_RfidConfigFileNotMatchingTheSchemaIsRefused()
+        public void C_RfidConfigFileNotMatchingTheSchemaIsRefused()
         {
             ProgramHost host = IconConnected();
             string file = Path.Combine(program.Dir, "rfid-invalid.xml");
@@ -173,13 +153,33 @@ namespace DeviceUpdater.Tests
         }
 
         [Fact]
-        public void E_RfidResetSendsTheFactoryConfigOfTheScanner()
+        public void D_RfidResetSendsTheFactoryConfigOfTheScanner()
         {
             ProgramHost host = IconConnected();
             Assert.Equal("ICON-2000", host.Text("txtDeviceProdId"));
             Assert.True(host.WaitForFinished(h => host.Controller.RfidConfigUpdateFinished += h, () => host.Click("btnRfidResetConfig_Click")));
             Assert.Contains(host.Messages, m => m.Contains("The RFID configuration will be reset to factory defaults."));
             Assert.Equal(new[] { "FF70000000" }, File.ReadAllLines(RfidLog));
+        }
+
+        [Fact]
+        public void E_SmartCardReaderConnectsAndShowsItsInfo()
+        {
+            // the user disconnects the Icon scanner, plugs the reader instead and connects again
+            ProgramHost host = program.Host("icon");
+            host.Click("tsmiConnection_Click");
+            Assert.Null(host.Controller.Device);
+            Environment.SetEnvironmentVariable("STUB_DEVICES", "scr");
+            host.Click("tsmiConnection_Click");
+            ProgramHost.WaitFor(() => host.Status == "Device connected");
+            Assert.Equal(CalrefenDeviceTypes.CalrefenSmartCardReaderDevice, host.Controller.Device.DeviceType);
+            Assert.Contains(host.Messages, m => m.Contains("SmartCard reader device detected"));
+            Assert.Equal("1.0", host.Text("txtDeviceFwVersion"));
+            Assert.Equal("2020-01-01 00:00:00", host.Text("txtDeviceFwCompileDate"));
+            Assert.Equal("SCR0000001", host.Text("txtDeviceSerialNo"));
+            Assert.Equal("P0300", host.Text("txtDeviceProdId"));
+            Assert.Equal("1.0", host.Text("txtDevicePcbRev"));
+            Assert.Equal("SmartCard Reader", host.Text("txtDeviceType"));
         }
     }
 }

@@ -214,8 +214,8 @@ namespace DeviceUpdater.Model.Device
                 TPSAAPIInfo apiInfo = new TPSAAPIInfo();
                 String version;
                 TPSADeviceInfo deviceInfo = new TPSADeviceInfo();
-                PageScanApi.GetAPIInfo(apiInfo);
-                PageScanApi.GetSystemInfo(deviceInfo);
+                PageScanApi.GetAPIInfo(ref apiInfo);
+                PageScanApi.GetSystemInfo(ref deviceInfo);
                 this.firmwareMajorHex = String.Format("{0:X}", deviceInfo.Version).PadLeft(8, '0');
                 this.firmwareMinorHex = String.Format("{0:X}", deviceInfo.Number).PadLeft(8, '0');
                 if (String.Format("{0:X}", deviceInfo.Version).PadLeft(8, '0').StartsWith("00") == true)
@@ -228,7 +228,7 @@ namespace DeviceUpdater.Model.Device
                     this.firmwareMajor = this.firmwareMajorHex;
                     this.firmwareMinor = this.firmwareMinorHex;
                 }
-                this.firmwareCompileDateTime = deviceInfo.CompileDate + " " + deviceInfo.CompileTime;
+                this.firmwareCompileDateTime = Encoding.ASCII.GetString(deviceInfo.CompileDate).TrimEnd('\0') + " " + Encoding.ASCII.GetString(deviceInfo.CompileTime).TrimEnd('\0');
                 this.api = "PageScanApi";
                 version = PageScanApi.GetDllVersion();
                 if ((!string.IsNullOrEmpty(version)) && (version.Contains(".")))
@@ -241,7 +241,7 @@ namespace DeviceUpdater.Model.Device
                     this.apiMajor = apiInfo.Version.ToString();
                     this.apiMinor = apiInfo.Number.ToString();
                 }
-                this.apiCompileDateTime = apiInfo.CompileDate + " " + apiInfo.CompileTime;
+                this.apiCompileDateTime = Encoding.ASCII.GetString(apiInfo.CompileDate).TrimEnd('\0') + " " + Encoding.ASCII.GetString(apiInfo.CompileTime).TrimEnd('\0');
 
                 ASCIIEncoding encoding = new ASCIIEncoding();
                 //serialno

@@ -10,6 +10,8 @@ namespace DeviceUpdater.Model.Device
         {
             this.deviceType = CalrefenDeviceTypes.QueueBusterDevice;
             this.deviceTypeNames = new string[] { "QueueBuster" };
+
+            this.vid = 0x1ADE;
         }
     }
 }
