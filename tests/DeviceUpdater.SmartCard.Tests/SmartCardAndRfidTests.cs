@@ -38,6 +38,8 @@ namespace DeviceUpdater.Tests
             {
                 if (host != null)
                     Assert.Equal(0, host.Close());
+                if (Directory.Exists(Dir))
+                    Directory.Delete(Dir, true);
             }
         }
 

@@ -65,14 +65,12 @@ namespace DeviceUpdater.Utils
             Check(SCardDisconnect(card, SCARD_LEAVE_CARD), "SCardDisconnect");
         }
 
-        /// <summary>Sends an escape APDU; the reply ends in the status word, anything but 90 00 throws.</summary>
+        /// <summary>Sends an escape APDU; returns the reader's reply, which ends in the status word (the caller checks it).</summary>
         public static byte[] Control(IntPtr card, byte[] apdu)
         {
             byte[] reply = new byte[1024];
             uint length;
             Check(SCardControl(card, IOCTL_CCID_ESCAPE, apdu, (uint)apdu.Length, reply, (uint)reply.Length, out length), "SCardControl");
-            if (length < 2 || reply[length - 2] != 0x90 || reply[length - 1] != 0x00)
-                throw new Exception("Reader answered with status word " + BitConverter.ToString(reply, (int)Math.Max(0, (int)length - 2), (int)Math.Min(2, length)));
             Array.Resize(ref reply, (int)length);
             return reply;
         }
