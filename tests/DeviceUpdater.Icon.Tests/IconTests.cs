@@ -62,13 +62,13 @@ namespace DeviceUpdater.Tests
             string firmware = Write("ICON_2_5.ldr", ":FW-Version_ 2.5\r\nFirmwareVersion=2.5\r\nCompileDate=2024-05-06\r\nCompileTime=12:34:56\r\n");
 
             ChooseFirmware(foreign);
-            ProgramHost.WaitFor(() => program.Messages.Any(m => m == "Update validation: The selected firmware is not valid for this device!"));
+            ProgramHost.WaitFor(() => program.Messages.Contains("Update validation: The selected firmware is not valid for this device!"));
             Assert.Equal("1.0", program.Text("txtDeviceFwVersion"));
 
-            int progress = -1;
-            program.Controller.FirmwareUpdateProgressChanged += (s, e) => { if (e.ProgressValue > 0) progress = program.OnUi(() => program.Field<ToolStripProgressBar>("tspbProgress").Value); };
+            string progress = null;   // what the status bar shows while the scanner is written
+            program.Controller.FirmwareUpdateProgressChanged += (s, e) => { if (e.ProgressValue == 50) progress = program.Status + " " + program.OnUi(() => program.Field<ToolStripProgressBar>("tspbProgress").Value); };
             Assert.True(program.WaitForFinished(h => program.Controller.FirmwareUpdateFinished += h, () => ChooseFirmware(firmware)));
-            Assert.InRange(progress, 1, 100);
+            Assert.Equal("Firmware update in progress... 50", progress);
             Assert.Equal(folder, Settings.Default.FirmwareOpenDirectory);
             ProgramHost.WaitFor(() => program.Messages.Contains("Firmware updated: Device firmware successfully updated!"));
             ProgramHost.WaitFor(() => program.Status == "No device");   // the program lets the device go after an update

@@ -107,11 +107,24 @@ namespace DeviceUpdater.Tests
         public static void WaitFor(Func<bool> condition, int timeoutMs = 30000)
         {
             DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
-            while (!condition())
+            while (!Holds(condition))
             {
                 if (DateTime.Now > end)
                     throw new TimeoutException("Condition not reached in " + timeoutMs + " ms");
                 Thread.Sleep(100);
+            }
+        }
+
+        /// <summary>False while the window (re)creates its handle.</summary>
+        private static bool Holds(Func<bool> condition)
+        {
+            try
+            {
+                return condition();
+            }
+            catch (InvalidOperationException)
+            {
+                return false;
             }
         }
 
