@@ -46,7 +46,7 @@ namespace DeviceUpdater.Tests
         [Fact]
         public void T1_StartConnectsThePageScannerAndShowsItsInfoAndTabs()
         {
-            ProgramHost.WaitFor(() => program.Status == "Device connected");
+            WaitConnected();
             Assert.Contains(program.Messages, m => m.StartsWith("PageScan device detected: CALREFEN PageScan device detected."));
             Assert.Equal("Page Scanner", program.Text("txtDeviceType"));
             Assert.Equal("0x1AC2", program.Text("txtDeviceVid"));
@@ -222,7 +222,13 @@ namespace DeviceUpdater.Tests
         {
             ProgramHost.WaitFor(() => program.Status == "No device");   // the program lets the device go after an update
             program.Click("tsmiConnection_Click");
-            ProgramHost.WaitFor(() => program.Status == "Device connected");
+            WaitConnected();
+        }
+
+        /// <summary>Waits until the window shows the connected scanner with its tabs and no message box is open.</summary>
+        private void WaitConnected()
+        {
+            ProgramHost.WaitFor(() => program.Status == "Device connected" && program.OnUi(() => program.Form.Enabled && program.Field<TabControl>("tcDeviceActions").TabPages.Contains(program.Field<TabPage>("tpScr"))));
         }
 
         private static int RfidMode()

@@ -32,6 +32,29 @@ namespace DeviceUpdater.Tests
         }
 
         [Fact]
+        public void PackageStoresDisplayImageAndFontAndSendsTheRfidConfiguration()
+        {
+            string folder = Package.Folder("display");
+            MemoryStream image = new MemoryStream();
+            new System.Drawing.Bitmap(8, 4).Save(image, System.Drawing.Imaging.ImageFormat.Bmp);
+            string package = Package.Make(folder, "Silent", Path.Combine(folder, "log"),
+                "<OriginalDeviceSetup><SetupRegex>^0x1AC2_0x000F_</SetupRegex><DisplayImage Order=\"1\" Page=\"1\" Pos=\"2\">logo.bmp</DisplayImage>" +
+                "<DisplayFont Order=\"2\">font.pgm</DisplayFont><RfidConfiguration Order=\"3\">rfid.xml</RfidConfiguration></OriginalDeviceSetup>",
+                "DisplayImages/logo.bmp", image.ToArray(),
+                "DisplayFont/font.pgm", new byte[] { (byte)'P', (byte)'5', 10, (byte)'2', 32, (byte)'1', 10, (byte)'2', (byte)'5', (byte)'5', 10, 0, 255 },
+                "RfidConfiguration/rfid.xml", "<RfidConfig><Apdus><Apdu><Name>Antenna</Name><CommandBytes>FF7001020106</CommandBytes></Apdu></Apdus></RfidConfig>");
+            string rfidLog = Path.Combine(folder, "rfid.log");
+            System.Environment.SetEnvironmentVariable("STUB_RFID_LOG", rfidLog);
+
+            Assert.Equal((int)DupReturnCodes.DUP_SUCCESS, Package.Run("pagescan", folder, package));
+
+            Assert.Equal(new[] { "FF7001020106" }, File.ReadAllLines(rfidLog));
+            string log = File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "log"), "DUP_*.log").Single());
+            Assert.Contains("Updating device with DisplayImage", log);
+            Assert.Contains("Updating device with DisplayFont", log);
+        }
+
+        [Fact]
         public void MissingPackageFileEndsWithNoFile()
         {
             string folder = Package.Folder("missing");

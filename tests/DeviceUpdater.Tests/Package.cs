@@ -20,7 +20,7 @@ namespace DeviceUpdater.Tests
 
         /// <summary>A package: its text, defaults_config.xml around the given OriginalDeviceSetup
         /// entries, and files as (path inside the package, content).</summary>
-        public static string Make(string folder, string execMode, string logDir, string setups, params string[] files)
+        public static string Make(string folder, string execMode, string logDir, string setups, params object[] files)
         {
             string file = Path.Combine(folder, "package.dup");
             using (ZipFile zip = new ZipFile())
@@ -34,7 +34,7 @@ namespace DeviceUpdater.Tests
                     "<NoDeviceFoundMessageBoxIcon>Warning</NoDeviceFoundMessageBoxIcon>" +
                     "<UpdateLogDir>" + logDir + "</UpdateLogDir></DupSettings>" + setups + "</DefaultsConfig>");
                 for (int i = 0; i < files.Length; i += 2)
-                    zip.AddEntry(files[i], Encoding.ASCII.GetBytes(files[i + 1]));
+                    zip.AddEntry((string)files[i], files[i + 1] as byte[] ?? Encoding.ASCII.GetBytes((string)files[i + 1]));
                 zip.Save(file);
             }
             return file;

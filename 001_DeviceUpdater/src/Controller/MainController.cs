@@ -854,7 +854,7 @@ namespace DeviceUpdater.Controller
             {
                 if (device.SupportsDisplay)
                 {
-                    result = device.StoreDisplayImage(new System.Drawing.Bitmap(displayImageFileName), page, pos);
+                    result = device.StoreDisplayImage(new System.Drawing.Bitmap(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(displayImageFileName))), page, pos);
                 }
             }
             catch (Exception e)
