@@ -99,7 +99,7 @@ static int is_connected(void)
     return connected;
 }
 static int autoReset = 1, stateLoaded;
-static char fwVersion[32] = "1.0", fwDate[12], fwTime[9], bootVersion[32], fpgaVersion[32];
+static char fwVersion[32] = "1.0", fwDate[12] = "2020-01-01", fwTime[9] = "00:00:00", bootVersion[32], fpgaVersion[32];
 static unsigned char *config;
 static int configSize;
 static long clockOffset;
@@ -1289,6 +1289,10 @@ int ShowDisplayImage(uint32_t page, uint32_t pos)
 {
     Slot *s;
     NEED_CONNECTION();
+    if (page == 0 && pos == 0 && !find_slot(page, pos)) {
+        logf_(L_INFO, __func__, "display shows its start screen");
+        return OK;
+    }
     FAIL_IF(!(s = find_slot(page, pos)), FAIL, "no image stored at this page and position");
     logf_(L_INFO, __func__, "display shows image %ux%u of page %u position %u", s->w, s->h, page, pos);
     return OK;

@@ -136,7 +136,8 @@ namespace DeviceUpdater.Tests
         [Fact]
         public void T7_DisplayStoresShowsAndClearsAnImageAndSetsAFont()
         {
-            string image = Path.Combine(folder, "logo.bmp");
+            // not in the folder the file dialog shows: Mono's dialog makes thumbnails of images there
+            string image = Path.Combine(Directory.CreateDirectory(Path.Combine(folder, "images")).FullName, "logo.bmp");
             using (Bitmap bitmap = new Bitmap(64, 32))
             {
                 using (Graphics g = Graphics.FromImage(bitmap))
@@ -149,7 +150,7 @@ namespace DeviceUpdater.Tests
 
             int shown = program.Messages.Count;
             program.Click("btnUseDisplayImage_Click");
-            program.Click("btnClearDisplayImage_Click");   // answers Yes to "Are you sure?"
+            Press("btnClearDisplayImage_Click");   // answers Yes to "Are you sure?"
             ProgramHost.WaitFor(() => program.Messages.Contains("Success: Image deleted!"));
             Assert.DoesNotContain(program.Messages.Skip(shown), m => m.Contains("failed"));
 
@@ -178,10 +179,10 @@ namespace DeviceUpdater.Tests
         public void T9_ScrTabSwitchesTheReaderToMaintenanceAndBackToPcsc()
         {
             AdminMode(true);
-            program.Click("btnScrGoToMaintenance_Click");   // answers Yes to the warning
+            Press("btnScrGoToMaintenance_Click");   // answers Yes to the warning
             ProgramHost.WaitFor(() => program.Messages.Contains("Success: Initiated smart card reader to switch to maintenance mode."));
             Assert.Equal(2, RfidMode());
-            program.Click("btnScrGotoPcsc_Click");
+            Press("btnScrGotoPcsc_Click");
             ProgramHost.WaitFor(() => program.Messages.Contains("Success: Initiated smart card reader to switch to PCSC mode."));
             Assert.Equal(3, RfidMode());
             AdminMode(false);
@@ -195,6 +196,29 @@ namespace DeviceUpdater.Tests
             Assert.Null(program.Controller.Device);
             Assert.False(PageScanApi.IsDeviceConnected());
             Assert.Equal("", program.Text("txtDeviceType"));
+        }
+
+        [Fact]
+        public void TB_PackageWithFontAndRebootResetsTheScanner()
+        {
+            string package = Path.Combine(folder, "font.dup");
+            using (Ionic.Zip.ZipFile zip = new Ionic.Zip.ZipFile())
+            {
+                zip.AddEntry("UpdatePackageInfo.txt", "New display font");
+                zip.AddEntry("defaults_config.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><DefaultsConfig><DupSettings><ExecMode>Normal</ExecMode>" +
+                    "<UpdateLogDir>" + folder + "</UpdateLogDir></DupSettings><OriginalDeviceSetup BeginWith=\"DisplayFont\"><SetupRegex>^0x1AC2_0x000F_</SetupRegex>" +
+                    "<DisplayFont Reboot=\"true\">font.pgm</DisplayFont></OriginalDeviceSetup></DefaultsConfig>");
+                zip.AddEntry("DisplayFont/font.pgm", "P5\n8 8\n255\n" + new string('\x7f', 64));
+                zip.Save(package);
+            }
+
+            program.OnUi(() => program.Controller.ExecDup(package));   // what the menu's "Execute update package" does with the chosen file
+            ProgramHost.WaitFor(() => program.Messages.Contains("Device update package execution: Device update package execution finished!"), 60000);
+            // the reset lets the device go at once (else the package waits 15 s and fails), then it is found again
+            string log = File.ReadAllText(Directory.GetFiles(folder, "DUP_*.log").Single());
+            Assert.Contains("Updating device with DisplayFont", log);
+            Assert.Contains("Device reconnected", log);
+            Assert.Contains("Device update successful", log);
             Assert.Equal(0, program.Close());
         }
 
@@ -238,10 +262,16 @@ namespace DeviceUpdater.Tests
             return (int)args[0];
         }
 
+        /// <summary>Clicks a button whose handler shows a message box (and returns while it is open).</summary>
+        private void Press(string handler)
+        {
+            program.Form.BeginInvoke((Action)(() => typeof(Main).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(program.Form, new object[] { program.Form, EventArgs.Empty })));
+        }
+
         /// <summary>Clicks the button whose handler opens a file dialog and picks the file(s) in it as a user does.</summary>
         private void Choose(string handler, string file)
         {
-            program.Form.BeginInvoke((Action)(() => typeof(Main).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(program.Form, new object[] { program.Form, EventArgs.Empty })));
+            Press(handler);
             Form dialog = null;
             ProgramHost.WaitFor(() => (dialog = program.OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible))) != null);
             program.OnUi(() =>

@@ -139,11 +139,15 @@ namespace DeviceUpdater.Tests
                     {
                         foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" || f is DeviceUpdatePackageNotification).ToList())
                         {
+                            string answer = Answers.Count > 0 ? Answers.Peek() : null;
+                            Button button = box.Controls.OfType<Button>().FirstOrDefault(b => answer != null ? b.Text.Replace("&", "") == answer : (b.Text.Replace("&", "") == "Yes" || b.Text.Replace("&", "") == "OK"));
+                            if (button == null)
+                                continue;
+                            if (answer != null)
+                                Answers.Dequeue();
                             FieldInfo text = box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                             lock (Messages)
                                 Messages.Add(box.Text + ": " + (text != null ? text.GetValue(box) : box.Controls[0].Text));
-                            string answer = Answers.Count > 0 ? Answers.Dequeue() : null;
-                            Button button = box.Controls.OfType<Button>().FirstOrDefault(b => answer != null ? b.Text.Replace("&", "") == answer : (b.Text.Replace("&", "") == "Yes" || b.Text.Replace("&", "") == "OK"));
                             button.PerformClick();
                         }
                     });
