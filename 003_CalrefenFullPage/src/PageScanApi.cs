@@ -68,13 +68,7 @@ namespace Calrefen.FullPage
 
         public static int GetAPIInfo(ref TPSAAPIInfo info) { return (int)Dll.GetAPIInfo(ref info); }
 
-        /// <summary>Queries the API info; a struct passed by value does not come back filled (use the ref overload).</summary>
-        public static int GetAPIInfo(TPSAAPIInfo info) { return GetAPIInfo(ref info); }
-
         public static int GetSystemInfo(ref TPSADeviceInfo info) { return (int)Dll.GetSystemInfo(ref info); }
-
-        /// <summary>Queries the device info; a struct passed by value does not come back filled (use the ref overload).</summary>
-        public static int GetSystemInfo(TPSADeviceInfo info) { return GetSystemInfo(ref info); }
 
         public static string GetDllVersion() { return Marshal.PtrToStringAnsi(Dll.GetDllVersion()); }
 

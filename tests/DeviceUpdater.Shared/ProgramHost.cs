@@ -162,8 +162,10 @@ namespace DeviceUpdater.Tests
         /// <summary>Closes the window as the user does and waits for the program's end.</summary>
         public int Close()
         {
-            if (thread.IsAlive)
+            if (thread.IsAlive && Form.IsHandleCreated)
             {
+                // a message box that is still closing would swallow the close
+                WaitFor(() => OnUi(() => Application.OpenForms.Count == 1));
                 OnUi(() => Form.Close());
                 thread.Join(60000);
             }
