@@ -87,19 +87,11 @@ namespace DeviceUpdater.Model.Device
     /// <summary>Kind of update whose progress a device reports.</summary>
     public enum UpdateProgressType
     {
-        None,
-        Firmware,
-        Configuration,
-        Bootloader
+        None
     }
 
-    /// <summary>What the program does with a connected device.</summary>
+    /// <summary>A device the program can update (CalrefenDevice holds its members).</summary>
     public interface ICalrefenDevice
     {
-        CalrefenDeviceTypes DeviceType { get; }
-        bool Connected { get; }
-        bool Connect();
-        bool Disconnect();
-        void GetDeviceInfo();
     }
 }
