@@ -162,12 +162,15 @@ namespace DeviceUpdater.Tests
         /// <summary>Closes the window as the user does and waits for the program's end.</summary>
         public int Close()
         {
-            if (thread.IsAlive && Form.IsHandleCreated)
+            // a close that comes while a message box is still going away can be lost: close again
+            for (int attempt = 0; attempt < 3 && thread.IsAlive; attempt++)
             {
-                // a message box that is still closing would swallow the close
-                WaitFor(() => OnUi(() => Application.OpenForms.Count == 1));
-                OnUi(() => Form.Close());
-                thread.Join(60000);
+                if (Form.IsHandleCreated)
+                {
+                    WaitFor(() => OnUi(() => Application.OpenForms.Count == 1));
+                    Form.BeginInvoke(new Action(Form.Close));
+                }
+                thread.Join(20000);
             }
             running = false;
             return ExitCode;
