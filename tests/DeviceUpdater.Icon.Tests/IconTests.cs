@@ -61,13 +61,13 @@ namespace DeviceUpdater.Tests
             string foreign = Write("PENTA_2_6.ldr", "FirmwareVersion=2.6");
             string firmware = Write("ICON_2_5.ldr", ":FW-Version_ 2.5\r\nFirmwareVersion=2.5\r\nCompileDate=2024-05-06\r\nCompileTime=12:34:56\r\n");
 
-            ChooseFirmware(foreign);
+            program.Choose("btnDeviceSetFw_Click", foreign);
             ProgramHost.WaitFor(() => program.Messages.Contains("Update validation: The selected firmware is not valid for this device!"));
             Assert.Equal("1.0", program.Text("txtDeviceFwVersion"));
 
             string progress = null;   // what the status bar shows while the scanner is written
             program.Controller.FirmwareUpdateProgressChanged += (s, e) => { if (e.ProgressValue == 50) progress = program.Status + " " + program.OnUi(() => program.Field<ToolStripProgressBar>("tspbProgress").Value); };
-            Assert.True(program.WaitForFinished(h => program.Controller.FirmwareUpdateFinished += h, () => ChooseFirmware(firmware)));
+            Assert.True(program.WaitForFinished(h => program.Controller.FirmwareUpdateFinished += h, () => program.Choose("btnDeviceSetFw_Click", firmware)));
             Assert.Equal("Firmware update in progress... 50", progress);
             Assert.Equal(folder, Settings.Default.FirmwareOpenDirectory);
             ProgramHost.WaitFor(() => program.Messages.Contains("Firmware updated: Device firmware successfully updated!"));
@@ -95,20 +95,6 @@ namespace DeviceUpdater.Tests
             string path = Path.Combine(folder, name);
             File.WriteAllText(path, text);
             return path;
-        }
-
-        /// <summary>Clicks Set Firmware and picks the file in the program's file dialog as a user does.</summary>
-        private void ChooseFirmware(string file)
-        {
-            program.Form.BeginInvoke((Action)(() => typeof(Main).GetMethod("btnDeviceSetFw_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(program.Form, new object[] { program.Form, EventArgs.Empty })));
-            Form dialog = null;
-            ProgramHost.WaitFor(() => (dialog = program.OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible))) != null);
-            program.OnUi(() =>
-            {
-                object fileDialog = dialog.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
-                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fileDialog)).Text = file;
-                typeof(FileDialog).GetMethod("OnClickOpenSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fileDialog, new object[] { dialog, EventArgs.Empty });
-            });
         }
     }
 }

@@ -68,7 +68,7 @@ namespace DeviceUpdater.Tests
         public void T2_GetConfigSavesTheDeviceConfigToAFile()
         {
             string file = Path.Combine(folder, "PENTA_saved.xml");
-            Choose("btnDeviceGetConfig_Click", file);
+            program.Choose("btnDeviceGetConfig_Click", file);
             ProgramHost.WaitFor(() => program.Messages.Contains("Config file saved: Config file successfully saved to " + file));
             Assert.Equal(program.Controller.Device.GetConfig(), File.ReadAllBytes(file));
             Assert.Contains("<configuration>", File.ReadAllText(file));
@@ -82,11 +82,11 @@ namespace DeviceUpdater.Tests
 
             program.Answers.Enqueue("OK");
             program.Answers.Enqueue("No");   // don't open the explorer
-            Choose("btnDeviceCompareConfig_Click", "\"" + different + "\" \"" + equal + "\"");
+            program.Choose("btnDeviceCompareConfig_Click", "\"" + different + "\" \"" + equal + "\"");
             ProgramHost.WaitFor(() => program.Messages.Contains("Configuration file match: Device config matches file PENTA_equal.xml"));
             Assert.Equal("Device config matches file PENTA_equal.xml.", program.Status);
 
-            Choose("btnDeviceCompareConfig_Click", different);
+            program.Choose("btnDeviceCompareConfig_Click", different);
             ProgramHost.WaitFor(() => program.Messages.Contains("No configuration file match: Device config does not match any of the selected files!"));
             Assert.Equal("Device config does not match file.", program.Status);
         }
@@ -94,13 +94,13 @@ namespace DeviceUpdater.Tests
         [Fact]
         public void T4_SetConfigRefusesWrongFilesThenSetsTheConfig()
         {
-            Choose("btnDeviceSetConfig_Click", Write("PENTA_settings.xml", "<settings><scan/></settings>"));
+            program.Choose("btnDeviceSetConfig_Click", Write("PENTA_settings.xml", "<settings><scan/></settings>"));
             ProgramHost.WaitFor(() => program.Messages.Contains("Update validation: The selected configuration file does not correspond to the correct format!"));
-            Choose("btnDeviceSetConfig_Click", Write("MPR_config.xml", "<configuration/>"));
+            program.Choose("btnDeviceSetConfig_Click", Write("MPR_config.xml", "<configuration/>"));
             ProgramHost.WaitFor(() => program.Messages.Contains("Update validation: The selected configuration is not valid for this device!"));
 
             string config = Write("PENTA_config.xml", "<?xml version=\"1.0\"?>\r\n<configuration><scan resolution=\"400\"/></configuration>\r\n");
-            Assert.True(program.WaitForFinished(h => program.Controller.ConfigUpdateFinished += h, () => Choose("btnDeviceSetConfig_Click", config)));
+            Assert.True(program.WaitForFinished(h => program.Controller.ConfigUpdateFinished += h, () => program.Choose("btnDeviceSetConfig_Click", config)));
             ProgramHost.WaitFor(() => program.Messages.Contains("Config updated: Device config successfully updated!"));
             Reconnect();
             Assert.Equal(File.ReadAllBytes(config), program.Controller.Device.GetConfig());
@@ -110,7 +110,7 @@ namespace DeviceUpdater.Tests
         public void T5_SetFirmwareUpdatesAndReconnectShowsTheNewVersion()
         {
             string firmware = Write("PENTA_2_6.ldr", ":020000040000FA\r\nFirmwareVersion=2.6\r\nFirmwareDate=2024-05-06\r\nFirmwareTime=12:34:56\r\n");
-            Assert.True(program.WaitForFinished(h => program.Controller.FirmwareUpdateFinished += h, () => Choose("btnDeviceSetFw_Click", firmware)));
+            Assert.True(program.WaitForFinished(h => program.Controller.FirmwareUpdateFinished += h, () => program.Choose("btnDeviceSetFw_Click", firmware)));
             ProgramHost.WaitFor(() => program.Messages.Contains("Firmware updated: Device firmware successfully updated!"));
             Reconnect();
             Assert.Equal("2.6", program.Text("txtDeviceFwVersion"));
@@ -126,7 +126,7 @@ namespace DeviceUpdater.Tests
             Assert.True(program.OnUi(() => program.Field<Button>("btnDeviceSetBootloader").Enabled));
 
             string bootloader = Write("PENTA_BOOT_3_0.ldr", ":020000040000FA\r\nFirmwareVersion=3.0\r\n");
-            Assert.True(program.WaitForFinished(h => program.Controller.BootloaderUpdateFinished += h, () => Choose("btnDeviceSetBootloader_Click", bootloader)));
+            Assert.True(program.WaitForFinished(h => program.Controller.BootloaderUpdateFinished += h, () => program.Choose("btnDeviceSetBootloader_Click", bootloader)));
             ProgramHost.WaitFor(() => program.Messages.Contains("Bootloader updated: Device bootloader successfully updated!"));
             AdminMode(false);
             Reconnect();
@@ -145,16 +145,16 @@ namespace DeviceUpdater.Tests
                 bitmap.Save(image, System.Drawing.Imaging.ImageFormat.Bmp);
             }
             program.OnUi(() => program.Field<NumericUpDown>("nudDisplayImage").Value = 40);   // page 1, position 7
-            Choose("btnStoreDisplayImage_Click", image);
+            program.Choose("btnStoreDisplayImage_Click", image);
             ProgramHost.WaitFor(() => program.Messages.Contains("Success: Image stored!"));
 
             int shown = program.Messages.Count;
             program.Click("btnUseDisplayImage_Click");
-            Press("btnClearDisplayImage_Click");   // answers Yes to "Are you sure?"
+            program.Press("btnClearDisplayImage_Click");   // answers Yes to "Are you sure?"
             ProgramHost.WaitFor(() => program.Messages.Contains("Success: Image deleted!"));
             Assert.DoesNotContain(program.Messages.Skip(shown), m => m.Contains("failed"));
 
-            Choose("btnSetDisplayFont_Click", Write("font.pgm", "P5\n8 8\n255\n" + new string('\x7f', 64)));
+            program.Choose("btnSetDisplayFont_Click", Write("font.pgm", "P5\n8 8\n255\n" + new string('\x7f', 64)));
             ProgramHost.WaitFor(() => program.Messages.Any(m => m.StartsWith("Success: Font setting successful!")));
         }
 
@@ -179,10 +179,10 @@ namespace DeviceUpdater.Tests
         public void T9_ScrTabSwitchesTheReaderToMaintenanceAndBackToPcsc()
         {
             AdminMode(true);
-            Press("btnScrGoToMaintenance_Click");   // answers Yes to the warning
+            program.Press("btnScrGoToMaintenance_Click");   // answers Yes to the warning
             ProgramHost.WaitFor(() => program.Messages.Contains("Success: Initiated smart card reader to switch to maintenance mode."));
             Assert.Equal(2, RfidMode());
-            Press("btnScrGotoPcsc_Click");
+            program.Press("btnScrGotoPcsc_Click");
             ProgramHost.WaitFor(() => program.Messages.Contains("Success: Initiated smart card reader to switch to PCSC mode."));
             Assert.Equal(3, RfidMode());
             AdminMode(false);
@@ -260,27 +260,6 @@ namespace DeviceUpdater.Tests
             object[] args = { 0 };
             typeof(PageScanDevice).GetMethod("ExUtilsGetRfidOperationMode", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
             return (int)args[0];
-        }
-
-        /// <summary>Clicks a button whose handler shows a message box (and returns while it is open).</summary>
-        private void Press(string handler)
-        {
-            program.Form.BeginInvoke((Action)(() => typeof(Main).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(program.Form, new object[] { program.Form, EventArgs.Empty })));
-        }
-
-        /// <summary>Clicks the button whose handler opens a file dialog and picks the file(s) in it as a user does.</summary>
-        private void Choose(string handler, string file)
-        {
-            Press(handler);
-            Form dialog = null;
-            ProgramHost.WaitFor(() => (dialog = program.OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible))) != null);
-            program.OnUi(() =>
-            {
-                object fileDialog = dialog.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
-                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fileDialog)).Text = file;
-                typeof(FileDialog).GetMethod("OnClickOpenSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fileDialog, new object[] { dialog, EventArgs.Empty });
-            });
-            ProgramHost.WaitFor(() => !program.OnUi(() => dialog.Visible));
         }
     }
 }

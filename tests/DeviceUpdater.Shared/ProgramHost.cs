@@ -83,6 +83,27 @@ namespace DeviceUpdater.Tests
             OnUi(() => typeof(Main).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { Form, EventArgs.Empty }));
         }
 
+        /// <summary>Runs a click handler without waiting for it, for handlers that open a dialog or message box.</summary>
+        public void Press(string handler)
+        {
+            Form.BeginInvoke((Action)(() => typeof(Main).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { Form, EventArgs.Empty })));
+        }
+
+        /// <summary>Clicks the button whose handler opens a file dialog and picks the file(s) in it as a user does.</summary>
+        public void Choose(string handler, string file)
+        {
+            Press(handler);
+            Form dialog = null;
+            WaitFor(() => (dialog = OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible))) != null);
+            OnUi(() =>
+            {
+                object fileDialog = dialog.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(fileDialog)).Text = file;
+                typeof(FileDialog).GetMethod("OnClickOpenSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fileDialog, new object[] { dialog, EventArgs.Empty });
+            });
+            WaitFor(() => !OnUi(() => dialog.Visible));
+        }
+
         /// <summary>Connects as the program does between update steps: one scan, waiting for its end.</summary>
         public bool Connect(CalrefenDeviceTypes type)
         {
