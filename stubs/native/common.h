@@ -5,6 +5,7 @@
 #include <string.h>
 #include <stdio.h>
 #include <stdint.h>
+#include <jpeglib.h>
 
 /* STUB_DEVICES lists the plugged stand-in devices, comma separated (unset: all are plugged). */
 static int stub_plugged(const char *name)
@@ -89,5 +90,31 @@ static void stub_state_set(const char *device, const char *key, const char *valu
     fputs(line, f);
     fclose(f);
     free(data);
+}
+/* Encodes an image as JPEG with the system's libjpeg (libjpeg-dev); space is JCS_RGB, JCS_EXT_BGR,
+   JCS_EXT_BGRX, JCS_GRAYSCALE ... as the pixels lie, stride the bytes of a row. The caller frees *out. */
+static void stub_jpeg_encode(const unsigned char *pixels, int width, int height, int stride, J_COLOR_SPACE space,
+                             int quality, unsigned char **out, unsigned long *outSize)
+{
+    struct jpeg_compress_struct c;
+    struct jpeg_error_mgr err;
+    *out = NULL;
+    *outSize = 0;
+    c.err = jpeg_std_error(&err);
+    jpeg_create_compress(&c);
+    jpeg_mem_dest(&c, out, outSize);
+    c.image_width = width;
+    c.image_height = height;
+    c.in_color_space = space;
+    c.input_components = space == JCS_GRAYSCALE ? 1 : space == JCS_RGB || space == JCS_EXT_BGR ? 3 : 4;
+    jpeg_set_defaults(&c);
+    jpeg_set_quality(&c, quality, TRUE);
+    jpeg_start_compress(&c, TRUE);
+    while (c.next_scanline < c.image_height) {
+        JSAMPROW row = (JSAMPROW)(pixels + (size_t)c.next_scanline * stride);
+        jpeg_write_scanlines(&c, &row, 1);
+    }
+    jpeg_finish_compress(&c);
+    jpeg_destroy_compress(&c);
 }
 #endif
