@@ -904,9 +904,8 @@ namespace DeviceUpdater
                 bool validFile = true;
                 XDocument loadedDocument = new XDocument();
 
-                // The schema is loaded from a path relative to the process's working directory on
-                // every click, before the dialog opens. A missing file ends the handler in the
-                // catch.
+                // The schema is loaded from the Model folder beside the program's exe on every
+                // click, before the dialog opens. A missing file ends the handler in the catch.
                 XmlTextReader schemaXml = new XmlTextReader(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Model\\RfidConfig.xsd"));
                 XmlSchema schema = XmlSchema.Read(schemaXml, null);
 

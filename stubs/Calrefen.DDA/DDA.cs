@@ -58,15 +58,14 @@ namespace Calrefen.DDA
         private static string deviceFilter = "";
         private static Regex filter;
 
-        /// <summary>Regular expression the listed device paths must match; one that does not compile filters nothing.</summary>
+        /// <summary>Regular expression the listed device paths must match.</summary>
         public static string DeviceFilter
         {
             get { return deviceFilter; }
             set
             {
                 deviceFilter = value ?? "";
-                try { filter = new Regex(deviceFilter); }
-                catch (ArgumentException) { filter = null; }
+                filter = new Regex(deviceFilter);
             }
         }
 

@@ -2,12 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Xml;
-using System.Xml.Linq;
-using System.Xml.Schema;
-using DeviceUpdater.Controller;
 using DeviceUpdater.Model.Device;
-using DeviceUpdater.Utils;
 using Xunit;
 
 namespace DeviceUpdater.Tests
@@ -65,22 +60,8 @@ namespace DeviceUpdater.Tests
             return host;
         }
 
-        /// <summary>What btnRfidSetConfig_Click does with the file chosen in its dialog.</summary>
-        private static XDocument LoadAndValidate(string file, out bool valid)
-        {
-            XmlSchema schema = XmlSchema.Read(new XmlTextReader(Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), "Model\\RfidConfig.xsd")), null);
-            using (FileStream stream = new FileStream(file, FileMode.Open))
-            {
-                XmlTextReader reader = new XmlTextReader(stream);
-                reader.XmlResolver = null;
-                XDocument document = XDocument.Load(reader);
-                valid = document.Validate(schema);
-                return document;
-            }
-        }
-
         [Fact]
-        public void A_SmartCardReaderTakesFirmwareOnItsUsbDrive()
+        public void A_SmartCardReaderTakesFirmwareAndConfigurationOnItsUsbDrive()
         {
             string drive = Environment.GetEnvironmentVariable("STUB_SCR_DRIVE");
             if (drive == null || !DriveInfo.GetDrives().Any(d => d.Name == drive))
@@ -89,7 +70,7 @@ namespace DeviceUpdater.Tests
                 // again in a private mount namespace where the stand-in's drive folder is mounted.
                 drive = Path.Combine(program.Dir, "CALREFEN_SC_R");
                 Environment.SetEnvironmentVariable("STUB_SCR_DRIVE", drive);
-                ProcessStartInfo start = new ProcessStartInfo("unshare", "-rm sh -c 'mkdir -p \"$STUB_SCR_DRIVE\" && mount --bind \"$STUB_SCR_DRIVE\" \"$STUB_SCR_DRIVE\" && exec mono xunit.console.exe DeviceUpdater.SmartCard.Tests.dll -noshadow -parallel none -method DeviceUpdater.Tests.SmartCardAndRfidTests.A_SmartCardReaderTakesFirmwareOnItsUsbDrive'");
+                ProcessStartInfo start = new ProcessStartInfo("unshare", "-rm sh -c 'mkdir -p \"$STUB_SCR_DRIVE\" && mount --bind \"$STUB_SCR_DRIVE\" \"$STUB_SCR_DRIVE\" && exec mono xunit.console.exe DeviceUpdater.SmartCard.Tests.dll -noshadow -parallel none -method DeviceUpdater.Tests.SmartCardAndRfidTests.A_SmartCardReaderTakesFirmwareAndConfigurationOnItsUsbDrive'");
                 start.UseShellExecute = false;
                 start.RedirectStandardOutput = true;
                 start.WorkingDirectory = Path.GetDirectoryName(typeof(SmartCardAndRfidTests).Assembly.Location);
@@ -107,9 +88,7 @@ namespace DeviceUpdater.Tests
             string file = Path.Combine(program.Dir, "CRP_0205.BIN");
             File.WriteAllText(file, "FirmwareVersion=2.5\nCompileDate=2024-05-01\nCompileTime=12:30:00\n");
 
-            // what btnDeviceSetFw_Click checks after its dialog, then the controller call it makes
-            Assert.Equal(ValidationResult.Valid, host.OnUi(() => host.Field<UpdateValidator>("updateValidator").ValidateFirmware(host.Form.CurrentVid, host.Form.CurrentPid, host.Form.CurrentFirmwareHex, Path.GetFileName(file))));
-            Assert.True(host.WaitForFinished(h => host.Controller.FirmwareUpdateFinished += h, () => Assert.True(host.Controller.SetFirmware(File.ReadAllBytes(file)))));
+            Assert.True(host.WaitForFinished(h => host.Controller.FirmwareUpdateFinished += h, () => host.Choose("btnDeviceSetFw_Click", file)));
             Assert.Equal(File.ReadAllText(file), File.ReadAllText(Path.Combine(drive, "CRP_00.BIN")));
             Assert.True(File.Exists(Path.Combine(drive, "CRPSTA_0")));
             ProgramHost.WaitFor(() => host.Controller.Device == null && host.Messages.Any(m => m.Contains("please unplugg and re-plugg")));
@@ -122,6 +101,14 @@ namespace DeviceUpdater.Tests
             Assert.True(host.Connect(CalrefenDeviceTypes.CalrefenSmartCardReaderDevice));
             ProgramHost.WaitFor(() => host.Text("txtDeviceFwVersion") == "2.5");
             Assert.Equal("2024-05-01 12:30:00", host.Text("txtDeviceFwCompileDate"));
+
+            // the configuration, a DRP*.bin file, in normal mode
+            file = Path.Combine(program.Dir, "DRP_cfg.bin");
+            File.WriteAllBytes(file, new byte[] { 1, 2, 3, 4 });
+            Assert.True(host.WaitForFinished(h => host.Controller.ConfigUpdateFinished += h, () => host.Choose("btnDeviceSetConfig_Click", file)));
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, File.ReadAllBytes(Path.Combine(drive, "DRP_00.DAT")));
+            Assert.Contains("ConfigSize=4", File.ReadAllText(Path.Combine(program.Dir, "scr.state")));
+            Assert.DoesNotContain(host.Messages, m => m.StartsWith("Update validation:") || m.StartsWith("Wrong file format:"));
         }
 
         [Fact]
@@ -131,10 +118,7 @@ namespace DeviceUpdater.Tests
             string file = Path.Combine(program.Dir, "rfid.xml");
             File.WriteAllText(file, "<RfidConfig><Apdus><Apdu><Name>Baud rate</Name><CommandBytes>FF7001020106</CommandBytes></Apdu>"
                 + "<Apdu><Name>Field strength</Name><CommandBytes>ff70010401c8</CommandBytes></Apdu></Apdus></RfidConfig>");
-            bool valid;
-            XDocument document = LoadAndValidate(file, out valid);
-            Assert.True(valid);
-            Assert.True(host.WaitForFinished(h => host.Controller.RfidConfigUpdateFinished += h, () => Assert.True(host.Controller.SetRfidConfig(document))));
+            Assert.True(host.WaitForFinished(h => host.Controller.RfidConfigUpdateFinished += h, () => host.Choose("btnRfidSetConfig_Click", file)));
             Assert.Equal(new[] { "FF7001020106", "FF70010401C8" }, File.ReadAllLines(RfidLog));
             ProgramHost.WaitFor(() => host.Messages.Any(m => m.Contains("Device RFID config successfully updated!")));
         }
@@ -145,11 +129,11 @@ namespace DeviceUpdater.Tests
             ProgramHost host = IconConnected();
             string file = Path.Combine(program.Dir, "rfid-invalid.xml");
             File.WriteAllText(file, "<RfidConfig><Apdus><Apdu><Name>Odd</Name><CommandBytes>FF700</CommandBytes></Apdu></Apdus></RfidConfig>");
-            bool valid;
-            LoadAndValidate(file, out valid);
-            Assert.False(valid);
-            // the controller's own file entry (update packages) refuses it too
-            Exception refused = Assert.ThrowsAny<Exception>(() => host.Controller.SetRfidConfig(file));
+            host.Choose("btnRfidSetConfig_Click", file);
+            ProgramHost.WaitFor(() => host.Messages.Contains("Invalid RFID configuration file: The selected file does not contain valid RFID configuration data!"));
+            // the controller's own file entry (update packages) refuses it too (a copy: the handler keeps its file open)
+            File.Copy(file, file + ".dup.xml");
+            Exception refused = Assert.ThrowsAny<Exception>(() => host.Controller.SetRfidConfig(file + ".dup.xml"));
             Assert.Equal("XML file is not valid!", refused.Message);
             Assert.False(File.Exists(RfidLog));
         }

@@ -107,9 +107,10 @@ namespace DeviceUpdater.Tests
         }
 
         /// <summary>
-        /// Set config, get config to a file, set firmware, set the boot loader in admin mode; the
-        /// program lets the device go after each update, and the user connects it again (declining
-        /// the devices found before it).
+        /// Set config, get config to a file, set firmware, set the boot loader in admin mode, each
+        /// with the file chosen in its dialog; the program lets the device go after each update, and
+        /// the user connects it again (declining the devices found before it). A file name rule that
+        /// isn't known for the device makes the program ask before each update.
         /// </summary>
         private void Jobs(string prefix, ValidationResult rule, Action<EventHandler<UpdateFinishedEventArgs>> bootloaderFinished, string bootloaderMessage, params string[] declines)
         {
@@ -119,25 +120,19 @@ namespace DeviceUpdater.Tests
             CalrefenDeviceTypes type = program.Controller.Device.DeviceType;
 
             string config = Write(prefix + "_Config.xml", "<configuration><device>" + prefix + "</device><volume>3</volume></configuration>");
-            Check(config, program.Controller.Device.ConfigurationFileExtension, (v, vid, pid, fw, name) => v.ValidateConfig(vid, pid, fw, name), rule);
-            Assert.Equal(ValidationResult.Valid, new UpdateValidator().ValidateConfigFileFormat(config));
-            Settings.Default.ConfigSaveDirectory = folder;
-            Update(h => program.Controller.ConfigUpdateFinished += h, () => program.Controller.SetConfig(config), "Config updated: Device config successfully updated!");
+            Update(h => program.Controller.ConfigUpdateFinished += h, "btnDeviceSetConfig_Click", config, "Config updated: Device config successfully updated!", rule);
 
             Connect(declines);
             Assert.Equal(type, program.Controller.Device.DeviceType);
-            // Get Config: the handler reads the configuration, then writes it to the file the user chose
-            byte[] read = program.Controller.Device.GetConfig();
-            string saved = Path.Combine(folder, program.Text("txtDeviceType").Replace(" ", "_") + "_Config_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xml");
-            File.WriteAllBytes(saved, read);
+            string saved = Path.Combine(folder, prefix + "_saved_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".xml");
+            program.Choose("btnDeviceGetConfig_Click", saved);
+            ProgramHost.WaitFor(() => program.Messages.Contains("Config file saved: Config file successfully saved to " + saved));
             Assert.Equal(File.ReadAllBytes(config), File.ReadAllBytes(saved));
 
             string firmware = Write(prefix + "_FW_2_5.ldr", ":FW-Version_ 2.5\r\nFirmwareVersion=2.5\r\nCompileDate=2024-05-06\r\nCompileTime=12:34:56\r\n");
-            Check(firmware, program.Controller.Device.FirmwareFileExtension, (v, vid, pid, fw, name) => v.ValidateFirmware(vid, pid, fw, name), rule);
-            Settings.Default.FirmwareOpenDirectory = folder;
             List<int> progress = new List<int>();
             program.Controller.FirmwareUpdateProgressChanged += (s, e) => { lock (progress) progress.Add(e.ProgressValue); };
-            Update(h => program.Controller.FirmwareUpdateFinished += h, () => program.Controller.SetFirmware(firmware), "Firmware updated: Device firmware successfully updated!");
+            Update(h => program.Controller.FirmwareUpdateFinished += h, "btnDeviceSetFw_Click", firmware, "Firmware updated: Device firmware successfully updated!", rule);
             Assert.Contains(100, progress);
             Assert.True(progress.Count > 2);
 
@@ -148,31 +143,24 @@ namespace DeviceUpdater.Tests
             // admin mode (Shift + double-click on the logo) skips the file name rules
             program.SetField("adminMode", true);
             string bootloader = Write(prefix + "_BOOT_1_2.ldr", "BootloaderVersion=1.2\r\n");
-            Assert.Equal("." + program.Controller.Device.FirmwareFileExtension.ToUpper(), Path.GetExtension(bootloader).ToUpper());
-            Settings.Default.BootloaderOpenDirectory = folder;
-            Update(bootloaderFinished, () => program.Controller.SetBootloader(File.ReadAllBytes(bootloader)), bootloaderMessage);
+            Update(bootloaderFinished, "btnDeviceSetBootloader_Click", bootloader, bootloaderMessage, ValidationResult.Valid);
             program.SetField("adminMode", false);
 
             Connect(declines);
             Assert.Equal(type, program.Controller.Device.DeviceType);
         }
 
-        /// <summary>The checks of the Set Config / Set Firmware handlers after their file dialog.</summary>
-        private void Check(string file, string extension, Func<UpdateValidator, string, string, string, string, ValidationResult> validate, ValidationResult expected)
-        {
-            Assert.Equal("." + extension.ToUpper(), Path.GetExtension(file).ToUpper());
-            string firmwareHex = program.OnUi(() => program.Form.CurrentFirmwareHex);
-            Assert.DoesNotMatch("^((?!00).{6}00\\..*|0{8}\\..*)$", firmwareHex);   // not running on its boot loader
-            Assert.Equal(expected, validate(new UpdateValidator(), program.Form.CurrentVid, program.Form.CurrentPid, firmwareHex, Path.GetFileName(file)));
-        }
-
-        private void Update(Action<EventHandler<UpdateFinishedEventArgs>> finished, Func<bool> start, string message)
+        /// <summary>Clicks the update button, chooses the file in its dialog and waits for the end of
+        /// the update; the program asks first where no rule is known for the file's name.</summary>
+        private void Update(Action<EventHandler<UpdateFinishedEventArgs>> finished, string handler, string file, string message, ValidationResult rule)
         {
             lock (program.Messages)
                 program.Messages.Clear();
-            Assert.True(program.WaitForFinished(finished, () => Assert.True(start())));
+            Assert.True(program.WaitForFinished(finished, () => program.Choose(handler, file)));
             ProgramHost.WaitFor(() => program.Messages.Contains(message));
             ProgramHost.WaitFor(() => program.Controller.Device == null && program.Status == "No device");
+            Assert.Equal(rule == ValidationResult.NotDefined, program.Messages.Any(m => m.StartsWith("Update validation:") && m.Contains("cannot be validated")));
+            Assert.DoesNotContain(program.Messages, m => m.StartsWith("Update validation:") && !m.Contains("cannot be validated"));
         }
 
         /// <summary>Clicks Connect and answers "No" to the devices the user does not want, then "Yes".</summary>

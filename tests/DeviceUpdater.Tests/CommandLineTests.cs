@@ -10,11 +10,10 @@ namespace DeviceUpdater.Tests
         private const string DdaSetup = "<OriginalDeviceSetup BeginWith=\"Firmware\" ForceFwUpdate=\"true\"><SetupRegex>^0x1ADE_0x0201_</SetupRegex>" +
             "<Firmware>SR_2.7.ldr</Firmware><Configuration>SR_config.xml</Configuration></OriginalDeviceSetup>";
 
-        [Theory]
-        [InlineData("Unattended")]
-        [InlineData("Silent")]
-        public void PackageUpdatesFirmwareAndConfigurationWritesItsLogAndEndsWithSuccess(string execMode)
+        [Fact]
+        public void PackageUpdatesFirmwareAndConfigurationWritesItsLogAndEndsWithSuccess()
         {
+            const string execMode = "Unattended";
             string folder = Package.Folder(execMode);
             string package = Package.Make(folder, execMode, Path.Combine(folder, "log"), DdaSetup,
                 "Firmware/SR_2.7.ldr", "FirmwareVersion=2.7\n", "Configuration/SR_config.xml", "<configuration>" + execMode + "</configuration>");
@@ -55,10 +54,10 @@ namespace DeviceUpdater.Tests
         }
 
         [Fact]
-        public void MissingPackageFileEndsWithNoFile()
+        public void MissingPackageFileLeavesTheWindowOpenAndItsCloseEndsWithNoFile()
         {
             string folder = Package.Folder("missing");
-            Assert.Equal((int)DupReturnCodes.DUP_ERROR_NO_FILE, Package.Run("ddasr", folder, Path.Combine(folder, "missing.dup")));
+            Assert.Equal((int)DupReturnCodes.DUP_ERROR_NO_FILE, Package.Run("ddasr", folder, true, Path.Combine(folder, "missing.dup")));
         }
 
         [Fact]

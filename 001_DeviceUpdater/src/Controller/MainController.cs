@@ -1203,7 +1203,6 @@ namespace DeviceUpdater.Controller
                 {
                     log.Error("File does not exist: " + updatePackageFileFullName);
                     dupExitCode = DupReturnCodes.DUP_ERROR_NO_FILE;
-                    mainForm.BeginInvoke(new MethodInvoker(Application.Exit));
                 }
             }
             catch (Exception e)
