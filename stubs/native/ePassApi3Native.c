@@ -1291,7 +1291,7 @@ static chip *proc_of(node *h, int connected)
     return h && h->proc && (!connected || h->proc->connected) ? h->proc : NULL;
 }
 
-int ePassConnection(node *h, uint64_t type)
+static int ePassConnection(node *h, uint64_t type)
 {
     chip *c = proc_of(h, 0);
     const char *doc = doc_reader();
@@ -1305,7 +1305,7 @@ int ePassConnection(node *h, uint64_t type)
     return OK;
 }
 
-int ePassSelectApp(node *h, uint64_t apps)
+static int ePassSelectApp(node *h, uint64_t apps)
 {
     chip *c = proc_of(h, 1);
     if (!c) return fail(CARDERR, "not connected");
@@ -1318,7 +1318,7 @@ int ePassSelectApp(node *h, uint64_t apps)
 static void security_view(node *h);
 static void chip_views(node *h);
 
-int ePassAuthenticateEx(node *h, uint64_t types, const char *key, uint64_t keyType)
+static int ePassAuthenticateEx(node *h, uint64_t types, const char *key, uint64_t keyType)
 {
     chip *c = proc_of(h, 1);
     int r;
@@ -1341,11 +1341,11 @@ int ePassAuthenticateEx(node *h, uint64_t types, const char *key, uint64_t keyTy
     return OK;
 }
 
-int ePassAuthenticate(node *h, uint64_t types) { return ePassAuthenticateEx(h, types, NULL, 0); }
+static int ePassAuthenticate(node *h, uint64_t types) { return ePassAuthenticateEx(h, types, NULL, 0); }
 
 static const char *EF_NAMES[7][2] = {{"ATR", "ATRINFO"}, {"DIR", "DIR"}, {"CardAccess", "CARDACCESS"}, {"CardSecurity", "CARDSECURITY"}, {"SOD", "SOD"}, {"COM", "COM"}, {"CVCA", "CVCA"}};
 
-int ePassReadFiles(node *h, uint64_t files)
+static int ePassReadFiles(node *h, uint64_t files)
 {
     chip *c = proc_of(h, 1);
     node *ef;
@@ -1369,12 +1369,6 @@ int ePassReadFiles(node *h, uint64_t files)
     return OK;
 }
 
-int ePassSendAPDU(node *h, const unsigned char *apdu, int size)
-{
-    chip *c = proc_of(h, 1);
-    return c ? send_apdu(c->reader, apdu, size) : fail(CARDERR, "not connected");
-}
-
 int ePassPerformEx(node *h, uint64_t scenario, uint64_t options, const char *key, uint64_t keyType)
 {
     int light = scenario == 2 || scenario == 0x200, r;
@@ -1383,8 +1377,6 @@ int ePassPerformEx(node *h, uint64_t scenario, uint64_t options, const char *key
         return r;
     return options & 0x1000 ? OK : ePassConnection(h, 0x200010);
 }
-
-int ePassPerform(node *h, uint64_t scenario, uint64_t options) { return ePassPerformEx(h, scenario, options, NULL, 0); }
 
 /* views built from the files the processor has read */
 static void chip_views(node *h)

@@ -91,14 +91,6 @@ namespace EPass.Tests
                 processor.Perform(PerformScenario.MRTD_DL_LIGHT, PerformOptionType.NoDisconnect, "123456", KeyType.CAN);
                 Assert.Equal(PerformResult.Succeeded, processor.Session.PACE);
                 Assert.Equal("CAN", processor.Session.UsedKey);
-                processor.SendAPDU(new byte[] { 0x00, 0xB0, 0x00, 0x00, 0x10 });
-                Assert.Equal("00B0000010", File.ReadAllLines(doc.RfidLog).Single());
-                doc.Write("DG2", new byte[] { 0x75, 0 });
-                processor.Authenticate(AuthenticationType.PA);
-                Assert.Equal(DatagroupHashMatchType.NoMatch, processor.DocumentSecurity.DatagroupHashes.HashInfos.Single(h => h.Datagroup == 2).Match);
-                Assert.Equal(PerformResult.Failed, processor.Session.PassiveAuthentication);
-                processor.Connection(ConnectionType.DisconnectReset);
-                Assert.Equal(Result.CardError, Code(() => processor.ReadFiles(ReadType.DG01)));
             }
         }
 
