@@ -1,7 +1,9 @@
 /* Stand-in for the e-passport reader library ePassApi3Native.dll, both its handle API (EPass*)
    and its property-tree API (ePass*). Not the maker's code. It simulates:
    - the RFID readers of the page scanner ("pagescan" in STUB_DEVICES) and of the Icon scanner
-     ("icon"), which take raw APDUs (each is appended as a hex line to STUB_RFID_LOG) and answer 9000;
+     ("icon"), which take raw APDUs (each is appended as a hex line to STUB_RFID_LOG), answer 6700
+     when the length is wrong, else 9000, and keep the ones they accept in the scanner's state
+     (RfidApdus=<count>, RfidApdu<n>=<hex>);
    - the smart-card reader with a SAM card ("scr");
    - one document lying on the first RFID reader while $STUB_PASSPORT_DIR/DG1 exists. The chip's
      files are the files of that folder: DG1..DG16, COM, SOD, CVCA, CardAccess, CardSecurity, ATR;
@@ -172,18 +174,33 @@ static int list_readers(const char *filter, const char **out)
     return n;
 }
 
-static int send_apdu(const char *reader, const unsigned char *apdu, int size)
+/* The reader checks the APDU's length: a header of four bytes, then nothing, Le, or Lc with as many
+   bytes of data (and Le), short or extended. It keeps each APDU it accepts in its device's state. */
+static int send_apdu(const char *reader, const unsigned char *apdu, int size, const char **answer)
 {
     FILE *f;
-    if (reader_index(reader) < 0)
+    int i = reader_index(reader), ext = size > 6 && apdu[4] == 0, lc = size < 6 ? 0 : ext ? apdu[5] << 8 | apdu[6] : apdu[4];
+    int ok = size == 4 || size == 5 || (ext && size == 7) || (lc && (size == 5 + 2 * ext + lc || size == 6 + 3 * ext + lc));
+    char *hex, key[32], count[16] = "0";
+    if (i < 0)
         return fail(NODEV, "reader %s not present", reader ? reader : "(null)");
+    hex = calloc(1, 2 * (size_t)size + 1);
+    for (int k = 0; k < size; k++)
+        sprintf(hex + 2 * k, "%02X", apdu[k]);
     if (getenv("STUB_RFID_LOG") && (f = fopen(getenv("STUB_RFID_LOG"), "a"))) {
-        for (int i = 0; i < size; i++)
-            fprintf(f, "%02X", apdu[i]);
-        fputc('\n', f);
+        fprintf(f, "%s\n", hex);
         fclose(f);
     }
-    say(0x20000, 5, "APDU to %s: %d bytes, answer 9000", reader, size);
+    if (ok) {
+        stub_state_get(DEVICE[i], "RfidApdus", count, sizeof(count));
+        snprintf(key, sizeof(key), "RfidApdu%d", atoi(count) + 1);
+        stub_state_set(DEVICE[i], key, hex);
+        snprintf(count, sizeof(count), "%d", atoi(count) + 1);
+        stub_state_set(DEVICE[i], "RfidApdus", count);
+    }
+    *answer = ok ? "9000" : "6700";
+    say(0x20000, 5, "APDU to %s: %d bytes, answer %s", reader, size, *answer);
+    free(hex);
     return OK;
 }
 
@@ -756,8 +773,9 @@ int EPassDeactivateAntenna(const char *reader) { if (reader_index(reader) < 0) r
 int EPassSendAPDU(const char *reader, const unsigned char *apdu, int size, char **answer)
 {
     void *h = NULL;
-    int r = send_apdu(reader, apdu, size);
-    *answer = r ? NULL : strcpy(hold(&h, NULL, 4), "9000");
+    const char *sw = NULL;
+    int r = send_apdu(reader, apdu, size, &sw);
+    *answer = r ? NULL : strcpy(hold(&h, NULL, 4), sw);
     return r;
 }
 

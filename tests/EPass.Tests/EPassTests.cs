@@ -237,13 +237,15 @@ namespace EPass.Tests
         }
 
         [Fact]
-        public void RfidReadersTakeApdusAndAntennaCommands()
+        public void RfidReadersCheckApdusAndTakeAntennaCommands()
         {
             fw.ActivateAntenna(Device.PentaScanner);
             Assert.Equal("9000", fw.SendAPDU(Device.PentaScanner, new byte[] { 0xFF, 0xCA, 0x00, 0x00, 0x00 }));
-            Assert.Equal("9000", fw.SendAPDU(Device.IconScanner, 0x42));
+            Assert.Equal("9000", fw.SendAPDU(Device.IconScanner, new byte[] { 0xFF, 0x70, 0x01, 0x02, 0x01, 0x06 }));
+            Assert.Equal("6700", fw.SendAPDU(Device.IconScanner, 0x42));
+            Assert.Equal("6700", fw.SendAPDU(Device.IconScanner, new byte[] { 0xFF, 0x70, 0x01, 0x02, 0x02, 0x06 }));
             fw.DeactivateAntenna(Device.IconScanner);
-            Assert.Equal(new[] { "FFCA000000", "42" }, File.ReadAllLines(doc.RfidLog));
+            Assert.Equal(new[] { "FFCA000000", "FF7001020106", "42", "FF7001020206" }, File.ReadAllLines(doc.RfidLog));
             Environment.SetEnvironmentVariable("STUB_DEVICES", "icon");
             Assert.Equal(Result.NoSupportedDevice, Code(() => fw.SendAPDU(Device.PentaScanner, new byte[] { 0 })));
             Assert.Equal(Result.NoSupportedDevice, Code(() => fw.ActivateAntenna(Device.PentaScanner)));
