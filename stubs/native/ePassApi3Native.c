@@ -1433,6 +1433,9 @@ static void chip_views(node *h)
         }
         EPassFree(hd);
     }
+    /* text data groups: their Key=value lines, read as certificates are */
+    if ((x = nfind(ef, "DG11", NULL))) nput(h, "AdditionalPersonalDetails", cert_new(T_MAP, x->v, x->len));
+    if ((x = nfind(ef, "DG12", NULL))) nput(h, "AdditionalDocumentDetails", cert_new(T_MAP, x->v, x->len));
     if ((x = nfind(ef, "COM", NULL))) {
         char list[80] = "";
         int mask = dg_mask_com(), count = 0;
@@ -1546,11 +1549,45 @@ int ePassMapGetPropertyHandle(node *h, const char *key, node **out)
     return r;
 }
 
+static void json_text(FILE *f, const unsigned char *s, long n, int hex)
+{
+    fputc('"', f);
+    for (long i = 0; i < n; i++)
+        fprintf(f, hex ? "%02X" : s[i] == '"' || s[i] == '\\' ? "\\%c" : s[i] < ' ' ? "\\u%04x" : "%c", s[i]);
+    fputc('"', f);
+}
+
+/* a map as indented JSON, data as hex: its "prettyJSON" unless it holds such a key */
+static void json(FILE *f, node *x, int depth)
+{
+    if (x->type == T_INT) fprintf(f, "%lld", (long long)x->i);
+    else if (x->type == T_DBL) fprintf(f, "%g", x->d);
+    else if (x->type < T_MAP) json_text(f, x->v, x->len, x->type == T_BLOB);
+    else {
+        fputc(x->type == T_LIST ? '[' : '{', f);
+        for (int i = 0; i < x->n; i++) {
+            fprintf(f, "%s\n%*s", i ? "," : "", 2 * depth + 2, "");
+            if (x->keys[i]) { json_text(f, (unsigned char *)x->keys[i], strlen(x->keys[i]), 0); fputs(": ", f); }
+            json(f, x->kids[i], depth + 1);
+        }
+        fprintf(f, "%s%*s%c", x->n ? "\n" : "", x->n ? 2 * depth : 0, "", x->type == T_LIST ? ']' : '}');
+    }
+}
+
 int ePassMapGetPropertyString(node *h, const char *key, char *buf, int *size)
 {
     int r;
-    char num[32];
+    char num[32], *text;
+    size_t n;
     node *x = prop(h, key, 0, &r);
+    if (!x && key && !strcmp(key, "prettyJSON")) {
+        FILE *f = open_memstream(&text, &n);
+        json(f, map_of(h), 0);
+        fclose(f);
+        r = str_out(text, buf, size);
+        free(text);
+        return r;
+    }
     if (x && x->type == T_INT) { snprintf(num, sizeof(num), "%lld", (long long)x->i); return str_out(num, buf, size); }
     if (x && x->type != T_STR) return fail(INVPARAM, "%s is no text", key);
     return x ? str_out((char *)x->v, buf, size) : r;

@@ -56,6 +56,8 @@ namespace EPass.Tests
         public void ProcessorReadsTheDocumentIntoItsViews()
         {
             CertStore.AddX509Cert(Encoding.ASCII.GetBytes(Document.Csca));
+            doc.Write("DG11", "FullName=ERIKSSON ANNA MARIA\nPlaceOfBirth=ZENITH\n");
+            doc.Write("DG12", "IssuingAuthority=UTOPIA\n");
             using (var processor = new Processor())
             {
                 processor.Perform(PerformScenario.Default, PerformOptionType.None, Document.Mrz, KeyType.MRZ);
@@ -83,6 +85,9 @@ namespace EPass.Tests
                 Assert.Equal(ValidityCheckType.Valid, security.Validity.DSSignatureCheck);
                 Assert.Equal("CSCA Utopia", security.CSCertificate.Subject);
                 Assert.Null(processor.BEIDInfo);
+                Assert.Equal("ERIKSSON ANNA MARIA ZENITH UTOPIA", processor.AdditionalPersonalDetails.GetString("FullName") + " "
+                    + processor.AdditionalPersonalDetails.GetString("PlaceOfBirth") + " " + processor.AdditionalDocumentDetails.GetString("IssuingAuthority"));
+                Assert.Contains("\"AdditionalPersonalDetails\": {\n    \"FullName\": \"ERIKSSON ANNA MARIA\",", processor.prettyJSON);
             }
             using (var processor = new Processor(Penta))
             {
