@@ -14,7 +14,8 @@
    and text data groups (DG11, DG12, licence DG1..DG3) are "Key=value" lines. A signed text (SOD,
    certificate) ends in "Signature=<hex SHA-256 of signer certificate bytes + the text before it>";
    SOD holds "DG<n>=<hex SHA-256 of DG n>". A CV certificate's Key= is its key: the terminal proves
-   it with SHA-256(key + challenge). Master lists hold certificates after "-----" lines. */
+   it with SHA-256(key + challenge). Master lists hold certificates after "-----" lines. DG14 holds
+   one chip authentication key per line (the key slots CA_Select chooses from). */
 #include "common.h"
 #include <stdarg.h>
 #include <time.h>
@@ -641,6 +642,22 @@ static int access_with(chip *c, int protocol, const char *secret, int can)
     return c->access ? V_VALID : V_INVALID;
 }
 
+/* CA_Select chooses the key slot (a line of DG14, KeySlot from 0) for chip authentication */
+static int ca_slot_ok(void)
+{
+    long n = 0;
+    int keys = 0, ok;
+    unsigned char *f = doc_file("DG14", &n);
+    node *m = nnew(T_MAP);
+    for (long i = 0; i < n; i++) keys += f[i] != '\n' && (i == 0 || f[i - 1] == '\n');
+    pint(m, "Keys", keys);
+    pint(m, "KeySlot", 0);
+    ok = custom[2](customCtx[2], m) == OK && geti(m, "KeySlot") >= 0 && geti(m, "KeySlot") < keys;
+    nfree(m);
+    free(f);
+    return ok;
+}
+
 /* chip (DG14) and active (DG15) authentication: the key's data group must be authentic */
 static int key_dg_auth(chip *c, int dg, int *flag)
 {
@@ -648,19 +665,38 @@ static int key_dg_auth(chip *c, int dg, int *flag)
     if (!c->access) return -E_DENIED;
     int r = dg_check(dg, stored, computed);
     if (!*computed) return -NOTSUP;
-    *flag = r != V_INVALID;
+    *flag = r != V_INVALID && (dg != 14 || !custom[2] || ca_slot_ok());
     say(4, 3, "%s: %s", dg == 14 ? "chip authentication" : "active authentication", *flag ? "succeeded" : "failed");
     return *flag ? V_VALID : V_INVALID;
 }
 
+/* TA_GetCertChain answers the terminal's chain ("CertChain": CV certificates from the one the CVCA
+   issued to the terminal's); returns the terminal's certificate (the caller frees it) or NULL */
+static node *given_chain(const char *car)
+{
+    node *m = nnew(T_MAP), *list, *t = NULL;
+    char want[128];
+    snprintf(want, sizeof(want), "%s", car);
+    pstr(m, "CVCA", car);
+    if (custom[3](customCtx[3], m) == OK && (list = nfind(m, "CertChain", NULL)) && list->type == T_LIST)
+        for (int i = 0; i < list->n; i++) {
+            nfree(t);
+            t = cert_new(T_CV, list->kids[i]->v, list->kids[i]->len);
+            if (strcmp(gets_(t, "AuthorityReference"), want)) { nfree(t); t = NULL; break; }
+            snprintf(want, sizeof(want), "%s", gets_(t, "HolderReference"));
+        }
+    nfree(m);
+    return t;
+}
+
 static int terminal_auth(chip *c)
 {
-    char car[128], hex[65], want[65];
+    char car[128], hex[65] = "", want[65];
     unsigned char challenge[8];
-    node *t;
+    node *t, *given = NULL;
     if (!c->ca) return -FAILED;
     if (!doc_cvca(car, sizeof(car))) return -NOTSUP;
-    if (!(t = terminal_cert(car, custom[4] == NULL))) { c->ta = 0; say(4, 3, "terminal authentication: no certificate chain to %s", car); return V_INVALID; }
+    if (!(t = custom[3] ? (given = given_chain(car)) : terminal_cert(car, custom[4] == NULL))) { c->ta = 0; say(4, 3, "terminal authentication: no certificate chain to %s", car); return V_INVALID; }
     for (int i = 0; i < 8; i++) challenge[i] = (unsigned char)rand();
     if (custom[4]) {
         node *m = nnew(T_MAP), *s;
@@ -670,11 +706,12 @@ static int terminal_auth(chip *c)
         s = nfind(m, "Signature", NULL);
         snprintf(hex, sizeof(hex), "%.*s", r == OK && s ? (s->len < 64 ? s->len : 64) : 0, s && s->v ? (char *)s->v : "");
         nfree(m);
-    } else
+    } else if (t->key)
         sha_hex(t->key, t->keylen, challenge, 8, hex);
     const char *pub = gets_(t, "Key");
     sha_hex(pub, strlen(pub), challenge, 8, want);
     c->ta = strcmp(hex, want) == 0;
+    nfree(given);
     say(4, 3, "terminal authentication: %s", c->ta ? "succeeded" : "failed");
     return c->ta ? V_VALID : V_INVALID;
 }
@@ -1339,8 +1376,16 @@ static void chip_views(node *h);
 static int ePassAuthenticateEx(node *h, uint64_t types, const char *key, uint64_t keyType)
 {
     chip *c = proc_of(h, 1);
+    char secret[160];
     int r;
     if (!c) return fail(CARDERR, "not connected");
+    if ((types & 4) && custom[1] && doc_has("CardAccess")) { /* PACE_Select answers the secret and its type */
+        node *m = nnew(T_MAP);
+        pstr(m, "Key", key ? key : "");
+        pint(m, "KeyType", (int64_t)keyType);
+        if (custom[1](customCtx[1], m) == OK) { snprintf(secret, sizeof(secret), "%s", gets_(m, "Key")); key = secret; keyType = (uint64_t)geti(m, "KeyType"); }
+        nfree(m);
+    }
     if (types & 0x0F) {
         int can = keyType == 2, protocol = (types & 4) && (doc_has("CardAccess") || can) ? 2 : (types & 1) ? 1 : (types & 2) ? 3 : 2;
         static const char *NAMES[4] = {"", "BAC", "PACE", "BAP"};

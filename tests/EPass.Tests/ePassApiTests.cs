@@ -20,6 +20,8 @@ namespace EPass.Tests
 
         public void Dispose()
         {
+            foreach (CustomInterfaceType type in Enum.GetValues(typeof(CustomInterfaceType)))
+                Api.SetCustomFunction(type, null);
             Api.Terminate();
             doc.Dispose();
             Document.ClearStore();
@@ -146,13 +148,38 @@ namespace EPass.Tests
         }
 
         [Fact]
-        public void CustomFunctionsSignAndLogging()
+        public void CustomFunctionsGiveThePaceKeyAndTheChipKeySlot()
+        {
+            doc.Write("DG14", "chip authentication key 0\nchip authentication key 1\n");
+            doc.Seal();
+            int slot = 0;
+            Api.SetCustomFunction(CustomInterfaceType.PACE_Select, (type, obj) => { obj.Set("Key", "123456"); obj.Set("KeyType", (int)KeyType.CAN); return Result.Succeeded; });
+            Api.SetCustomFunction(CustomInterfaceType.CA_Select, (type, obj) => { obj.Set("KeySlot", slot); return obj.GetInt("Keys") == 2 ? Result.Succeeded : Result.Failed; });
+            for (slot = 1; slot <= 2; slot++)
+                using (var processor = new Processor())
+                {
+                    processor.Perform(PerformScenario.Default, PerformOptionType.None, "no key", KeyType.MRZ);
+                    Assert.Equal("Succeeded CAN", processor.Session.PACE + " " + processor.Session.UsedKey);
+                    Assert.Equal(slot == 1 ? PerformResult.Succeeded : PerformResult.Failed, processor.Session.ChipAuthentication);
+                }
+        }
+
+        [Fact]
+        public void CustomFunctionsGiveTheTerminalChainSignAndLog()
         {
             var log = new List<string>();
             Api.LogLevel = LogLevel.Info;
             Api.SetCustomLoggingFunction(info => { log.Add(info.LogLevel + " " + info.Message); return Result.Succeeded; });
-            CertStore.AddCVCert(CertItemType.CV, Encoding.ASCII.GetBytes("HolderReference=UTDV00001\nAuthorityReference=UTCVCA00001\n"));
-            CertStore.AddCVCert(CertItemType.CV, Encoding.ASCII.GetBytes("HolderReference=UTIS00001\nAuthorityReference=UTDV00001\nKey=terminal-key\n"));
+            Api.SetCustomFunction(CustomInterfaceType.TA_GetCertChain, (type, obj) =>
+            {
+                using (var chain = new ListObject())
+                {
+                    chain.Set(0, Encoding.ASCII.GetBytes("HolderReference=UTDV00001\nAuthorityReference=" + obj.GetString("CVCA") + "\n"));
+                    chain.Set(1, Encoding.ASCII.GetBytes("HolderReference=UTIS00001\nAuthorityReference=UTDV00001\nKey=terminal-key\n"));
+                    obj.Set("CertChain", chain);
+                }
+                return Result.Succeeded;
+            });
             foreach (string key in new[] { "wrong-key", "terminal-key" })
             {
                 var challenges = new List<string>();
