@@ -1,7 +1,9 @@
 /* Stand-in for the e-passport reader library ePassApi3Native.dll, both its handle API (EPass*)
    and its property-tree API (ePass*). Not the maker's code. It simulates:
    - the RFID readers of the page scanner ("pagescan" in STUB_DEVICES) and of the Icon scanner
-     ("icon"), which take raw APDUs (each is appended as a hex line to STUB_RFID_LOG) and answer 9000;
+     ("icon"), which take raw APDUs (each is appended as a hex line to STUB_RFID_LOG), answer 6700
+     when the length is wrong, else 9000, and keep the ones they accept in the scanner's state
+     (RfidApdus=<count>, RfidApdu<n>=<hex>);
    - the smart-card reader with a SAM card ("scr");
    - one document lying on the first RFID reader while $STUB_PASSPORT_DIR/DG1 exists. The chip's
      files are the files of that folder: DG1..DG16, COM, SOD, CVCA, CardAccess, CardSecurity, ATR;
@@ -12,7 +14,8 @@
    and text data groups (DG11, DG12, licence DG1..DG3) are "Key=value" lines. A signed text (SOD,
    certificate) ends in "Signature=<hex SHA-256 of signer certificate bytes + the text before it>";
    SOD holds "DG<n>=<hex SHA-256 of DG n>". A CV certificate's Key= is its key: the terminal proves
-   it with SHA-256(key + challenge). Master lists hold certificates after "-----" lines. */
+   it with SHA-256(key + challenge). Master lists hold certificates after "-----" lines. DG14 holds
+   one chip authentication key per line (the key slots CA_Select chooses from). */
 #include "common.h"
 #include <stdarg.h>
 #include <time.h>
@@ -172,18 +175,33 @@ static int list_readers(const char *filter, const char **out)
     return n;
 }
 
-static int send_apdu(const char *reader, const unsigned char *apdu, int size)
+/* The reader checks the APDU's length: a header of four bytes, then nothing, Le, or Lc with as many
+   bytes of data (and Le), short or extended. It keeps each APDU it accepts in its device's state. */
+static int send_apdu(const char *reader, const unsigned char *apdu, int size, const char **answer)
 {
     FILE *f;
-    if (reader_index(reader) < 0)
+    int i = reader_index(reader), ext = size > 6 && apdu[4] == 0, lc = size < 6 ? 0 : ext ? apdu[5] << 8 | apdu[6] : apdu[4];
+    int ok = size == 4 || size == 5 || (ext && size == 7) || (lc && (size == 5 + 2 * ext + lc || size == 6 + 3 * ext + lc));
+    char *hex, key[32], count[16] = "0";
+    if (i < 0)
         return fail(NODEV, "reader %s not present", reader ? reader : "(null)");
+    hex = calloc(1, 2 * (size_t)size + 1);
+    for (int k = 0; k < size; k++)
+        sprintf(hex + 2 * k, "%02X", apdu[k]);
     if (getenv("STUB_RFID_LOG") && (f = fopen(getenv("STUB_RFID_LOG"), "a"))) {
-        for (int i = 0; i < size; i++)
-            fprintf(f, "%02X", apdu[i]);
-        fputc('\n', f);
+        fprintf(f, "%s\n", hex);
         fclose(f);
     }
-    say(0x20000, 5, "APDU to %s: %d bytes, answer 9000", reader, size);
+    if (ok) {
+        stub_state_get(DEVICE[i], "RfidApdus", count, sizeof(count));
+        snprintf(key, sizeof(key), "RfidApdu%d", atoi(count) + 1);
+        stub_state_set(DEVICE[i], key, hex);
+        snprintf(count, sizeof(count), "%d", atoi(count) + 1);
+        stub_state_set(DEVICE[i], "RfidApdus", count);
+    }
+    *answer = ok ? "9000" : "6700";
+    say(0x20000, 5, "APDU to %s: %d bytes, answer %s", reader, size, *answer);
+    free(hex);
     return OK;
 }
 
@@ -624,6 +642,22 @@ static int access_with(chip *c, int protocol, const char *secret, int can)
     return c->access ? V_VALID : V_INVALID;
 }
 
+/* CA_Select chooses the key slot (a line of DG14, KeySlot from 0) for chip authentication */
+static int ca_slot_ok(void)
+{
+    long n = 0;
+    int keys = 0, ok;
+    unsigned char *f = doc_file("DG14", &n);
+    node *m = nnew(T_MAP);
+    for (long i = 0; i < n; i++) keys += f[i] != '\n' && (i == 0 || f[i - 1] == '\n');
+    pint(m, "Keys", keys);
+    pint(m, "KeySlot", 0);
+    ok = custom[2](customCtx[2], m) == OK && geti(m, "KeySlot") >= 0 && geti(m, "KeySlot") < keys;
+    nfree(m);
+    free(f);
+    return ok;
+}
+
 /* chip (DG14) and active (DG15) authentication: the key's data group must be authentic */
 static int key_dg_auth(chip *c, int dg, int *flag)
 {
@@ -631,19 +665,38 @@ static int key_dg_auth(chip *c, int dg, int *flag)
     if (!c->access) return -E_DENIED;
     int r = dg_check(dg, stored, computed);
     if (!*computed) return -NOTSUP;
-    *flag = r != V_INVALID;
+    *flag = r != V_INVALID && (dg != 14 || !custom[2] || ca_slot_ok());
     say(4, 3, "%s: %s", dg == 14 ? "chip authentication" : "active authentication", *flag ? "succeeded" : "failed");
     return *flag ? V_VALID : V_INVALID;
 }
 
+/* TA_GetCertChain answers the terminal's chain ("CertChain": CV certificates from the one the CVCA
+   issued to the terminal's); returns the terminal's certificate (the caller frees it) or NULL */
+static node *given_chain(const char *car)
+{
+    node *m = nnew(T_MAP), *list, *t = NULL;
+    char want[128];
+    snprintf(want, sizeof(want), "%s", car);
+    pstr(m, "CVCA", car);
+    if (custom[3](customCtx[3], m) == OK && (list = nfind(m, "CertChain", NULL)) && list->type == T_LIST)
+        for (int i = 0; i < list->n; i++) {
+            nfree(t);
+            t = cert_new(T_CV, list->kids[i]->v, list->kids[i]->len);
+            if (strcmp(gets_(t, "AuthorityReference"), want)) { nfree(t); t = NULL; break; }
+            snprintf(want, sizeof(want), "%s", gets_(t, "HolderReference"));
+        }
+    nfree(m);
+    return t;
+}
+
 static int terminal_auth(chip *c)
 {
-    char car[128], hex[65], want[65];
+    char car[128], hex[65] = "", want[65];
     unsigned char challenge[8];
-    node *t;
+    node *t, *given = NULL;
     if (!c->ca) return -FAILED;
     if (!doc_cvca(car, sizeof(car))) return -NOTSUP;
-    if (!(t = terminal_cert(car, custom[4] == NULL))) { c->ta = 0; say(4, 3, "terminal authentication: no certificate chain to %s", car); return V_INVALID; }
+    if (!(t = custom[3] ? (given = given_chain(car)) : terminal_cert(car, custom[4] == NULL))) { c->ta = 0; say(4, 3, "terminal authentication: no certificate chain to %s", car); return V_INVALID; }
     for (int i = 0; i < 8; i++) challenge[i] = (unsigned char)rand();
     if (custom[4]) {
         node *m = nnew(T_MAP), *s;
@@ -653,11 +706,12 @@ static int terminal_auth(chip *c)
         s = nfind(m, "Signature", NULL);
         snprintf(hex, sizeof(hex), "%.*s", r == OK && s ? (s->len < 64 ? s->len : 64) : 0, s && s->v ? (char *)s->v : "");
         nfree(m);
-    } else
+    } else if (t->key)
         sha_hex(t->key, t->keylen, challenge, 8, hex);
     const char *pub = gets_(t, "Key");
     sha_hex(pub, strlen(pub), challenge, 8, want);
     c->ta = strcmp(hex, want) == 0;
+    nfree(given);
     say(4, 3, "terminal authentication: %s", c->ta ? "succeeded" : "failed");
     return c->ta ? V_VALID : V_INVALID;
 }
@@ -756,8 +810,9 @@ int EPassDeactivateAntenna(const char *reader) { if (reader_index(reader) < 0) r
 int EPassSendAPDU(const char *reader, const unsigned char *apdu, int size, char **answer)
 {
     void *h = NULL;
-    int r = send_apdu(reader, apdu, size);
-    *answer = r ? NULL : strcpy(hold(&h, NULL, 4), "9000");
+    const char *sw = NULL;
+    int r = send_apdu(reader, apdu, size, &sw);
+    *answer = r ? NULL : strcpy(hold(&h, NULL, 4), sw);
     return r;
 }
 
@@ -1291,7 +1346,7 @@ static chip *proc_of(node *h, int connected)
     return h && h->proc && (!connected || h->proc->connected) ? h->proc : NULL;
 }
 
-int ePassConnection(node *h, uint64_t type)
+static int ePassConnection(node *h, uint64_t type)
 {
     chip *c = proc_of(h, 0);
     const char *doc = doc_reader();
@@ -1305,7 +1360,7 @@ int ePassConnection(node *h, uint64_t type)
     return OK;
 }
 
-int ePassSelectApp(node *h, uint64_t apps)
+static int ePassSelectApp(node *h, uint64_t apps)
 {
     chip *c = proc_of(h, 1);
     if (!c) return fail(CARDERR, "not connected");
@@ -1318,11 +1373,19 @@ int ePassSelectApp(node *h, uint64_t apps)
 static void security_view(node *h);
 static void chip_views(node *h);
 
-int ePassAuthenticateEx(node *h, uint64_t types, const char *key, uint64_t keyType)
+static int ePassAuthenticateEx(node *h, uint64_t types, const char *key, uint64_t keyType)
 {
     chip *c = proc_of(h, 1);
+    char secret[160];
     int r;
     if (!c) return fail(CARDERR, "not connected");
+    if ((types & 4) && custom[1] && doc_has("CardAccess")) { /* PACE_Select answers the secret and its type */
+        node *m = nnew(T_MAP);
+        pstr(m, "Key", key ? key : "");
+        pint(m, "KeyType", (int64_t)keyType);
+        if (custom[1](customCtx[1], m) == OK) { snprintf(secret, sizeof(secret), "%s", gets_(m, "Key")); key = secret; keyType = (uint64_t)geti(m, "KeyType"); }
+        nfree(m);
+    }
     if (types & 0x0F) {
         int can = keyType == 2, protocol = (types & 4) && (doc_has("CardAccess") || can) ? 2 : (types & 1) ? 1 : (types & 2) ? 3 : 2;
         static const char *NAMES[4] = {"", "BAC", "PACE", "BAP"};
@@ -1341,11 +1404,11 @@ int ePassAuthenticateEx(node *h, uint64_t types, const char *key, uint64_t keyTy
     return OK;
 }
 
-int ePassAuthenticate(node *h, uint64_t types) { return ePassAuthenticateEx(h, types, NULL, 0); }
+static int ePassAuthenticate(node *h, uint64_t types) { return ePassAuthenticateEx(h, types, NULL, 0); }
 
 static const char *EF_NAMES[7][2] = {{"ATR", "ATRINFO"}, {"DIR", "DIR"}, {"CardAccess", "CARDACCESS"}, {"CardSecurity", "CARDSECURITY"}, {"SOD", "SOD"}, {"COM", "COM"}, {"CVCA", "CVCA"}};
 
-int ePassReadFiles(node *h, uint64_t files)
+static int ePassReadFiles(node *h, uint64_t files)
 {
     chip *c = proc_of(h, 1);
     node *ef;
@@ -1369,12 +1432,6 @@ int ePassReadFiles(node *h, uint64_t files)
     return OK;
 }
 
-int ePassSendAPDU(node *h, const unsigned char *apdu, int size)
-{
-    chip *c = proc_of(h, 1);
-    return c ? send_apdu(c->reader, apdu, size) : fail(CARDERR, "not connected");
-}
-
 int ePassPerformEx(node *h, uint64_t scenario, uint64_t options, const char *key, uint64_t keyType)
 {
     int light = scenario == 2 || scenario == 0x200, r;
@@ -1383,8 +1440,6 @@ int ePassPerformEx(node *h, uint64_t scenario, uint64_t options, const char *key
         return r;
     return options & 0x1000 ? OK : ePassConnection(h, 0x200010);
 }
-
-int ePassPerform(node *h, uint64_t scenario, uint64_t options) { return ePassPerformEx(h, scenario, options, NULL, 0); }
 
 /* views built from the files the processor has read */
 static void chip_views(node *h)
@@ -1423,6 +1478,9 @@ static void chip_views(node *h)
         }
         EPassFree(hd);
     }
+    /* text data groups: their Key=value lines, read as certificates are */
+    if ((x = nfind(ef, "DG11", NULL))) nput(h, "AdditionalPersonalDetails", cert_new(T_MAP, x->v, x->len));
+    if ((x = nfind(ef, "DG12", NULL))) nput(h, "AdditionalDocumentDetails", cert_new(T_MAP, x->v, x->len));
     if ((x = nfind(ef, "COM", NULL))) {
         char list[80] = "";
         int mask = dg_mask_com(), count = 0;
@@ -1536,11 +1594,45 @@ int ePassMapGetPropertyHandle(node *h, const char *key, node **out)
     return r;
 }
 
+static void json_text(FILE *f, const unsigned char *s, long n, int hex)
+{
+    fputc('"', f);
+    for (long i = 0; i < n; i++)
+        fprintf(f, hex ? "%02X" : s[i] == '"' || s[i] == '\\' ? "\\%c" : s[i] < ' ' ? "\\u%04x" : "%c", s[i]);
+    fputc('"', f);
+}
+
+/* a map as indented JSON, data as hex: its "prettyJSON" unless it holds such a key */
+static void json(FILE *f, node *x, int depth)
+{
+    if (x->type == T_INT) fprintf(f, "%lld", (long long)x->i);
+    else if (x->type == T_DBL) fprintf(f, "%g", x->d);
+    else if (x->type < T_MAP) json_text(f, x->v, x->len, x->type == T_BLOB);
+    else {
+        fputc(x->type == T_LIST ? '[' : '{', f);
+        for (int i = 0; i < x->n; i++) {
+            fprintf(f, "%s\n%*s", i ? "," : "", 2 * depth + 2, "");
+            if (x->keys[i]) { json_text(f, (unsigned char *)x->keys[i], strlen(x->keys[i]), 0); fputs(": ", f); }
+            json(f, x->kids[i], depth + 1);
+        }
+        fprintf(f, "%s%*s%c", x->n ? "\n" : "", x->n ? 2 * depth : 0, "", x->type == T_LIST ? ']' : '}');
+    }
+}
+
 int ePassMapGetPropertyString(node *h, const char *key, char *buf, int *size)
 {
     int r;
-    char num[32];
+    char num[32], *text;
+    size_t n;
     node *x = prop(h, key, 0, &r);
+    if (!x && key && !strcmp(key, "prettyJSON")) {
+        FILE *f = open_memstream(&text, &n);
+        json(f, map_of(h), 0);
+        fclose(f);
+        r = str_out(text, buf, size);
+        free(text);
+        return r;
+    }
     if (x && x->type == T_INT) { snprintf(num, sizeof(num), "%lld", (long long)x->i); return str_out(num, buf, size); }
     if (x && x->type != T_STR) return fail(INVPARAM, "%s is no text", key);
     return x ? str_out((char *)x->v, buf, size) : r;

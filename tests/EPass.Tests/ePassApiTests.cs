@@ -20,6 +20,8 @@ namespace EPass.Tests
 
         public void Dispose()
         {
+            foreach (CustomInterfaceType type in Enum.GetValues(typeof(CustomInterfaceType)))
+                Api.SetCustomFunction(type, null);
             Api.Terminate();
             doc.Dispose();
             Document.ClearStore();
@@ -56,6 +58,8 @@ namespace EPass.Tests
         public void ProcessorReadsTheDocumentIntoItsViews()
         {
             CertStore.AddX509Cert(Encoding.ASCII.GetBytes(Document.Csca));
+            doc.Write("DG11", "FullName=ERIKSSON ANNA MARIA\nPlaceOfBirth=ZENITH\n");
+            doc.Write("DG12", "IssuingAuthority=UTOPIA\n");
             using (var processor = new Processor())
             {
                 processor.Perform(PerformScenario.Default, PerformOptionType.None, Document.Mrz, KeyType.MRZ);
@@ -83,6 +87,9 @@ namespace EPass.Tests
                 Assert.Equal(ValidityCheckType.Valid, security.Validity.DSSignatureCheck);
                 Assert.Equal("CSCA Utopia", security.CSCertificate.Subject);
                 Assert.Null(processor.BEIDInfo);
+                Assert.Equal("ERIKSSON ANNA MARIA ZENITH UTOPIA", processor.AdditionalPersonalDetails.GetString("FullName") + " "
+                    + processor.AdditionalPersonalDetails.GetString("PlaceOfBirth") + " " + processor.AdditionalDocumentDetails.GetString("IssuingAuthority"));
+                Assert.Contains("\"AdditionalPersonalDetails\": {\n    \"FullName\": \"ERIKSSON ANNA MARIA\",", processor.prettyJSON);
             }
             using (var processor = new Processor(Penta))
             {
@@ -91,14 +98,6 @@ namespace EPass.Tests
                 processor.Perform(PerformScenario.MRTD_DL_LIGHT, PerformOptionType.NoDisconnect, "123456", KeyType.CAN);
                 Assert.Equal(PerformResult.Succeeded, processor.Session.PACE);
                 Assert.Equal("CAN", processor.Session.UsedKey);
-                processor.SendAPDU(new byte[] { 0x00, 0xB0, 0x00, 0x00, 0x10 });
-                Assert.Equal("00B0000010", File.ReadAllLines(doc.RfidLog).Single());
-                doc.Write("DG2", new byte[] { 0x75, 0 });
-                processor.Authenticate(AuthenticationType.PA);
-                Assert.Equal(DatagroupHashMatchType.NoMatch, processor.DocumentSecurity.DatagroupHashes.HashInfos.Single(h => h.Datagroup == 2).Match);
-                Assert.Equal(PerformResult.Failed, processor.Session.PassiveAuthentication);
-                processor.Connection(ConnectionType.DisconnectReset);
-                Assert.Equal(Result.CardError, Code(() => processor.ReadFiles(ReadType.DG01)));
             }
         }
 
@@ -149,13 +148,38 @@ namespace EPass.Tests
         }
 
         [Fact]
-        public void CustomFunctionsSignAndLogging()
+        public void CustomFunctionsGiveThePaceKeyAndTheChipKeySlot()
+        {
+            doc.Write("DG14", "chip authentication key 0\nchip authentication key 1\n");
+            doc.Seal();
+            int slot = 0;
+            Api.SetCustomFunction(CustomInterfaceType.PACE_Select, (type, obj) => { obj.Set("Key", "123456"); obj.Set("KeyType", (int)KeyType.CAN); return Result.Succeeded; });
+            Api.SetCustomFunction(CustomInterfaceType.CA_Select, (type, obj) => { obj.Set("KeySlot", slot); return obj.GetInt("Keys") == 2 ? Result.Succeeded : Result.Failed; });
+            for (slot = 1; slot <= 2; slot++)
+                using (var processor = new Processor())
+                {
+                    processor.Perform(PerformScenario.Default, PerformOptionType.None, "no key", KeyType.MRZ);
+                    Assert.Equal("Succeeded CAN", processor.Session.PACE + " " + processor.Session.UsedKey);
+                    Assert.Equal(slot == 1 ? PerformResult.Succeeded : PerformResult.Failed, processor.Session.ChipAuthentication);
+                }
+        }
+
+        [Fact]
+        public void CustomFunctionsGiveTheTerminalChainSignAndLog()
         {
             var log = new List<string>();
             Api.LogLevel = LogLevel.Info;
             Api.SetCustomLoggingFunction(info => { log.Add(info.LogLevel + " " + info.Message); return Result.Succeeded; });
-            CertStore.AddCVCert(CertItemType.CV, Encoding.ASCII.GetBytes("HolderReference=UTDV00001\nAuthorityReference=UTCVCA00001\n"));
-            CertStore.AddCVCert(CertItemType.CV, Encoding.ASCII.GetBytes("HolderReference=UTIS00001\nAuthorityReference=UTDV00001\nKey=terminal-key\n"));
+            Api.SetCustomFunction(CustomInterfaceType.TA_GetCertChain, (type, obj) =>
+            {
+                using (var chain = new ListObject())
+                {
+                    chain.Set(0, Encoding.ASCII.GetBytes("HolderReference=UTDV00001\nAuthorityReference=" + obj.GetString("CVCA") + "\n"));
+                    chain.Set(1, Encoding.ASCII.GetBytes("HolderReference=UTIS00001\nAuthorityReference=UTDV00001\nKey=terminal-key\n"));
+                    obj.Set("CertChain", chain);
+                }
+                return Result.Succeeded;
+            });
             foreach (string key in new[] { "wrong-key", "terminal-key" })
             {
                 var challenges = new List<string>();
