@@ -910,6 +910,16 @@ static void encode_png(void)
     free(z);
 }
 
+static void encode_jpeg(int quality)
+{
+    unsigned char *out;
+    unsigned long n;
+    stub_jpeg_encode(prepared, prepW, prepH, prepW * 3, JCS_RGB, quality, &out, &n);
+    free(encoded);
+    encoded = out;
+    encodedSize = n;
+}
+
 static int copy_out(void *buffer, size_t size, const void *data, size_t n, const char *function)
 {
     if (!data)
@@ -942,10 +952,15 @@ ENCODED(PreparePngImage, CLIP_NONE, encode_png(), short level,)
 ENCODED(PreparePngClippedDocumentImage, CLIP_DOC, encode_png(), short level,)
 ENCODED(PreparePngFacialImage, CLIP_FACE, encode_png(), short level,)
 ENCODED(PreparePngClippedMrzImage, CLIP_MRZ, encode_png(), short level,)
+ENCODED(PrepareJpegImage, CLIP_NONE, encode_jpeg(quality), short quality,)
+ENCODED(PrepareJpegClippedDocumentImage, CLIP_DOC, encode_jpeg(quality), short quality,)
+ENCODED(PrepareJpegFacialImage, CLIP_FACE, encode_jpeg(quality), short quality,)
+ENCODED(PrepareJpegClippedMrzImage, CLIP_MRZ, encode_jpeg(quality), short quality,)
 
 int GetRawImage(void *buffer, size_t size) { return copy_out(buffer, size, prepared, preparedSize, __func__); }
 int GetBmpImage(void *buffer, size_t size) { return copy_out(buffer, size, encoded, encodedSize, __func__); }
 int GetPngImage(void *buffer, size_t size) { return copy_out(buffer, size, encoded, encodedSize, __func__); }
+int GetJpegImage(void *buffer, size_t size) { return copy_out(buffer, size, encoded, encodedSize, __func__); }
 
 int GetClippedDocumentShape(int *shape)
 {
@@ -1358,6 +1373,9 @@ int LicenseRetrieveSize(const char *serial, int *size) { *size = 0; return fail(
 int LicenseRetrieve(const char *serial, char *buffer, int size) { return fail(FAIL, __func__, "no licence stored"); }
 int LicenseRemove(const char *serial) { return fail(FAIL, __func__, "no licence stored"); }
 int LicenseExists(const char *serial, int *exists) { *exists = 0; return OK; }
+int LicenseGetCount(int *count) { *count = 0; return OK; }
+int LicenseGetGuidSize(int index, int *size) { *size = 0; return fail(INVALID_ARGUMENT, __func__, "no licence at this index"); }
+int LicenseGetGuid(int index, char *buffer, int size) { return fail(INVALID_ARGUMENT, __func__, "no licence at this index"); }
 
 /* ---- events: while connected or while a handler is set, a watcher thread looks at what the
    device sees and raises the events on each change. A thread that called a handler is ended

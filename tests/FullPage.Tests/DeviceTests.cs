@@ -56,6 +56,7 @@ namespace FullPage.Tests
             Assert.False(Api.License.Exists(guid));
             Assert.Throws<PsaException>(() => Api.License.Retrieve(guid));
             Assert.Throws<PsaException>(() => Api.License.Remove(guid));
+            Assert.Empty(Api.License.Guids);
         }
     }
 }

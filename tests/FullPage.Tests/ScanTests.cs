@@ -27,6 +27,10 @@ namespace FullPage.Tests
                 Assert.Equal(new Size(674, 107), bmp.Size);
             using (var png = new Bitmap(new MemoryStream(Api.GetImageBytes(LightSource.Infrared, ImageOptimize.None, ImageFileType.Png, ImageClipping.Face, out w, out h))))
                 Assert.Equal(new Size(235, 318), png.Size);
+            byte[] jpeg = Api.GetImageBytes(LightSource.Visible, ImageOptimize.None, ImageFileType.Jpeg, ImageClipping.Document, out w, out h);
+            Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { jpeg[0], jpeg[1] });
+            using (var jpg = new Bitmap(new MemoryStream(jpeg)))
+                Assert.Equal(new Size(674, 425), jpg.Size);
 
             using (var image = Api.GetImage(LightSource.Visible, ImageClipping.Document, ImageOptimize.None))
             {
