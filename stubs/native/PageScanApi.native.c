@@ -1377,9 +1377,10 @@ int LicenseGetCount(int *count) { *count = 0; return OK; }
 int LicenseGetGuidSize(int index, int *size) { *size = 0; return fail(INVALID_ARGUMENT, __func__, "no licence at this index"); }
 int LicenseGetGuid(int index, char *buffer, int size) { return fail(INVALID_ARGUMENT, __func__, "no licence at this index"); }
 
-/* ---- events: while connected or while a handler is set, a watcher thread looks at what the
-   device sees and raises the events on each change. A thread that called a handler is ended
-   when the last handler is removed (a fresh one goes on), so that Mono can unload its domains. */
+/* ---- events: while connected or while a plug handler is set, a watcher thread looks at what the
+   device sees and raises the events on each change. A thread that called a handler ends (a fresh
+   one goes on): Mono waits at exit for each thread that has run managed code, and unloads its
+   domains only without them. */
 typedef void (*TOnPlug)(unsigned char plugged);
 typedef void (*TOnDocument)(int *mode);
 typedef void (*TOnSignal)(void);
@@ -1391,7 +1392,6 @@ static TOnTouch onTouch;
 static int plugged;
 static float touchX, touchY;
 
-#define HANDLERS (onPlug || onDocument || onRemove || onOcr || onBarcode || onMsr || onTouch)
 void SetupOnDevicePlugCallback(TOnPlug cb) { onPlug = cb; start_watcher(); }
 void SetupOnDocumentCallback(TOnDocument cb) { onDocument = cb; start_watcher(); }
 void SetupOnDocumentRemoveCallback(TOnSignal cb) { onRemove = cb; start_watcher(); }
@@ -1447,15 +1447,15 @@ static volatile int unloading;
 static void *watch(void *arg)
 {
     int called = 0;
+    pthread_detach(pthread_self());
     for (;;) {
         int p, doc, found;
         usleep(10000);
         pthread_mutex_lock(&lock);
-        if (unloading || (!HANDLERS && (called || !connected))) {
-            watching = 0;
+        if (unloading || called || (!onPlug && !connected)) {
+            /* after a call a fresh thread goes on from what this one has seen */
+            watching = !unloading && (onPlug || connected) && pthread_create(&watcher, NULL, watch, NULL) == 0;
             pthread_mutex_unlock(&lock);
-            if (!unloading)
-                start_watcher();
             return NULL;
         }
         pthread_mutex_unlock(&lock);
@@ -1497,13 +1497,10 @@ static void *watch(void *arg)
 static void start_watcher(void)
 {
     pthread_mutex_lock(&lock);
-    if (!watching && !unloading && (HANDLERS || connected)) {
+    if (!watching && !unloading && (onPlug || connected)) {
         plugged = stub_plugged(DEV);
         seenDocument = page_present();
-        if (pthread_create(&watcher, NULL, watch, NULL) == 0) {
-            pthread_detach(watcher);
-            watching = 1;
-        }
+        watching = pthread_create(&watcher, NULL, watch, NULL) == 0;
     }
     pthread_mutex_unlock(&lock);
 }
