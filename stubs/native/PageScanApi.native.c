@@ -9,7 +9,8 @@
      STUB_MSR         file: the tracks of a card swiped through the magnetic stripe reader
      STUB_TOUCH       "x,y" (0..1): a finger on the display (unset: lifted)
      STUB_BATTERY     battery charge level in percent (unset: 100)
-   Firmware version, configuration, clock and RFID mode are kept with stub_state_set("pagescan"). */
+   Firmware and boot loader versions, configuration, clock and RFID mode are kept with
+   stub_state_set("pagescan"). */
 #define _GNU_SOURCE
 #include "common.h"
 #include <pthread.h>
@@ -492,16 +493,18 @@ int GetPropertyDouble(uint32_t key, double *value)
 static int update(const unsigned char *data, size_t size, const char *what, char *version, size_t n,
                   const char *stateKey, const char *function)
 {
-    char v[32];
+    char v[32], message[64];
+    const char *key = version == bootVersion ? "BootloaderVersion" : "FirmwareVersion";
     if (!connected)
         return fail(NOT_CONNECTED, function, "device not connected");
-    if (!data || size == 0 || !stub_find_value(data, (long)size, "FirmwareVersion", v, sizeof(v)))
-        return fail(INVALID_ARGUMENT, function, "no FirmwareVersion in the update file");
+    snprintf(message, sizeof(message), "no %s in the update file", key);
+    if (!data || size == 0 || !stub_find_value(data, (long)size, key, v, sizeof(v)))
+        return fail(INVALID_ARGUMENT, function, message);
     snprintf(version, n, "%s", v);
     stub_state_set(DEV, stateKey, v);
     if (version == fwVersion) {
-        if (!stub_find_value(data, (long)size, "FirmwareDate", fwDate, sizeof(fwDate))) fwDate[0] = 0;
-        if (!stub_find_value(data, (long)size, "FirmwareTime", fwTime, sizeof(fwTime))) fwTime[0] = 0;
+        if (!stub_find_value(data, (long)size, "CompileDate", fwDate, sizeof(fwDate))) fwDate[0] = 0;
+        if (!stub_find_value(data, (long)size, "CompileTime", fwTime, sizeof(fwTime))) fwTime[0] = 0;
         stub_state_set(DEV, "fwdate", fwDate);
         stub_state_set(DEV, "fwtime", fwTime);
     }

@@ -109,7 +109,7 @@ namespace DeviceUpdater.Tests
         [Fact]
         public void T5_SetFirmwareUpdatesAndReconnectShowsTheNewVersion()
         {
-            string firmware = Write("PENTA_2_6.ldr", ":020000040000FA\r\nFirmwareVersion=2.6\r\nFirmwareDate=2024-05-06\r\nFirmwareTime=12:34:56\r\n");
+            string firmware = Write("PENTA_2_6.ldr", ":020000040000FA\r\nFirmwareVersion=2.6\r\nCompileDate=2024-05-06\r\nCompileTime=12:34:56\r\n");
             Assert.True(program.WaitForFinished(h => program.Controller.FirmwareUpdateFinished += h, () => program.Choose("btnDeviceSetFw_Click", firmware)));
             ProgramHost.WaitFor(() => program.Messages.Contains("Firmware updated: Device firmware successfully updated!"));
             Reconnect();
@@ -125,9 +125,10 @@ namespace DeviceUpdater.Tests
             AdminMode(true);
             Assert.True(program.OnUi(() => program.Field<Button>("btnDeviceSetBootloader").Enabled));
 
-            string bootloader = Write("PENTA_BOOT_3_0.ldr", ":020000040000FA\r\nFirmwareVersion=3.0\r\n");
+            string bootloader = Write("PENTA_BOOT_1_4.ldr", ":020000040000FA\r\nBootloaderVersion=1.4\r\n");
             Assert.True(program.WaitForFinished(h => program.Controller.BootloaderUpdateFinished += h, () => program.Choose("btnDeviceSetBootloader_Click", bootloader)));
             ProgramHost.WaitFor(() => program.Messages.Contains("Bootloader updated: Device bootloader successfully updated!"));
+            Assert.Contains("bootversion=1.4", File.ReadAllLines(Path.Combine(folder, "pagescan.state")));
             AdminMode(false);
             Reconnect();
             Assert.Equal("2.6", program.Text("txtDeviceFwVersion"));   // the boot code was updated, not the firmware

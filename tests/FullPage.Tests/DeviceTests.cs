@@ -36,7 +36,7 @@ namespace FullPage.Tests
             Assert.Equal(5, info.Number);
             Api.UpdateDevice(DeviceUpdateType.Firmware, Encoding.ASCII.GetBytes("FirmwareVersion=2.6"));
             Api.UpdateDevice(DeviceUpdateType.Configuration, Encoding.ASCII.GetBytes("FirmwareVersion=7.1"));
-            Api.UpdateDevice(DeviceUpdateType.Bootloader, Encoding.ASCII.GetBytes("FirmwareVersion=1.2"));
+            Api.UpdateDevice(DeviceUpdateType.Bootloader, Encoding.ASCII.GetBytes("BootloaderVersion=1.2"));
             Assert.Equal("2.6.0.0", Api.GetProperty(PropertyKey.DeviceFirmwareVersionString));
             Assert.Throws<PsaException>(() => Api.UpdateFirmware(Encoding.ASCII.GetBytes(":00000001FF")));
 
