@@ -9,7 +9,8 @@
      STUB_MSR         file: the tracks of a card swiped through the magnetic stripe reader
      STUB_TOUCH       "x,y" (0..1): a finger on the display (unset: lifted)
      STUB_BATTERY     battery charge level in percent (unset: 100)
-   Firmware version, configuration, clock and RFID mode are kept with stub_state_set("pagescan"). */
+   Firmware and boot loader versions, configuration, clock and RFID mode are kept with
+   stub_state_set("pagescan"). */
 #define _GNU_SOURCE
 #include "common.h"
 #include <pthread.h>
@@ -492,16 +493,18 @@ int GetPropertyDouble(uint32_t key, double *value)
 static int update(const unsigned char *data, size_t size, const char *what, char *version, size_t n,
                   const char *stateKey, const char *function)
 {
-    char v[32];
+    char v[32], message[64];
+    const char *key = version == bootVersion ? "BootloaderVersion" : "FirmwareVersion";
     if (!connected)
         return fail(NOT_CONNECTED, function, "device not connected");
-    if (!data || size == 0 || !stub_find_value(data, (long)size, "FirmwareVersion", v, sizeof(v)))
-        return fail(INVALID_ARGUMENT, function, "no FirmwareVersion in the update file");
+    snprintf(message, sizeof(message), "no %s in the update file", key);
+    if (!data || size == 0 || !stub_find_value(data, (long)size, key, v, sizeof(v)))
+        return fail(INVALID_ARGUMENT, function, message);
     snprintf(version, n, "%s", v);
     stub_state_set(DEV, stateKey, v);
     if (version == fwVersion) {
-        if (!stub_find_value(data, (long)size, "FirmwareDate", fwDate, sizeof(fwDate))) fwDate[0] = 0;
-        if (!stub_find_value(data, (long)size, "FirmwareTime", fwTime, sizeof(fwTime))) fwTime[0] = 0;
+        if (!stub_find_value(data, (long)size, "CompileDate", fwDate, sizeof(fwDate))) fwDate[0] = 0;
+        if (!stub_find_value(data, (long)size, "CompileTime", fwTime, sizeof(fwTime))) fwTime[0] = 0;
         stub_state_set(DEV, "fwdate", fwDate);
         stub_state_set(DEV, "fwtime", fwTime);
     }
@@ -910,6 +913,16 @@ static void encode_png(void)
     free(z);
 }
 
+static void encode_jpeg(int quality)
+{
+    unsigned char *out;
+    unsigned long n;
+    stub_jpeg_encode(prepared, prepW, prepH, prepW * 3, JCS_RGB, quality, &out, &n);
+    free(encoded);
+    encoded = out;
+    encodedSize = n;
+}
+
 static int copy_out(void *buffer, size_t size, const void *data, size_t n, const char *function)
 {
     if (!data)
@@ -942,10 +955,15 @@ ENCODED(PreparePngImage, CLIP_NONE, encode_png(), short level,)
 ENCODED(PreparePngClippedDocumentImage, CLIP_DOC, encode_png(), short level,)
 ENCODED(PreparePngFacialImage, CLIP_FACE, encode_png(), short level,)
 ENCODED(PreparePngClippedMrzImage, CLIP_MRZ, encode_png(), short level,)
+ENCODED(PrepareJpegImage, CLIP_NONE, encode_jpeg(quality), short quality,)
+ENCODED(PrepareJpegClippedDocumentImage, CLIP_DOC, encode_jpeg(quality), short quality,)
+ENCODED(PrepareJpegFacialImage, CLIP_FACE, encode_jpeg(quality), short quality,)
+ENCODED(PrepareJpegClippedMrzImage, CLIP_MRZ, encode_jpeg(quality), short quality,)
 
 int GetRawImage(void *buffer, size_t size) { return copy_out(buffer, size, prepared, preparedSize, __func__); }
 int GetBmpImage(void *buffer, size_t size) { return copy_out(buffer, size, encoded, encodedSize, __func__); }
 int GetPngImage(void *buffer, size_t size) { return copy_out(buffer, size, encoded, encodedSize, __func__); }
+int GetJpegImage(void *buffer, size_t size) { return copy_out(buffer, size, encoded, encodedSize, __func__); }
 
 int GetClippedDocumentShape(int *shape)
 {
@@ -1358,10 +1376,14 @@ int LicenseRetrieveSize(const char *serial, int *size) { *size = 0; return fail(
 int LicenseRetrieve(const char *serial, char *buffer, int size) { return fail(FAIL, __func__, "no licence stored"); }
 int LicenseRemove(const char *serial) { return fail(FAIL, __func__, "no licence stored"); }
 int LicenseExists(const char *serial, int *exists) { *exists = 0; return OK; }
+int LicenseGetCount(int *count) { *count = 0; return OK; }
+int LicenseGetGuidSize(int index, int *size) { *size = 0; return fail(INVALID_ARGUMENT, __func__, "no licence at this index"); }
+int LicenseGetGuid(int index, char *buffer, int size) { return fail(INVALID_ARGUMENT, __func__, "no licence at this index"); }
 
-/* ---- events: while connected or while a handler is set, a watcher thread looks at what the
-   device sees and raises the events on each change. A thread that called a handler is ended
-   when the last handler is removed (a fresh one goes on), so that Mono can unload its domains. */
+/* ---- events: while connected or while a plug handler is set, a watcher thread looks at what the
+   device sees and raises the events on each change. A thread that called a handler ends (a fresh
+   one goes on): Mono waits at exit for each thread that has run managed code, and unloads its
+   domains only without them. */
 typedef void (*TOnPlug)(unsigned char plugged);
 typedef void (*TOnDocument)(int *mode);
 typedef void (*TOnSignal)(void);
@@ -1373,7 +1395,6 @@ static TOnTouch onTouch;
 static int plugged;
 static float touchX, touchY;
 
-#define HANDLERS (onPlug || onDocument || onRemove || onOcr || onBarcode || onMsr || onTouch)
 void SetupOnDevicePlugCallback(TOnPlug cb) { onPlug = cb; start_watcher(); }
 void SetupOnDocumentCallback(TOnDocument cb) { onDocument = cb; start_watcher(); }
 void SetupOnDocumentRemoveCallback(TOnSignal cb) { onRemove = cb; start_watcher(); }
@@ -1429,15 +1450,15 @@ static volatile int unloading;
 static void *watch(void *arg)
 {
     int called = 0;
+    pthread_detach(pthread_self());
     for (;;) {
         int p, doc, found;
         usleep(10000);
         pthread_mutex_lock(&lock);
-        if (unloading || (!HANDLERS && (called || !connected))) {
-            watching = 0;
+        if (unloading || called || (!onPlug && !connected)) {
+            /* after a call a fresh thread goes on from what this one has seen */
+            watching = !unloading && (onPlug || connected) && pthread_create(&watcher, NULL, watch, NULL) == 0;
             pthread_mutex_unlock(&lock);
-            if (!unloading)
-                start_watcher();
             return NULL;
         }
         pthread_mutex_unlock(&lock);
@@ -1479,13 +1500,10 @@ static void *watch(void *arg)
 static void start_watcher(void)
 {
     pthread_mutex_lock(&lock);
-    if (!watching && !unloading && (HANDLERS || connected)) {
+    if (!watching && !unloading && (onPlug || connected)) {
         plugged = stub_plugged(DEV);
         seenDocument = page_present();
-        if (pthread_create(&watcher, NULL, watch, NULL) == 0) {
-            pthread_detach(watcher);
-            watching = 1;
-        }
+        watching = pthread_create(&watcher, NULL, watch, NULL) == 0;
     }
     pthread_mutex_unlock(&lock);
 }
