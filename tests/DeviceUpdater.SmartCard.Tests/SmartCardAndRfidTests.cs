@@ -50,11 +50,17 @@ namespace DeviceUpdater.Tests
             get { return Path.Combine(program.Dir, "rfid.log"); }
         }
 
-        /// <summary>The program started with the Icon scanner plugged, connected to it.</summary>
-        private ProgramHost IconConnected()
+        private string ScannerState
         {
-            ProgramHost host = program.Host("icon");
-            Assert.Equal(CalrefenDeviceTypes.IconDevice, host.Controller.Device.DeviceType);
+            get { return File.ReadAllText(Path.Combine(program.Dir, "pagescan.state")); }
+        }
+
+        /// <summary>The program started with the page scanner plugged, connected to it.</summary>
+        private ProgramHost ScannerConnected()
+        {
+            ProgramHost host = program.Host("pagescan");
+            ProgramHost.WaitFor(() => host.Controller.Device != null && host.Controller.Device.Connected);
+            Assert.Equal(CalrefenDeviceTypes.PageScanDevice, host.Controller.Device.DeviceType);
             Assert.True(host.Controller.Device.HasRfidReader);
             File.Delete(RfidLog);
             return host;
@@ -114,19 +120,19 @@ namespace DeviceUpdater.Tests
         [Fact]
         public void B_RfidConfigFromAFileReachesTheScannersReader()
         {
-            ProgramHost host = IconConnected();
+            ProgramHost host = ScannerConnected();
             string file = Path.Combine(program.Dir, "rfid.xml");
             File.WriteAllText(file, "<RfidConfig><Apdus><Apdu><Name>Baud rate</Name><CommandBytes>FF7001020106</CommandBytes></Apdu>"
                 + "<Apdu><Name>Field strength</Name><CommandBytes>ff70010401c8</CommandBytes></Apdu></Apdus></RfidConfig>");
             Assert.True(host.WaitForFinished(h => host.Controller.RfidConfigUpdateFinished += h, () => host.Choose("btnRfidSetConfig_Click", file)));
-            Assert.Equal(new[] { "FF7001020106", "FF70010401C8" }, File.ReadAllLines(RfidLog));
             ProgramHost.WaitFor(() => host.Messages.Any(m => m.Contains("Device RFID config successfully updated!")));
+            Assert.Contains("RfidApdu1=FF7001020106\nRfidApdu2=FF70010401C8\nRfidApdus=2\n", ScannerState);
         }
 
         [Fact]
-        public void C_RfidConfigFileNotMatchingTheSchemaIsRefused()
+        public void C_RfidConfigFileNotMatchingTheSchemaOrWithAMalformedApduIsRefused()
         {
-            ProgramHost host = IconConnected();
+            ProgramHost host = ScannerConnected();
             string file = Path.Combine(program.Dir, "rfid-invalid.xml");
             File.WriteAllText(file, "<RfidConfig><Apdus><Apdu><Name>Odd</Name><CommandBytes>FF700</CommandBytes></Apdu></Apdus></RfidConfig>");
             host.Choose("btnRfidSetConfig_Click", file);
@@ -136,13 +142,19 @@ namespace DeviceUpdater.Tests
             Exception refused = Assert.ThrowsAny<Exception>(() => host.Controller.SetRfidConfig(file + ".dup.xml"));
             Assert.Equal("XML file is not valid!", refused.Message);
             Assert.False(File.Exists(RfidLog));
+
+            // the schema lets an APDU through whose Lc (02) does not agree with its data: the reader refuses it
+            File.WriteAllText(file = Path.Combine(program.Dir, "rfid-malformed.xml"), "<RfidConfig><Apdus><Apdu><Name>Odd</Name><CommandBytes>FF7001020206</CommandBytes></Apdu></Apdus></RfidConfig>");
+            Assert.False(host.WaitForFinished(h => host.Controller.RfidConfigUpdateFinished += h, () => host.Choose("btnRfidSetConfig_Click", file)));
+            ProgramHost.WaitFor(() => host.Messages.Contains("RFID config update failed: Device RFID config update failed!"));
+            Assert.Contains("RfidApdus=2\n", ScannerState);
         }
 
         [Fact]
         public void D_RfidResetSendsTheFactoryConfigOfTheScanner()
         {
-            ProgramHost host = IconConnected();
-            Assert.Equal("ICON-2000", host.Text("txtDeviceProdId"));
+            ProgramHost host = ScannerConnected();
+            Assert.Equal("PENTA-4", host.Text("txtDeviceProdId"));
             Assert.True(host.WaitForFinished(h => host.Controller.RfidConfigUpdateFinished += h, () => host.Click("btnRfidResetConfig_Click")));
             Assert.Contains(host.Messages, m => m.Contains("The RFID configuration will be reset to factory defaults."));
             Assert.Equal(new[] { "FF70000000" }, File.ReadAllLines(RfidLog));
@@ -151,8 +163,8 @@ namespace DeviceUpdater.Tests
         [Fact]
         public void E_SmartCardReaderConnectsAndShowsItsInfo()
         {
-            // the user disconnects the Icon scanner, plugs the reader instead and connects again
-            ProgramHost host = program.Host("icon");
+            // the user disconnects the page scanner, plugs the reader instead and connects again
+            ProgramHost host = program.Host("pagescan");
             host.Click("tsmiConnection_Click");
             Assert.Null(host.Controller.Device);
             Environment.SetEnvironmentVariable("STUB_DEVICES", "scr");
