@@ -629,9 +629,6 @@ namespace Calrefen
                 if (this._raiseSnapshotEvent != null)
                     scannerEvents |= 8u;
 
-                if (this._raiseSnapshotCompletedEvent != null)
-                    scannerEvents |= 32u;
-
                 if (this.OnProgress != null)
                     scannerEvents |= 16u;
                 if (this._raiseProgressEvent != null)

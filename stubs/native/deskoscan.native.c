@@ -544,7 +544,7 @@ uint32_t DeviceSnapshotRequest(Handle *h)
         memcpy(e->data, image, size);
         ev_post(e);
     }
-    ev_post(ev_new(h, EV_SNAPDONE, EV_SNAPDONE));
+    ev_post(ev_new(h, EV_SNAPDONE, EV_SNAP));   /* under the snapshot filter bit */
     snprintf(message, sizeof(message), "snapshot taken: %d light(s), %dx%d px", lights, w, ht);
     stub_log(4, message);
     pthread_mutex_unlock(&mu);
