@@ -1,5 +1,7 @@
 /* Stand-in for the scanner's native library deskoscan.native.dll: simulates one Icon
    scanner ("icon" in STUB_DEVICES) with its state in this process. Not the maker's code.
+   A device object is handed out whether or not the scanner is plugged; unplugged, it stays
+   in the state Unplugged.
    Settings: STUB_SCAN_IMAGE  image file (BMP/PNG) the scanner "sees" on a snapshot and as
                               calibration target (calibration needs a 24/32-bit BMP);
              STUB_SCAN_MRZ    text file: a document lies on the scanner while it exists, its
@@ -310,13 +312,11 @@ void *NewDevice(const char *identifier)
     pthread_mutex_lock(&mu);
     load();
     refresh_props();
-    if (!stub_plugged(DEV))
-        fail(RES_DEVICE_NOT_GOOD, "no Icon scanner plugged");
-    else if (identifier && strcmp(identifier, sc.props.v[dfind(&sc.props, "Device.SerialNumber")]))
+    if (identifier && strcmp(identifier, sc.props.v[dfind(&sc.props, "Device.SerialNumber")]))
         fail(RES_INVALID, "no scanner with this identifier");
     else {
         h = calloc(1, sizeof(Handle));
-        h->tag = T_DEVICE; h->live = 1; h->state = ST_CLOSED; h->format = 1;
+        h->tag = T_DEVICE; h->live = 1; h->state = stub_plugged(DEV) ? ST_CLOSED : ST_UNPLUGGED; h->format = 1;
         for (int l = 0; l < 3; l++) h->shutter[l] = 1.0;
         h->next = handles; handles = h;
         ok();

@@ -13,7 +13,14 @@ namespace DeviceUpdater.Tests
     {
         public class Started : IDisposable
         {
-            internal readonly ProgramHost Program = new ProgramHost("none");
+            internal static readonly string Log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceUpdater.log");
+            internal readonly ProgramHost Program = Start();
+
+            private static ProgramHost Start()
+            {
+                File.Delete(Log);   // the program's log of this start only
+                return new ProgramHost("none");
+            }
 
             public void Dispose()
             {
@@ -37,6 +44,8 @@ namespace DeviceUpdater.Tests
             Assert.Equal(CallMode.Normal, MainController.CallMode);
             Assert.Equal("No device", program.Status);
             Assert.Null(program.Controller.Device);
+            using (var log = new StreamReader(new FileStream(Started.Log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                Assert.DoesNotContain("Cannot create IconDevice", log.ReadToEnd());
         }
 
         [Fact]

@@ -38,17 +38,26 @@ namespace Scan.Tests
         }
 
         [Fact]
-        public void RefusesToCreateADeviceWhenNoneIsPlugged()
+        public void HandsOutADeviceWhenNoneIsPluggedThatReportsItselfUnplugged()
         {
             Environment.SetEnvironmentVariable("STUB_DEVICES", "pagescan");
+            var states = new List<CommState>();
             try
             {
-                Assert.Equal(Result.DeviceNotGood, Assert.Throws<ApiException>(() => new Device(null)).Result);
+                using (var device = new Device(null))
+                {
+                    device.RaiseStateEvent += (s, e) => states.Add(e.State);
+                    Assert.False(device.Plugged);
+                    device.Open();
+                    Scanner.Pump(() => states.Count == 1);
+                    Assert.Equal(CommState.Unplugged, device.State);
+                }
             }
             finally
             {
                 Environment.SetEnvironmentVariable("STUB_DEVICES", null);
             }
+            Assert.Equal(new[] { CommState.Unplugged }, states.ToArray());
         }
 
         [Fact]
