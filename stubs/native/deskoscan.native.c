@@ -1,9 +1,11 @@
 /* Stand-in for the scanner's native library deskoscan.native.dll: simulates one Icon
    scanner ("icon" in STUB_DEVICES) with its state in this process. Not the maker's code.
    A device object is handed out whether or not the scanner is plugged; unplugged, it stays
-   in the state Unplugged.
+   in the state Unplugged. The document is the box of the pixels that differ from the colour
+   in the image's corner, the face the same inside the document.
    Settings: STUB_SCAN_IMAGE  image file (BMP/PNG) the scanner "sees" on a snapshot and as
-                              calibration target (calibration needs a 24/32-bit BMP);
+                              calibration target (calibration and the clipped document and
+                              face, given as JPEG, need a 24/32-bit BMP);
              STUB_SCAN_MRZ    text file: a document lies on the scanner while it exists, its
                               text is the document's MRZ;
              STUB_STATE_DIR   firmware and EEPROM outlive the process in <dir>/icon.state. */
@@ -36,11 +38,11 @@ typedef struct Handle {
     struct Handle *next;
 } Handle;
 typedef struct Ev {
-    int tag, step, steps, w, h, ppm;
+    int tag, step, steps, w[3], h[3], ppm;      /* [clipping]: full pane, document, face */
     uint32_t type, mask, state, present, result, light;
     char text[512];
-    unsigned char *data;
-    long size;
+    unsigned char *data[3];
+    long size[3];
     Handle *dev;
     struct Ev *next;
 } Ev;
@@ -55,6 +57,10 @@ static __thread char lastMessage[256];
 static Handle *handles;
 static Ev *qHead, *qTail, *delivered[64];
 static int deliveredPos;
+static char imageLog[1024];                /* folder of the image log; empty: off */
+static unsigned char *clipped;             /* for Dev_GetClipDocument */
+static char *offline;                      /* for Dev_GeometryCalibrateOfflineGet */
+static int clippedSize;
 
 /* the scanner's own state */
 static struct {
@@ -70,6 +76,8 @@ static struct {
     Profile color[2][54];                  /* [memory|flash][res*18 + light*6 + col*3 + cfg] */
     char *geometry[2];
     int prepared;                          /* colour profile prepared for Dev_ColorMemoryToRgb24Get */
+    unsigned char *jpeg;                   /* prepared for Dev_ColorFlashToJpegGet */
+    unsigned long jpegSize;
 } sc;
 
 static void stub_log(uint32_t level, const char *message)
@@ -166,7 +174,7 @@ static Ev *ev_new(Handle *h, uint32_t type, uint32_t mask)
     return e;
 }
 
-static void ev_free(Ev *e) { if (e) { free(e->data); free(e); } }
+static void ev_free(Ev *e) { if (e) { for (int c = 0; c < 3; c++) free(e->data[c]); free(e); } }
 
 static void ev_post(Ev *e)
 {
@@ -260,27 +268,30 @@ uint32_t EventArgsGetScanResult(Ev *e) { return e ? e->result : RES_FAIL; }
 uint32_t EventArgsGetScanLight(Ev *e) { return e ? e->light : 0; }
 uint32_t EventArgsGetScanFormat(Ev *e) { return e ? e->light : 0; }
 void EventArgsGetScanResolution(Ev *e, int *x, int *y) { *x = *y = e ? e->ppm : 0; }
-void EventArgsGetScanDimensions(Ev *e, int *w, int *h) { *w = e ? e->w : 0; *h = e ? e->h : 0; }
-void EventArgsGetClippedScanDimensions(Ev *e, uint32_t clip, int *w, int *h) { *w = e && !clip ? e->w : 0; *h = e && !clip ? e->h : 0; }
+static int has(Ev *e, uint32_t clip) { return e && clip < 3 && e->data[clip]; }
+void EventArgsGetScanDimensions(Ev *e, int *w, int *h) { *w = e ? e->w[0] : 0; *h = e ? e->h[0] : 0; }
+void EventArgsGetClippedScanDimensions(Ev *e, uint32_t clip, int *w, int *h) { *w = has(e, clip) ? e->w[clip] : 0; *h = has(e, clip) ? e->h[clip] : 0; }
 void EventArgsGetClippedScanMillimeters(Ev *e, uint32_t clip, double *w, double *h)
 {
-    *w = e && !clip && e->ppm ? e->w * 1000.0 / e->ppm : 0;
-    *h = e && !clip && e->ppm ? e->h * 1000.0 / e->ppm : 0;
+    *w = has(e, clip) && e->ppm ? e->w[clip] * 1000.0 / e->ppm : 0;
+    *h = has(e, clip) && e->ppm ? e->h[clip] * 1000.0 / e->ppm : 0;
 }
-uint32_t EventArgsGetClippedScanShape(Ev *e, uint32_t clip) { return 0; }   /* the stand-in finds no clipping */
-int EventArgsGetClippedScanDataSize(Ev *e, uint32_t clip) { return e && !clip ? (int)e->size : 0; }
+uint32_t EventArgsGetClippedScanShape(Ev *e, uint32_t clip) { return clip && has(e, clip) ? 9999 : 0; }   /* the stand-in tells no ID format */
+int EventArgsGetClippedScanDataSize(Ev *e, uint32_t clip) { return has(e, clip) ? (int)e->size[clip] : 0; }
 uint32_t EventArgsGetClippedScanData(Ev *e, uint32_t clip, void *data, int size)
 {
-    if (!e || clip || size < e->size) return fail(RES_INVALID, "no such image or buffer too small");
-    memcpy(data, e->data, e->size);
+    if (!has(e, clip) || size < e->size[clip]) return fail(RES_INVALID, "no such image or buffer too small");
+    memcpy(data, e->data[clip], e->size[clip]);
     return ok();
 }
-uint32_t EventArgsGetScanDocumentIsClipped(Ev *e) { return 0; }
+uint32_t EventArgsGetScanDocumentIsClipped(Ev *e) { return has(e, 1); }
 double EventArgsGetScanMotion(Ev *e) { return 0.0; }
 uint32_t EventArgsGetScanUvReaction(Ev *e) { return 0; }
 uint32_t EventArgsGetScanUvReactionForTest(Ev *e, uint32_t test) { return 0; }
 int EventArgsGetScanHasInfraredInk(Ev *e) { return 0; }
-int EventArgsGetBarcodesCount(Ev *e) { return 0; }
+int EventArgsGetBarcodesCount(Ev *e) { return 0; }   /* the stand-in reads no barcodes */
+int EventArgsGetBarcodeSize(Ev *e, int index) { return 0; }
+void EventArgsGetBarcode(Ev *e, int index, unsigned char *data, int size) { fail(RES_INVALID, "no such barcode"); }
 
 /* ---- objects and devices ---- */
 void ObjectFree(void *obj)
@@ -487,6 +498,62 @@ static void image_size(const unsigned char *d, long n, int *w, int *h)
     else if (n > 24 && !memcmp(d, "\x89PNG", 4)) *w = rd32be(d + 16), *h = rd32be(d + 20);
 }
 
+static unsigned char *bmp_rgb(const unsigned char *d, long n, int *w, int *h)   /* 24/32-bit BMP to RGB; else NULL */
+{
+    unsigned char *rgb = NULL;
+    if (d && n > 54 && d[0] == 'B' && d[1] == 'M') {
+        int off = rd32(d + 10), bpp = d[28], height = rd32(d + 22), stride;
+        *w = rd32(d + 18); *h = abs(height);
+        stride = (*w * (bpp / 8) + 3) & ~3;
+        if ((bpp == 24 || bpp == 32) && *w > 0 && off + (long)stride * *h <= n) {
+            rgb = malloc((size_t)*w * *h * 3);
+            for (int y = 0; y < *h; y++)
+                for (int x = 0; x < *w; x++) {
+                    const unsigned char *s = d + off + (long)(height > 0 ? *h - 1 - y : y) * stride + x * (bpp / 8);
+                    unsigned char *t = rgb + ((long)y * *w + x) * 3;
+                    t[0] = s[2]; t[1] = s[1]; t[2] = s[0];
+                }
+        }
+    }
+    return rgb;
+}
+
+/* box = left, top, right, bottom (exclusive) of the pixels in x0..x1, y0..y1 that differ from the colour at x0, y0 */
+static int find_box(const unsigned char *rgb, int w, int x0, int y0, int x1, int y1, int box[4])
+{
+    const unsigned char *bg = rgb + ((long)y0 * w + x0) * 3;
+    box[0] = x1; box[1] = y1; box[2] = x0; box[3] = y0;
+    for (int y = y0; y < y1; y++)
+        for (int x = x0; x < x1; x++) {
+            const unsigned char *p = rgb + ((long)y * w + x) * 3;
+            if (abs(p[0] - bg[0]) + abs(p[1] - bg[1]) + abs(p[2] - bg[2]) > 48) {
+                if (x < box[0]) box[0] = x;
+                if (x >= box[2]) box[2] = x + 1;
+                if (y < box[1]) box[1] = y;
+                if (y >= box[3]) box[3] = y + 1;
+            }
+        }
+    return box[2] > box[0];
+}
+static unsigned char *crop(const unsigned char *rgb, int w, const int box[4])
+{
+    int cw = box[2] - box[0];
+    unsigned char *out = malloc((size_t)cw * (box[3] - box[1]) * 3);
+    for (int y = box[1]; y < box[3]; y++)
+        memcpy(out + (long)(y - box[1]) * cw * 3, rgb + ((long)y * w + box[0]) * 3, (size_t)cw * 3);
+    return out;
+}
+static void clip_event(Ev *e, int clip, const unsigned char *rgb, int w, const int box[4])
+{
+    unsigned char *part = crop(rgb, w, box);
+    unsigned long n;
+    e->w[clip] = box[2] - box[0]; e->h[clip] = box[3] - box[1];
+    stub_jpeg_encode(part, e->w[clip], e->h[clip], e->w[clip] * 3, JCS_RGB, 90, &e->data[clip], &n);
+    e->size[clip] = n;
+    free(part);
+}
+static int image_ok(const void *rgb, int w, int h) { return rgb && w > 0 && h > 0 ? 1 : (int)fail(RES_INVALID, "invalid image"); }
+
 static int light_ok(uint32_t light) { return light < 3 ? 1 : (int)fail(RES_INVALID, "no such light"); }
 uint32_t DeviceSnapshotReset(Handle *h)
 {
@@ -525,31 +592,89 @@ uint32_t Dev_SnapshotSetLightPositions(Handle *h, int light, uint32_t positions)
 
 uint32_t DeviceSnapshotRequest(Handle *h)
 {
+    static const char *lightNames[3] = { "infrared", "visible", "ultraviolet" };
+    static int logged;
     long size;
-    unsigned char *image;
-    int w, ht, lights = 0;
-    char message[160];
+    unsigned char *image, *rgb;
+    int w, ht, lights = 0, doc[4], face[4], found;
+    char message[160], path[1100];
+    FILE *f;
     if (!good(h)) return 0;
     for (int l = 0; l < 3; l++) lights += h->light[l];
     if (!lights) return fail(RES_INVALID, "no light enabled");
     if (!(image = stub_read_file(getenv("STUB_SCAN_IMAGE"), &size)))
         return fail(RES_FAIL, "no image: STUB_SCAN_IMAGE names no readable file");
     image_size(image, size, &w, &ht);
+    rgb = bmp_rgb(image, size, &w, &ht);
+    found = rgb && find_box(rgb, w, 0, 0, w, ht, doc);
     pthread_mutex_lock(&mu);
     for (int l = 0; l < 3; l++) {
         if (!h->light[l]) continue;
         Ev *e = ev_new(h, EV_SNAP, EV_SNAP);
-        e->light = l; e->w = w; e->h = ht; e->ppm = PPM_FULL >> h->scale; e->size = size;
-        e->data = malloc(size);
-        memcpy(e->data, image, size);
+        e->light = l; e->w[0] = w; e->h[0] = ht; e->ppm = PPM_FULL >> h->scale; e->size[0] = size;
+        e->data[0] = malloc(size);
+        memcpy(e->data[0], image, size);
+        if (found && (h->flags[l] & 2)) clip_event(e, 1, rgb, w, doc);             /* ScanFlags.DocumentClipping */
+        if (found && (h->flags[l] & 16) && find_box(rgb, w, doc[0], doc[1], doc[2], doc[3], face))
+            clip_event(e, 2, rgb, w, face);                                          /* ScanFlags.FaceClipping */
+        if (*imageLog) {
+            snprintf(path, sizeof(path), "%s/snapshot-%d-%s.%s", imageLog, ++logged, lightNames[l], image[0] == 'B' ? "bmp" : "png");
+            if ((f = fopen(path, "wb"))) fwrite(image, 1, size, f), fclose(f);
+        }
         ev_post(e);
     }
     ev_post(ev_new(h, EV_SNAPDONE, EV_SNAP));   /* under the snapshot filter bit */
     snprintf(message, sizeof(message), "snapshot taken: %d light(s), %dx%d px", lights, w, ht);
     stub_log(4, message);
     pthread_mutex_unlock(&mu);
+    free(rgb);
     free(image);
     return ok();
+}
+
+uint32_t Dev_ImageLogEnable(const char *folder)
+{
+    if (!folder || access(folder, W_OK)) return fail(RES_INVALID, "image log: no writable folder");
+    snprintf(imageLog, sizeof(imageLog), "%s", folder);
+    return ok();
+}
+uint32_t Dev_ImageLogDisable(void) { imageLog[0] = 0; return ok(); }
+
+/* clipping and OCR on an image of the PC (RGB, 3 bytes a pixel) */
+uint32_t Dev_FindClipDocument(const unsigned char *rgb, int w, int h, int ppmx, int ppmy, int subsampling, uint32_t inverted)
+{
+    int box[4];
+    if (!image_ok(rgb, w, h)) return 0;
+    return find_box(rgb, w, 0, 0, w, h, box) ? ok() : fail(RES_FAIL, "no document found");
+}
+uint32_t Dev_PerformClipDocument(const unsigned char *rgb, int w, int h, int *cw, int *ch, int *size)
+{
+    int box[4];
+    *cw = *ch = *size = 0;
+    if (!image_ok(rgb, w, h)) return 0;
+    free(clipped);
+    clipped = NULL;
+    if (find_box(rgb, w, 0, 0, w, h, box)) {
+        clipped = crop(rgb, w, box);
+        *cw = box[2] - box[0]; *ch = box[3] - box[1]; *size = *cw * *ch * 3;
+    }
+    clippedSize = *size;
+    return ok();
+}
+static uint32_t get_prepared(const void *data, unsigned long n, void *buf, unsigned long size)
+{
+    if (!data || size < n) return fail(RES_INVALID, "nothing prepared or buffer too small");
+    memcpy(buf, data, n);
+    return ok();
+}
+uint32_t Dev_GetClipDocument(void *buf, int size) { return get_prepared(clipped, clippedSize, buf, size); }
+uint32_t Dev_OcrOnMrz(const unsigned char *rgb, int w, int h, int ppmx, int ppmy, int subsampling, uint32_t inverted, char *out, int outSize, int *angle)
+{
+    int box[4];
+    *angle = 0;
+    if (!image_ok(rgb, w, h) || !out || outSize <= 0) return fail(RES_INVALID, "invalid image or buffer");
+    if (!find_box(rgb, w, 0, 0, w, h, box)) return fail(RES_FAIL, "no document in the image");
+    return read_mrz(out, outSize) ? ok() : fail(RES_FAIL, "no MRZ: no document lies on the scanner");
 }
 
 uint32_t DeviceRequestMrz(Handle *h)
@@ -762,21 +887,7 @@ uint32_t Dev_FlashFileIndexSetData(Handle *h, const char *name, unsigned char *d
 static unsigned char *target_rgb(int *w, int *h)   /* the calibration target: STUB_SCAN_IMAGE as BMP */
 {
     long n;
-    unsigned char *d = stub_read_file(getenv("STUB_SCAN_IMAGE"), &n), *rgb = NULL;
-    if (d && n > 54 && d[0] == 'B' && d[1] == 'M') {
-        int off = rd32(d + 10), bpp = d[28], height = rd32(d + 22), stride;
-        *w = rd32(d + 18); *h = abs(height);
-        stride = (*w * (bpp / 8) + 3) & ~3;
-        if ((bpp == 24 || bpp == 32) && *w > 0 && off + (long)stride * *h <= n) {
-            rgb = malloc((size_t)*w * *h * 3);
-            for (int y = 0; y < *h; y++)
-                for (int x = 0; x < *w; x++) {
-                    unsigned char *s = d + off + (long)(height > 0 ? *h - 1 - y : y) * stride + x * (bpp / 8);
-                    unsigned char *t = rgb + ((long)y * *w + x) * 3;
-                    t[0] = s[2]; t[1] = s[1]; t[2] = s[0];
-                }
-        }
-    }
+    unsigned char *d = stub_read_file(getenv("STUB_SCAN_IMAGE"), &n), *rgb = bmp_rgb(d, n, w, h);
     free(d);
     if (!rgb) fail(RES_FAIL, "no calibration target: STUB_SCAN_IMAGE names no 24/32-bit BMP");
     return rgb;
@@ -906,10 +1017,17 @@ uint32_t Dev_ColorClearInMemory(Handle *h, int res, int light, int col, int cfg)
 }
 uint32_t Dev_ColorFlashToJpegPrepare(Handle *h, uint32_t *size, int res, int light, int col, int cfg, unsigned char newFormat)
 {
+    int i = color_index(res, light, col, cfg);
+    Profile *p;
     *size = 0;
-    return fail(RES_NOT_IMPLEMENTED, "the stand-in keeps colour profiles as RGB only, not as JPEG");
+    if (!good(h) || i < 0) return 0;
+    if (!(p = &sc.color[1][i])->rgb) return fail(RES_FAIL, "colour profile not in flash");
+    free(sc.jpeg);
+    stub_jpeg_encode(p->rgb, p->w, p->h, p->w * 3, JCS_RGB, 90, &sc.jpeg, &sc.jpegSize);
+    *size = sc.jpegSize;
+    return ok();
 }
-uint32_t Dev_ColorFlashToJpegGet(Handle *h, void *buf, uint32_t size) { return fail(RES_NOT_IMPLEMENTED, "the stand-in keeps colour profiles as RGB only, not as JPEG"); }
+uint32_t Dev_ColorFlashToJpegGet(Handle *h, void *buf, uint32_t size) { return good(h) ? get_prepared(sc.jpeg, sc.jpegSize, buf, size) : 0; }
 
 unsigned char Dev_GeometrySetCalibration(Handle *h, const char *text)
 {
@@ -945,13 +1063,44 @@ static unsigned char geometry_move(Handle *h, int toFlash)
 unsigned char Dev_GeometryMemoryToFlash(Handle *h, unsigned char newFormat) { return geometry_move(h, 1); }
 unsigned char Dev_GeometryFlashToMemory(Handle *h, unsigned char newFormat) { return geometry_move(h, 0); }
 
+/* the geometry calibration of a target of w x h pixels, online (the target is STUB_SCAN_IMAGE) or offline */
+static char *geometry_text(int w, int h)
+{
+    char text[256];
+    snprintf(text, sizeof(text), "TargetWidthPx=%d TargetHeightPx=%d PaneWidthMm=%d PaneHeightMm=%d",
+             w, h, w * 1000 / PPM_FULL, h * 1000 / PPM_FULL);
+    return strdup(text);
+}
+static unsigned char offline_done(char *text, uint32_t *size)
+{
+    free(offline);
+    offline = text;
+    *size = strlen(text) + 1;
+    return ok();
+}
+unsigned char Dev_GeometryCalibrateOfflinePrepare(const void *bgr, int w, int h, int stride, uint32_t *size, unsigned char newDevice)
+{
+    *size = 0;
+    return image_ok(bgr, w, h) ? offline_done(geometry_text(w, h), size) : 0;
+}
+unsigned char Dev_GeometryCalibrateOfflineFromText(const char *values, uint32_t *size)   /* "TargetWidthPx=.. TargetHeightPx=.." */
+{
+    char w[16] = "", h[16] = "";
+    long n = values ? (long)strlen(values) : 0;
+    *size = 0;
+    stub_find_value((const unsigned char *)values, n, "TargetWidthPx", w, sizeof(w));
+    stub_find_value((const unsigned char *)values, n, "TargetHeightPx", h, sizeof(h));
+    if (atoi(w) <= 0 || atoi(h) <= 0) return fail(RES_INVALID, "values: expected TargetWidthPx=<px> TargetHeightPx=<px>");
+    return offline_done(geometry_text(atoi(w), atoi(h)), size);
+}
+unsigned char Dev_GeometryCalibrateOfflineGet(char *buf, uint32_t size) { return get_prepared(offline, offline ? strlen(offline) + 1 : 0, buf, size); }
+
 /* CalibrationFlag bits: resolutions 0-2, lights 3-5, colours 6-7, flash 8, format 10, light configs 12-14 */
 static uint32_t calibrate(Handle *h, uint32_t flags, int what)
 {
     int w, ht, done = 0;
     unsigned char *rgb;
     long sum = 0;
-    char text[256];
     if (!good(h)) return 0;
     if (!(rgb = target_rgb(&w, &ht))) return 0;
     for (long i = 0; i < (long)w * ht * 3; i++) sum += rgb[i];
@@ -974,10 +1123,8 @@ static uint32_t calibrate(Handle *h, uint32_t flags, int what)
                 }
     }
     if (what == 2) {
-        snprintf(text, sizeof(text), "TargetWidthPx=%d TargetHeightPx=%d PaneWidthMm=%d PaneHeightMm=%d",
-                 w, ht, w * 1000 / PPM_FULL, ht * 1000 / PPM_FULL);
         free(sc.geometry[0]);
-        sc.geometry[0] = strdup(text);
+        sc.geometry[0] = geometry_text(w, ht);
         done++;
     }
     pthread_mutex_unlock(&mu);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -78,6 +79,82 @@ namespace Scan.Tests
                     device.GeometrySetCalibration("TargetWidthPx=1");
                     device.GeometryFlashToMemory(true);
                     Assert.Contains("TargetWidthPx=32", device.GeometryGetCalibration());
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("STUB_SCAN_IMAGE", null);
+                File.Delete(image);
+            }
+        }
+
+        [Fact]
+        public void FindsAndClipsTheDocumentOfAnImage()
+        {
+            using (var device = new DevDevice(null))
+            using (var card = Scanner.Card())
+            using (var glass = new Bitmap(60, 40))
+            {
+                Assert.True(device.FindDocumentClipping(card, Resolution.Full, false));
+                Assert.False(device.FindDocumentClipping(glass, Resolution.Full, false));
+                using (var document = device.ClipDocument(card, true))
+                {
+                    Assert.Equal(new Size(30, 20), document.Size);
+                    Assert.Equal(System.Drawing.Color.Red.ToArgb(), document.GetPixel(2, 3).ToArgb());
+                    Assert.Equal(System.Drawing.Color.Blue.ToArgb(), document.GetPixel(29, 19).ToArgb());
+                }
+                Assert.Null(device.ClipDocument(glass, true));
+            }
+        }
+
+        [Fact]
+        public void ReadsTheMrzOfTheDocumentInTheImage()
+        {
+            string document = Path.GetTempFileName();
+            File.WriteAllText(document, "I<UTOD231458907<<<<<<<<<<<<<<<\n7408122F1204159UTO<<<<<<<<<<<6\nERIKSSON<<ANNA<MARIA<<<<<<<<<<\n");
+            Environment.SetEnvironmentVariable("STUB_SCAN_MRZ", document);
+            try
+            {
+                using (var device = new DevDevice(null))
+                using (var card = Scanner.Card())
+                using (var glass = new Bitmap(60, 40))
+                {
+                    int angle;
+                    Assert.Equal(File.ReadAllText(document).TrimEnd(), device.OcrOnMrz(card, 1, false, out angle, 27500, 27500));
+                    Assert.Throws<Calrefen.Scan.Exception>(() => device.OcrOnMrz(glass, 1, false, out angle, 27500, 27500));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("STUB_SCAN_MRZ", null);
+                File.Delete(document);
+            }
+        }
+
+        [Fact]
+        public void CalibratesGeometryOfflineFromAnImageOrItsValues()
+        {
+            using (var card = Scanner.Card())
+                Assert.Equal("TargetWidthPx=60 TargetHeightPx=40 PaneWidthMm=2 PaneHeightMm=1", DevDevice.GeometryCalibrateOffline(card, true));
+            Assert.Contains("PaneWidthMm=100 PaneHeightMm=50", DevDevice.GeometryCalibrateOfflineText("TargetWidthPx=2750 TargetHeightPx=1375"));
+            Assert.Throws<Calrefen.Scan.Exception>(() => DevDevice.GeometryCalibrateOfflineText("PaneWidthMm=100"));
+        }
+
+        [Fact]
+        public void GivesTheColourProfileInFlashAsJpeg()
+        {
+            string image = Scanner.UseImage(System.Drawing.Color.White, 32, 16);
+            try
+            {
+                using (var device = new DevDevice(null))
+                {
+                    device.Open();
+                    device.CalibrateColor();
+                    device.ColorMemoryToFlash(true);
+                    byte[] jpeg = device.ColorFlashToJpeg(Resolution.Full, Light.Visible, CalibColor.White, LightConfig.Both, true);
+                    Assert.Equal(new byte[] { 0xFF, 0xD8 }, jpeg.Take(2));
+                    using (var decoded = new Bitmap(new MemoryStream(jpeg)))
+                        Assert.Equal(new Size(32, 16), decoded.Size);
                 }
             }
             finally

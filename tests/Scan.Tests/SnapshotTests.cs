@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Calrefen.Scan;
 using Xunit;
 
@@ -46,6 +47,37 @@ namespace Scan.Tests
                 Assert.Equal(349.25, snapshot.Bitmap.HorizontalResolution, 1);
                 Assert.Equal(64 / 13.75, snapshot.GetClippedMillimeters(Clipping.None).X, 3);
             }
+        }
+
+        [Fact]
+        public void SnapshotCarriesTheClippedDocumentAndFaceItAskedFor()
+        {
+            SnapshotEventArgs snapshot = Scanner.SnapCard(ScanFlags.DocumentClipping | ScanFlags.FaceClipping);
+
+            Assert.True(snapshot.IsDocumentClipped);
+            Assert.Same(snapshot.ClippedDocument, snapshot.Bitmap);
+            Assert.Equal(new System.Drawing.Size(30, 20), snapshot.ClippedDocument.Size);
+            Assert.Equal(new System.Drawing.Size(8, 10), snapshot.ClippedFace.Size);
+            Assert.Equal(30 / 27.5, snapshot.GetClippedMillimeters(Clipping.Document).X, 3);
+            Assert.True(snapshot.ClippedFace.GetPixel(4, 5).R > 200);
+            Assert.Null(Scanner.SnapCard(ScanFlags.None).ClippedDocument);
+        }
+
+        [Fact]
+        public void ImageLogKeepsTheSnapshotImagesInItsFolder()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "scan-tests-" + Guid.NewGuid().ToString("N"))).FullName;
+            Assert.Throws<Calrefen.Scan.Exception>(() => DevDevice.ImageLogEnable(Path.Combine(folder, "missing")));
+            DevDevice.ImageLogEnable(folder);
+            Scanner.SnapCard(ScanFlags.None);
+            DevDevice.ImageLogDisable();
+            Scanner.SnapCard(ScanFlags.None);
+
+            string logged = Directory.GetFiles(folder).Single();
+            Assert.EndsWith("visible.bmp", logged);
+            using (var image = new System.Drawing.Bitmap(logged))
+                Assert.Equal(System.Drawing.Color.Blue.ToArgb(), image.GetPixel(30, 20).ToArgb());
+            Directory.Delete(folder, true);
         }
 
         [Fact]
