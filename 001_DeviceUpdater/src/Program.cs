@@ -21,7 +21,9 @@ namespace DeviceUpdater
             MainController.MainForm = form;
             IntPtr handle = form.Handle;
             MainController.Instance.Initialize(args);
-            Application.Run(form);
+            // a package that could not be read shows no window and has nothing left to wait for
+            if (form.VisibleEx || MainController.Instance.DeviceUpdatePackageHandlingProgress || MainController.CallMode != CallMode.Dup)
+                Application.Run(form);
             MainController.Instance.Finalize();
 
             switch (MainController.CallMode)

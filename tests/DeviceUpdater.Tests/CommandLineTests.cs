@@ -54,10 +54,14 @@ namespace DeviceUpdater.Tests
         }
 
         [Fact]
-        public void MissingPackageFileLeavesTheWindowOpenAndItsCloseEndsWithNoFile()
+        public void MissingOrUnreadablePackageEndsByItselfWithNoFileOrError()
         {
             string folder = Package.Folder("missing");
-            Assert.Equal((int)DupReturnCodes.DUP_ERROR_NO_FILE, Package.Run("ddasr", folder, true, Path.Combine(folder, "missing.dup")));
+            File.WriteAllText(Path.Combine(folder, "bad.dup"), "not a zip");
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            Assert.Equal((int)DupReturnCodes.DUP_ERROR_NO_FILE, Package.Run("ddasr", folder, Path.Combine(folder, "missing.dup")));
+            Assert.Equal((int)DupReturnCodes.DUP_ERROR, Package.Run("ddasr", folder, Path.Combine(folder, "bad.dup")));
+            Assert.InRange(watch.ElapsedMilliseconds, 0, 60000);
         }
 
         [Fact]

@@ -1,20 +1,14 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.IO;
 using System.Text;
-using System.Threading;
 using Ionic.Zip;
-using Xunit;
 
 namespace DeviceUpdater.Tests
 {
     /// <summary>Makes update packages (.dup) and runs the program as its own process.</summary>
     internal static class Package
     {
-        private const string Title = "CALREFEN DeviceUpdater";
-
         public static string Folder(string name)
         {
             string folder = Path.Combine(Path.GetTempPath(), "DeviceUpdater.Tests", name);
@@ -49,31 +43,15 @@ namespace DeviceUpdater.Tests
         /// <summary>Runs DeviceUpdater.exe with the stand-in devices given; returns its exit code.</summary>
         public static int Run(string devices, string stateDir, params string[] args)
         {
-            return Run(devices, stateDir, false, args);
-        }
-
-        /// <summary>As Run; with closeWindow, the program's window must show up and stay, and is
-        /// then closed as the user does.</summary>
-        public static int Run(string devices, string stateDir, bool closeWindow, params string[] args)
-        {
             ProcessStartInfo start = new ProcessStartInfo("mono", "DeviceUpdater.exe \"" + string.Join("\" \"", args) + "\"");
             start.UseShellExecute = false;
             start.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
             start.EnvironmentVariables["STUB_DEVICES"] = devices;
             start.EnvironmentVariables["STUB_STATE_DIR"] = stateDir;
             start.RedirectStandardError = true;
-            List<IntPtr> before = closeWindow ? X11Window.Titled(Title) : null;
             using (Process program = Process.Start(start))
             {
-                if (closeWindow)
-                {
-                    List<IntPtr> shown = null;
-                    ProgramHost.WaitFor(() => (shown = X11Window.Titled(Title).Except(before).ToList()).Count == 1 || program.HasExited, 60000);
-                    Thread.Sleep(2000);
-                    Assert.False(program.HasExited);
-                    X11Window.Close(shown[0]);
-                }
-                program.StandardError.ReadToEnd();
+                program.BeginErrorReadLine();
                 if (!program.WaitForExit(180000))
                     program.Kill();
                 return program.ExitCode;
