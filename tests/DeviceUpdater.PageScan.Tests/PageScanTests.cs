@@ -83,7 +83,8 @@ namespace DeviceUpdater.Tests
             program.Answers.Enqueue("OK");
             program.Answers.Enqueue("No");   // don't open the explorer
             program.Choose("btnDeviceCompareConfig_Click", "\"" + different + "\" \"" + equal + "\"");
-            ProgramHost.WaitFor(() => program.Messages.Contains("Configuration file match: Device config matches file PENTA_equal.xml"));
+            ProgramHost.WaitFor(() => program.Messages.Contains("Open matching config file: Open matching file in windows explorer?"));
+            Assert.Contains("Configuration file match: Device config matches file PENTA_equal.xml", program.Messages);
             Assert.Equal("Device config matches file PENTA_equal.xml.", program.Status);
 
             program.Choose("btnDeviceCompareConfig_Click", different);

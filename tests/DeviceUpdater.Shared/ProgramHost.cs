@@ -83,9 +83,11 @@ namespace DeviceUpdater.Tests
             OnUi(() => typeof(Main).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { Form, EventArgs.Empty }));
         }
 
-        /// <summary>Runs a click handler without waiting for it, for handlers that open a dialog or message box.</summary>
+        /// <summary>Runs a click handler without waiting for it, for handlers that open a dialog or message box;
+        /// as a user, only once the boxes answered so far have gone.</summary>
         public void Press(string handler)
         {
+            WaitFor(() => OnUi(() => InProgramLoop()));
             Form.BeginInvoke((Action)(() => typeof(Main).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { Form, EventArgs.Empty })));
         }
 
@@ -125,6 +127,13 @@ namespace DeviceUpdater.Tests
             return finished.Successfull;
         }
 
+        /// <summary>On the UI thread: true in the program's own loop, false in the loop of a message box or
+        /// dialog that runs until it has gone. What is handled there (a close, a click) ends or nests in that box.</summary>
+        private static bool InProgramLoop()
+        {
+            return !new System.Diagnostics.StackTrace().GetFrames().Any(f => f.GetMethod().Name == "ShowDialog");
+        }
+
         public static void WaitFor(Func<bool> condition, int timeoutMs = 30000)
         {
             DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
@@ -158,7 +167,8 @@ namespace DeviceUpdater.Tests
                 {
                     OnUi(() =>
                     {
-                        foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" || f is DeviceUpdatePackageNotification).ToList())
+                        // an answered box can stay among the open forms, and be seen again before its loop ends
+                        foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => (f.GetType().Name == "MessageBoxForm" || f is DeviceUpdatePackageNotification) && f.Visible && f.DialogResult == DialogResult.None).ToList())
                         {
                             string answer = Answers.Count > 0 ? Answers.Peek() : null;
                             Button button = box.Controls.OfType<Button>().FirstOrDefault(b => answer != null ? b.Text.Replace("&", "") == answer : (b.Text.Replace("&", "") == "Yes" || b.Text.Replace("&", "") == "OK"));
@@ -183,14 +193,16 @@ namespace DeviceUpdater.Tests
         /// <summary>Closes the window as the user does and waits for the program's end.</summary>
         public int Close()
         {
-            // a close that comes while a message box is still going away can be lost: close again
             for (int attempt = 0; attempt < 3 && thread.IsAlive; attempt++)
             {
                 if (Form.IsHandleCreated)
-                {
-                    WaitFor(() => OnUi(() => Application.OpenForms.Count == 1));
-                    Form.BeginInvoke(new Action(Form.Close));
-                }
+                    WaitFor(() => OnUi(() =>
+                    {
+                        if (Application.OpenForms.Count > 1 || !InProgramLoop())
+                            return false;
+                        Form.Close();
+                        return true;
+                    }));
                 thread.Join(20000);
             }
             running = false;
