@@ -193,18 +193,15 @@ namespace DeviceUpdater.Tests
         /// <summary>Closes the window as the user does and waits for the program's end.</summary>
         public int Close()
         {
-            for (int attempt = 0; attempt < 3 && thread.IsAlive; attempt++)
-            {
-                if (Form.IsHandleCreated)
-                    WaitFor(() => OnUi(() =>
-                    {
-                        if (Application.OpenForms.Count > 1 || !InProgramLoop())
-                            return false;
-                        Form.Close();
-                        return true;
-                    }));
-                thread.Join(20000);
-            }
+            if (thread.IsAlive && Form.IsHandleCreated)
+                WaitFor(() => OnUi(() =>
+                {
+                    if (Application.OpenForms.Count > 1 || !InProgramLoop())
+                        return false;
+                    Form.Close();
+                    return true;
+                }));
+            thread.Join(60000);
             running = false;
             return ExitCode;
         }
