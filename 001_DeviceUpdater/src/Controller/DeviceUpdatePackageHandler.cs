@@ -80,6 +80,7 @@ namespace DeviceUpdater.Controller
             catch (Exception ex)
             {
                 log.Error(ex);
+                throw;
             }
 
             if (log.IsDebugEnabled)
