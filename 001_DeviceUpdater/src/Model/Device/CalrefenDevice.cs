@@ -395,9 +395,10 @@ namespace DeviceUpdater.Model.Device
 
         private void AsyncWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            asyncWorker.DoWork -= new DoWorkEventHandler(AsyncSetRfidConfig);
-            asyncWorker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(AsyncWorker_RunWorkerCompleted);
-            asyncWorker.Dispose();
+            BackgroundWorker worker = (BackgroundWorker)sender;
+            worker.DoWork -= new DoWorkEventHandler(AsyncSetRfidConfig);
+            worker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(AsyncWorker_RunWorkerCompleted);
+            worker.Dispose();
         }
 
         private void DisposeRfidReader()
