@@ -147,7 +147,10 @@ namespace DeviceUpdater.Model.Device
             bool isConnected = false;
             try
             {
-                contextHandle = WinSCard.EstablishContext();
+                if (contextHandle == IntPtr.Zero)
+                {
+                    contextHandle = WinSCard.EstablishContext();
+                }
                 String[] readers = WinSCard.ListReaders(contextHandle);
                 if (readers.Contains(readerName))
                 {
