@@ -540,7 +540,7 @@ namespace DeviceUpdater.Model.Device
                 log.Debug(LogUtils.GetParamLog("pos", pos));
             }
 
-            bool status = true;
+            bool status = false;
             if (this.device != null)
             {
                 DDADisplay display = new DDADisplay(this.device, 0);
