@@ -383,6 +383,8 @@ namespace DeviceUpdater.Model.Device
             catch (Exception ex)
             {
                 log.Error(ex);
+                if (ConfigUpdateFinished != null)
+                    ConfigUpdateFinished(this, new UpdateFinishedEventArgs(false));
             }
             //Debug
             if (log.IsDebugEnabled)
@@ -423,6 +425,8 @@ namespace DeviceUpdater.Model.Device
             catch (Exception ex)
             {
                 log.Error(ex);
+                if (FirmwareUpdateFinished != null)
+                    FirmwareUpdateFinished(this, new UpdateFinishedEventArgs(false));
             }
             //Debug
             if (log.IsDebugEnabled)
@@ -464,6 +468,8 @@ namespace DeviceUpdater.Model.Device
             catch (Exception ex)
             {
                 log.Error(ex);
+                if (BootloaderUpdateFinished != null)
+                    BootloaderUpdateFinished(this, new UpdateFinishedEventArgs(false));
             }
             //Debug
             if (log.IsDebugEnabled)
@@ -622,7 +628,11 @@ namespace DeviceUpdater.Model.Device
 
             try
             {
-                ExUtilsSetRealTimeClock(DeviceClockDateTime.Year, DeviceClockDateTime.Month, DeviceClockDateTime.Day, DeviceClockDateTime.Hour, DeviceClockDateTime.Minute, DeviceClockDateTime.Second);
+                int retVal = ExUtilsSetRealTimeClock(DeviceClockDateTime.Year, DeviceClockDateTime.Month, DeviceClockDateTime.Day, DeviceClockDateTime.Hour, DeviceClockDateTime.Minute, DeviceClockDateTime.Second);
+                if (retVal != 0)
+                {
+                    throw new Exception("Setting device clock failed with return code " + retVal);
+                }
             }
             catch (Exception ex)
             {
@@ -673,6 +683,10 @@ namespace DeviceUpdater.Model.Device
                 if (ExUtilsGetEepromValue((int)key, pBuffer, size, 0) == PageScanApi.psaSuccess)
                 {
                     Marshal.Copy(pBuffer, ret, 0, size);
+                }
+                else
+                {
+                    ret = new byte[0];
                 }
                 Marshal.FreeHGlobal(pBuffer);
             }
