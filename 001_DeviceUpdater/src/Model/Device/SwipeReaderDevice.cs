@@ -442,6 +442,10 @@ namespace DeviceUpdater.Model.Device
             catch (Exception ex)
             {
                 log.Error(ex);
+                if (ConfigUpdateFinished != null)
+                {
+                    ConfigUpdateFinished(this, new UpdateFinishedEventArgs(false));
+                }
             }
 
             if (log.IsDebugEnabled)
@@ -486,6 +490,10 @@ namespace DeviceUpdater.Model.Device
             catch (Exception ex)
             {
                 log.Error(ex);
+                if (FirmwareUpdateFinished != null)
+                {
+                    FirmwareUpdateFinished(this, new UpdateFinishedEventArgs(false));
+                }
             }
 
             if (log.IsDebugEnabled)
@@ -527,6 +535,10 @@ namespace DeviceUpdater.Model.Device
             catch (Exception ex)
             {
                 log.Error(ex);
+                if (BootloaderUpdateFinished != null)
+                {
+                    BootloaderUpdateFinished(this, new UpdateFinishedEventArgs(false));
+                }
             }
 
             if (log.IsDebugEnabled)
