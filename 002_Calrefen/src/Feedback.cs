@@ -758,6 +758,8 @@ namespace Calrefen
             /// </summary>
             public void Dispose()
             {
+                if (handle == IntPtr.Zero)
+                    return;
                 if (State != CommState.Closed)
                     Close();
                 onDocument = null;
@@ -800,9 +802,13 @@ namespace Calrefen
                 }
 
                 ScanApiNative.ObjectFree(handle);
+                handle = IntPtr.Zero;
+                GC.SuppressFinalize(this);
             }
             ~Device()
             {
+                if (handle == IntPtr.Zero)
+                    return;
                 if (State != CommState.Closed)
                     Close();
                 onDocument = null;
