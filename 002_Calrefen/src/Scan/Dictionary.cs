@@ -156,7 +156,7 @@ namespace Calrefen.Scan
   /// <summary>
   /// Type for iterating dictionaries
   /// </summary>
-  public class DictEnumerator : System.Collections.IEnumerator
+  public class DictEnumerator : System.Collections.IEnumerator, IDisposable
   {
     /// <summary>
     /// dictionary instance as handle
@@ -194,6 +194,19 @@ namespace Calrefen.Scan
     ~DictEnumerator()
     {
       ScanApiNative.ObjectFree(it);
+    }
+
+    /// <summary>
+    /// Releases the native iterator deterministically
+    /// </summary>
+    public void Dispose()
+    {
+      if (it != IntPtr.Zero)
+      {
+        ScanApiNative.ObjectFree(it);
+        it = IntPtr.Zero;
+      }
+      GC.SuppressFinalize(this);
     }
 
     /// <summary>
