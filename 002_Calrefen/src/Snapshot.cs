@@ -82,15 +82,15 @@ namespace Calrefen
             {
                 set
                 {
-                    if (value == ImageFormat.Bmp)
+                    if (ImageFormat.Bmp.Equals(value))
                     {
                         ScanApiNative.DeviceSnapshotSetFormat(parent.handle, 1u);
                     }
-                    else if (value == ImageFormat.Jpeg)
+                    else if (ImageFormat.Jpeg.Equals(value))
                     {
                         ScanApiNative.DeviceSnapshotSetFormat(parent.handle, 2u);
                     }
-                    else if (value == ImageFormat.Png)
+                    else if (ImageFormat.Png.Equals(value))
                     {
                         ScanApiNative.DeviceSnapshotSetFormat(parent.handle, 4u);
                     }
