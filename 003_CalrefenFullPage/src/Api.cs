@@ -1115,8 +1115,10 @@ namespace Calrefen.FullPage {
 		}
 
 		public static void StoreDisplay(int page, int position, System.Drawing.Image image) {
-			var rawData = Tools.BitmapToRaw(new System.Drawing.Bitmap(image));
-			PsaException.Assert(Dll.StoreDisplayImage((UInt32)page, (UInt32)position, rawData, (UInt32)image.Width, (UInt32)image.Height));
+			using (var bitmap = new System.Drawing.Bitmap(image)) {
+				var rawData = Tools.BitmapToRaw(bitmap);
+				PsaException.Assert(Dll.StoreDisplayImage((UInt32)page, (UInt32)position, rawData, (UInt32)image.Width, (UInt32)image.Height));
+			}
 		}
 
 		public static void StoreDisplay(int page, int position, byte[] rawData, int width, int height) {
@@ -1132,8 +1134,10 @@ namespace Calrefen.FullPage {
 		}
 
 		public static void ShowDisplay(System.Drawing.Image image) {
-			var rawData = Tools.BitmapToRaw(new System.Drawing.Bitmap(image));
-			PsaException.Assert(Dll.ShowDisplayImageNoStore(rawData, (UInt32)image.Width, (UInt32)image.Height));
+			using (var bitmap = new System.Drawing.Bitmap(image)) {
+				var rawData = Tools.BitmapToRaw(bitmap);
+				PsaException.Assert(Dll.ShowDisplayImageNoStore(rawData, (UInt32)image.Width, (UInt32)image.Height));
+			}
 		}
 
 		public static Pair<int> GetDisplayDimensions() {
@@ -1150,8 +1154,10 @@ namespace Calrefen.FullPage {
 		}
 
 		public static void ShowDisplay(System.Drawing.Image image, String message) {
-			byte[] rawData = Tools.BitmapToRaw(new System.Drawing.Bitmap(image));
-			PsaException.Assert(Dll.ShowDisplayImageNoStoreAndText(rawData, (UInt32)image.Width, (UInt32)image.Height, message));
+			using (var bitmap = new System.Drawing.Bitmap(image)) {
+				byte[] rawData = Tools.BitmapToRaw(bitmap);
+				PsaException.Assert(Dll.ShowDisplayImageNoStoreAndText(rawData, (UInt32)image.Width, (UInt32)image.Height, message));
+			}
 		}
 
 		public static void ShowDisplay(byte[] rawData, int width, int height, String message) {
