@@ -809,7 +809,7 @@ namespace Calrefen.ePassInternal
         public static extern ResultCode ePassListSetIndexedBLOB(
 			IntPtr handle, 
 			int index,
-			[In, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 2)] byte[] data, 
+			[In, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 3)] byte[] data, 
 			int size);
 
 		[DllImport("ePassApi3Native.dll")]
