@@ -679,6 +679,7 @@ namespace Calrefen.EPass
 				// decoding failure.
 				if (tsData == IntPtr.Zero || imageLength <= 0)
 				{
+					ePassNative.EPassFree(Handle);
 					throw new EPassException(Types.Result.DecodingFailed, "No image data available!");
 				}
 				else
@@ -713,12 +714,13 @@ namespace Calrefen.EPass
 						// length; otherwise InvalidReference is thrown.
 						if (HImage == IntPtr.Zero || Ilength <= 0)
 						{
+							ePassNative.EPassFree(Handle);
 							throw new EPassException(Types.Result.InvalidReference,
 								"Invalid reference. Pointer to data is null");
 						}
 						byte[] imageData = new byte[Ilength];
 						Marshal.Copy(HImage, imageData, 0, Ilength);
-						images.Add(new BiometricImage(imageData, format, imageType, ts));
+						images.Add(new BiometricImage(imageData, format, Itype, ts));
 					}
 				}
 			}
@@ -764,6 +766,7 @@ namespace Calrefen.EPass
 
 				if (tsData == IntPtr.Zero || imageLength <= 0)
 				{
+					ePassNative.EPassFree(Handle);
 					throw new EPassException(Types.Result.DecodingFailed, "No image data available!");
 				}
 				else
@@ -794,12 +797,13 @@ namespace Calrefen.EPass
 						}
 						if (HImage == IntPtr.Zero || Ilength <= 0)
 						{
+							ePassNative.EPassFree(Handle);
 							throw new EPassException(Types.Result.InvalidReference,
 								"Invalid reference. Pointer to data is null");
 						}
 						byte[] imageData = new byte[Ilength];
 						Marshal.Copy(HImage, imageData, 0, Ilength);
-						images.Add(new BiometricImage(imageData, format, imageType, ts));
+						images.Add(new BiometricImage(imageData, format, Itype, ts));
 					}
 				}
 			}
@@ -824,8 +828,11 @@ namespace Calrefen.EPass
 			IntPtr Handle = IntPtr.Zero;
 			Assert(ePassNative.EPassConvertImage((int)source.Format, source.Data.Length, source.Data, (int)targetFormat, out resultLength, out imageData, out Handle));
 			
-			if (resultLength <= 0) 
+			if (resultLength <= 0)
+			{
+				ePassNative.EPassFree(Handle);
 				return null;
+			}
 
 			byte[] data = new byte[resultLength];
 			Marshal.Copy(imageData, data, 0, resultLength);
@@ -1556,7 +1563,7 @@ namespace Calrefen.EPass
 			IntPtr certDataPointer = pinnedArray.AddrOfPinnedObject();
 
 
-			Assert(ePassNative.EPassCheckFileSignatureWithCSCACertificates(passport.Handle,
+			int checkResult = ePassNative.EPassCheckFileSignatureWithCSCACertificates(passport.Handle,
 															(int)file,
 															certificates.Length,
 															certDataPointer,
@@ -1566,7 +1573,7 @@ namespace Calrefen.EPass
 															out secondarySignatureResult,
 															out contentResult,
 															out arrayCertValidity,
-															out certValidity));
+															out certValidity);
 
 			FileAuthenticationResults result = new FileAuthenticationResults((Calrefen.EPass.Types.AuthenticationResult)digestAuthenticationResult,
 																			(Calrefen.EPass.Types.AuthenticationResult)primarySignatureResult,
@@ -1581,6 +1588,8 @@ namespace Calrefen.EPass
             //Free the native copies of the certificate data
             foreach (NativeArray nonPinnedMemory in pointers)
                 nonPinnedMemory.Free();
+
+			Assert(checkResult);
 
 			return result;
 		}
@@ -1885,7 +1894,10 @@ namespace Calrefen.EPass
 			Int32 keyLength;
 			Assert(ePassNative.EPassGetPrivateKey(cert.Reference, out pKeyData, out keyLength, out Handle));
 			if (keyLength <= 0)
+			{
+				ePassNative.EPassFree(Handle);
 				return null;
+			}
 
 			//Copy Key
 			byte[] keyData = new byte[keyLength];
