@@ -148,14 +148,10 @@ namespace Calrefen.EPass
             // two-argument overload, which replaces null with an empty LoggingOptions.
             EPassFunctions.Instance.InitializeFramework(OnLogging, loggingOptions, null);
             // The stored modes are pushed after initialization, so values assigned before
-            // InitializeFramework take effect. Any exception is swallowed. If the terminal mode
-            // call throws, the passive mode is not pushed.
-            try
-            {
-                EPassFunctions.Instance.SetTerminalAuthenticationMode(terminalAuthenticationMode);
-                EPassFunctions.Instance.SetPassiveAuthenticationMode(passiveAuthenticationMode);
-            }
-            catch { }
+            // InitializeFramework take effect. If the terminal mode call throws, the passive mode is
+            // not pushed and the exception reaches the caller.
+            EPassFunctions.Instance.SetTerminalAuthenticationMode(terminalAuthenticationMode);
+            EPassFunctions.Instance.SetPassiveAuthenticationMode(passiveAuthenticationMode);
         }
         /// <summary>
         /// Initialisiert die ePass API.
@@ -167,12 +163,8 @@ namespace Calrefen.EPass
             // A null loggingOptions becomes an empty one with value 0. settings may be null, as in
             // the overloads without settings.
             EPassFunctions.Instance.InitializeFramework(OnLogging, loggingOptions ?? new LoggingOptions(), settings);
-            try
-            {
-                EPassFunctions.Instance.SetTerminalAuthenticationMode(terminalAuthenticationMode);
-                EPassFunctions.Instance.SetPassiveAuthenticationMode(passiveAuthenticationMode);
-            }
-            catch { }
+            EPassFunctions.Instance.SetTerminalAuthenticationMode(terminalAuthenticationMode);
+            EPassFunctions.Instance.SetPassiveAuthenticationMode(passiveAuthenticationMode);
         }
         /// <summary>
         /// Initialisiert die ePass API.
@@ -182,12 +174,8 @@ namespace Calrefen.EPass
             // This uses default logging options with value 0 and no network settings, then replays
             // the stored modes as the other overloads do.
             EPassFunctions.Instance.InitializeFramework(OnLogging, new LoggingOptions(), null);
-            try
-            {
-                EPassFunctions.Instance.SetTerminalAuthenticationMode(terminalAuthenticationMode);
-                EPassFunctions.Instance.SetPassiveAuthenticationMode(passiveAuthenticationMode);
-            }
-            catch { }
+            EPassFunctions.Instance.SetTerminalAuthenticationMode(terminalAuthenticationMode);
+            EPassFunctions.Instance.SetPassiveAuthenticationMode(passiveAuthenticationMode);
         }
         /// <summary>
         /// Initialisiert die ePass API.
@@ -197,12 +185,8 @@ namespace Calrefen.EPass
         {
             // This uses default logging options with value 0, then replays the stored modes.
             EPassFunctions.Instance.InitializeFramework(OnLogging, new LoggingOptions(), settings);
-            try
-            {
-                EPassFunctions.Instance.SetTerminalAuthenticationMode(terminalAuthenticationMode);
-                EPassFunctions.Instance.SetPassiveAuthenticationMode(passiveAuthenticationMode);
-            }
-            catch { }
+            EPassFunctions.Instance.SetTerminalAuthenticationMode(terminalAuthenticationMode);
+            EPassFunctions.Instance.SetPassiveAuthenticationMode(passiveAuthenticationMode);
         }
         /// <summary>
         /// Beendet die ePass API Nutzung, es darf anschließend keine ePass Funktion mehr aufgerufen werden.
