@@ -105,12 +105,14 @@ namespace Calrefen.ePass
         public string GetString(int index)
         {
             int size = 0;
-            if (ePassNative.ePassListGetIndexedString(Handle, index, null, ref size) == Result.InsufficientBuffer)
+            Result res = ePassNative.ePassListGetIndexedString(Handle, index, null, ref size);
+            if (res == Result.InsufficientBuffer)
             {
                 StringBuilder sb = new StringBuilder(size);
                 ePassNative.AssertApi3(ePassNative.ePassListGetIndexedString(Handle, index, sb, ref size));
                 return sb.ToString();
             }
+            if (res != Result.Succeeded) ePassNative.AssertApi3(res);
             return null;
         }
 
@@ -137,12 +139,14 @@ namespace Calrefen.ePass
         public byte[] GetBlob(int index)
         {
             int size = 0;
-            if (ePassNative.ePassListGetIndexedBLOB(Handle, index, null, ref size) == Result.InsufficientBuffer)
+            Result res = ePassNative.ePassListGetIndexedBLOB(Handle, index, null, ref size);
+            if (res == Result.InsufficientBuffer)
             {
                 byte[] buf = new byte[size];
                 ePassNative.AssertApi3(ePassNative.ePassListGetIndexedBLOB(Handle, index, buf, ref size));
                 return buf;
             }
+            if (res != Result.Succeeded) ePassNative.AssertApi3(res);
             return null;
         }
 
@@ -205,7 +209,7 @@ namespace Calrefen.ePass
         public MapObject GetMapObject(int index)
         {
             IndexedInfo info = GetIndexedInfo(index);
-            return (info == null) ? null : new MapObject(info);
+            return (info == null || info.Type != ItemType.Map) ? null : new MapObject(info);
         }
 
         /// <summary>
@@ -228,7 +232,7 @@ namespace Calrefen.ePass
         public ListObject GetListObject(int index)
         {
             IndexedInfo info = GetIndexedInfo(index);
-            return (info == null) ? null : new ListObject(info);
+            return (info == null || info.Type != ItemType.List) ? null : new ListObject(info);
         }
     }
 }
