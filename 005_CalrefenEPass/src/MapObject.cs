@@ -437,7 +437,7 @@ namespace Calrefen.ePass
         public MapObject GetMapObject(string key)
         {
             PropertyInfo info = GetPropertyInfo(key);
-            return (info is null) ? null : new MapObject(info);
+            return (info is null || info.Type != ItemType.Map) ? null : new MapObject(info);
         }
 
         /// <summary>
@@ -460,7 +460,7 @@ namespace Calrefen.ePass
         public ListObject GetListObject(string key)
         {
             PropertyInfo info = GetPropertyInfo(key);
-            return (info is null) ? null : new ListObject(info);
+            return (info is null || info.Type != ItemType.List) ? null : new ListObject(info);
         }
     }
 }
