@@ -59,10 +59,11 @@ namespace Calrefen.EPass
 
         private Dictionary<int, string> mrzCache;
         /// <summary>
-        /// This cache is shared by GetImages and GetIDLImages. Whichever of the two runs first for
-        /// a data group number decides what both return for that number afterwards.
+        /// This cache is used by GetImages; GetIDLImages keeps its own cache, so each returns
+        /// the result of its own extraction for a data group number.
         /// </summary>
         private Dictionary<int, BiometricImage[]> imagesCache;
+        private Dictionary<int, BiometricImage[]> idlImagesCache;
 
         internal Passport(String Id, String ReaderName)
         {
@@ -78,6 +79,7 @@ namespace Calrefen.EPass
             datagroupHashResultsCache = new Dictionary<int, AuthenticationResult>();
             mrzCache = new Dictionary<int, string>();
             imagesCache = new Dictionary<int, BiometricImage[]>();
+            idlImagesCache = new Dictionary<int, BiometricImage[]>();
             passportinformation = null;
             // The mode stays Shared until Initialize stores another one.
             shareMode = ShareMode.Shared;
@@ -336,8 +338,7 @@ namespace Calrefen.EPass
         public BiometricImage[] GetImages(int datagroupNumber)
         {
             BiometricImage[] data;
-            // Uses the same cache as GetIDLImages. If GetIDLImages already ran for this number,
-            // its result is returned here and the native GetImages is never called.
+            // Uses its own cache, separate from the one used by GetIDLImages.
             if (!imagesCache.TryGetValue(datagroupNumber, out data))
             {
                 data = EPassFunctions.Instance.GetImages(this, datagroupNumber);
@@ -355,12 +356,11 @@ namespace Calrefen.EPass
         public BiometricImage[] GetIDLImages(int datagroupNumber)
         {
             BiometricImage[] data;
-            // Uses the same cache as GetImages. If GetImages already ran for this number, its
-            // result is returned here and the native GetIDLImages is never called.
-            if (!imagesCache.TryGetValue(datagroupNumber, out data))
+            // Uses its own cache, separate from the one used by GetImages.
+            if (!idlImagesCache.TryGetValue(datagroupNumber, out data))
             {
                 data = EPassFunctions.Instance.GetIDLImages(this, datagroupNumber);
-                imagesCache.Add(datagroupNumber, data);
+                idlImagesCache.Add(datagroupNumber, data);
                 return data;
             }
             else
@@ -450,8 +450,8 @@ namespace Calrefen.EPass
         public FileAuthenticationResults CheckFileSignature(FileType file)
         {
             FileAuthenticationResults data;
-            // The result is cached per file type. A later call to either overload returns it, so
-            // certificates passed afterwards are ignored for a file that was already checked.
+            // The result is cached per file type. A later call without certificates returns it;
+            // a call with certificates checks again against those certificates.
             if (!fileAuthenticationResultsCache.TryGetValue(file, out data))
             {
                 data = EPassFunctions.Instance.CheckFileSignature(this, file);
@@ -465,12 +465,13 @@ namespace Calrefen.EPass
 		public FileAuthenticationResults CheckFileSignature(FileType file, RawCertificate[] certificates)
 		{
             FileAuthenticationResults data;
-            // Shares fileAuthenticationResultsCache with the overload above. If that overload
-            // already checked this file, the given certificates are not used.
-            if (!fileAuthenticationResultsCache.TryGetValue(file, out data))
+            // Shares fileAuthenticationResultsCache with the overload above only when no
+            // certificates are given; with certificates the file is always checked against them.
+            if (certificates != null || !fileAuthenticationResultsCache.TryGetValue(file, out data))
             {
                 data = EPassFunctions.Instance.CheckFileSignature(this, file, certificates);
-                fileAuthenticationResultsCache.Add(file, data);
+                if (certificates == null)
+                    fileAuthenticationResultsCache.Add(file, data);
                 return data;
             }
             else
