@@ -27,7 +27,7 @@ unsafe partial class Module1
     /// <summary>
     /// FinalRelease closes the session so the platform connection does not outlive the COM object.
     /// </summary>
-    internal static unsafe void FinalRelease(AdminObject* pthisBIO) => GetSession((SessionRoot*)((nint)pthisBIO + 72)).Close();
+    internal static unsafe void FinalRelease(AdminObject* pthisBIO) => GetSession((SessionRoot*)((nint)pthisBIO + 40)).Close();
 
     internal static unsafe void ReleaseDispatch(AdminEventSource* pthisBIO) => ReleaseDispatch((ATL.EventSourceDispatch*)pthisBIO);
 
