@@ -815,10 +815,11 @@ namespace DeviceUpdater.Model.Device
         /// <param name="e">Run worker completed event arguments.</param>
         private void AsyncWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            this.asyncWorker.DoWork -= new System.ComponentModel.DoWorkEventHandler(AsyncSetConfig);
-            this.asyncWorker.DoWork -= new System.ComponentModel.DoWorkEventHandler(AsyncSetFirmware);
-            this.asyncWorker.RunWorkerCompleted -= new System.ComponentModel.RunWorkerCompletedEventHandler(AsyncWorker_RunWorkerCompleted);
-            this.asyncWorker.Dispose();
+            System.ComponentModel.BackgroundWorker worker = (System.ComponentModel.BackgroundWorker)sender;
+            worker.DoWork -= new System.ComponentModel.DoWorkEventHandler(AsyncSetConfig);
+            worker.DoWork -= new System.ComponentModel.DoWorkEventHandler(AsyncSetFirmware);
+            worker.RunWorkerCompleted -= new System.ComponentModel.RunWorkerCompletedEventHandler(AsyncWorker_RunWorkerCompleted);
+            worker.Dispose();
         }
   }
 }

@@ -478,11 +478,12 @@ namespace DeviceUpdater.Model.Device
 
         private void AsyncWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            this.asyncWorker.DoWork -= new DoWorkEventHandler(AsyncSetConfig);
-            this.asyncWorker.DoWork -= new DoWorkEventHandler(AsyncSetFirmware);
-            this.asyncWorker.DoWork -= new DoWorkEventHandler(AsyncSetBootloader);
-            this.asyncWorker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(AsyncWorker_RunWorkerCompleted);
-            this.asyncWorker.Dispose();
+            BackgroundWorker worker = (BackgroundWorker)sender;
+            worker.DoWork -= new DoWorkEventHandler(AsyncSetConfig);
+            worker.DoWork -= new DoWorkEventHandler(AsyncSetFirmware);
+            worker.DoWork -= new DoWorkEventHandler(AsyncSetBootloader);
+            worker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(AsyncWorker_RunWorkerCompleted);
+            worker.Dispose();
         }
 
         #endregion

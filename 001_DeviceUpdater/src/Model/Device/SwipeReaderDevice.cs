@@ -549,11 +549,12 @@ namespace DeviceUpdater.Model.Device
 
         void AsyncWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            asyncWorker.DoWork -= new DoWorkEventHandler(AsyncSetConfig);
-            asyncWorker.DoWork -= new DoWorkEventHandler(AsyncSetFirmware);
-            asyncWorker.DoWork -= new DoWorkEventHandler(AsyncSetBootloader);
-            asyncWorker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(AsyncWorker_RunWorkerCompleted);
-            asyncWorker.Dispose();
+            BackgroundWorker worker = (BackgroundWorker)sender;
+            worker.DoWork -= new DoWorkEventHandler(AsyncSetConfig);
+            worker.DoWork -= new DoWorkEventHandler(AsyncSetFirmware);
+            worker.DoWork -= new DoWorkEventHandler(AsyncSetBootloader);
+            worker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(AsyncWorker_RunWorkerCompleted);
+            worker.Dispose();
         }
 
         void updateInfoHandler_FirmwareUpdateProgressChanged(object sender, UpdateProgressChangedEventArgs e)
