@@ -486,6 +486,10 @@ namespace DeviceUpdater.Model.Device
             catch (Exception exception)
             {
                 log.Error(exception);
+                if (FirmwareUpdateFinished != null)
+                {
+                    FirmwareUpdateFinished(this, new UpdateFinishedEventArgs(false));
+                }
             }
 
             if (log.IsDebugEnabled)
