@@ -854,7 +854,10 @@ namespace DeviceUpdater.Controller
             {
                 if (device.SupportsDisplay)
                 {
-                    result = device.StoreDisplayImage(new System.Drawing.Bitmap(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(displayImageFileName))), page, pos);
+                    using (System.Drawing.Bitmap displayImage = new System.Drawing.Bitmap(new System.IO.MemoryStream(System.IO.File.ReadAllBytes(displayImageFileName))))
+                    {
+                        result = device.StoreDisplayImage(displayImage, page, pos);
+                    }
                 }
             }
             catch (Exception e)
