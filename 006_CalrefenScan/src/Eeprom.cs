@@ -26,7 +26,7 @@ namespace Calrefen.Scan
                 else
                 {
                     unmanagedData = Marshal.AllocHGlobal(length);
-                    CalrefenScanNative.Dev_EepromGetValue(handle, key, unmanagedData, (uint)length);
+                    Exception.AssertTrue(CalrefenScanNative.Dev_EepromGetValue(handle, key, unmanagedData, (uint)length));
                     str = Marshal.PtrToStringAnsi(unmanagedData, length);
                 }
             }
