@@ -168,6 +168,7 @@ namespace EPass.Tests
             Assert.Equal(AuthenticationResult.Valid, noStore.FileSignatureCheck);
             Assert.Equal(AuthenticationResult.Valid, noStore.FileMessageDigestCheck);
             Assert.True(Open().CheckFileSignature(FileType.SOD, new[] { new RawCertificate(Encoding.ASCII.GetBytes(Document.Csca)) }).AllValid());
+            Assert.True(passport.CheckFileSignature(FileType.SOD, new[] { new RawCertificate(Encoding.ASCII.GetBytes(Document.Csca)) }).AllValid());
             Assert.Contains("SubjectCommon=DS Utopia", Encoding.ASCII.GetString(passport.GetDocumentSignerCertificate(FileType.SOD).RawData));
 
             fw.PassiveAuthenticationMode = PassiveAuthenticationMode.LocalStorage;

@@ -123,6 +123,9 @@ namespace EPass.Tests
                 Assert.Null(map.GetString("Missing"));
                 Assert.Equal("Zenith", map.GetMapObject("Address").GetString("City"));
                 Assert.Equal(new[] { "", "", "third" }, map.GetListObject("Items").asStrings());
+                Assert.Null(map.GetMapObject("Name"));
+                Assert.Null(map.GetListObject("Address"));
+                Assert.Equal(Result.PropertyNotFound, Code(() => list.GetString(3)));
                 Assert.Equal(Result.InvalidParameter, Code(() => map.GetInt("Name")));
                 Assert.Equal(Result.PropertyNotFound, Code(() => map.GetInt("Missing")));
             }
