@@ -1,4 +1,4 @@
-// Does the native host's part for 004_part: a native block with a handle slot, the SDK object
+// Does the native host's part for AssureID.NativeBridge: a native block with a handle slot, the SDK object
 // set and got through it, and the slot freed (a second free throws).
 using System;
 using System.Runtime.InteropServices;

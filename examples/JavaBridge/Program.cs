@@ -1,4 +1,4 @@
-// Does the Java VM's part for 008_CaldaVelAssureIDSDK: an environment, the type cache built at
+// Does the Java VM's part for CaldaVel.AssureID.JavaPlatformSDK: an environment, the type cache built at
 // load, a session handle looked up by its GCHandle value (good and bad), a collection serialized
 // to a native array, and the module-load exception handling (text, shutdown handlers at exit).
 using System;

@@ -1,9 +1,9 @@
-extern alias part004;
+extern alias nativeBridge;
 using System;
 using System.Runtime.InteropServices;
 using CaldaVel.AssureID.SDK.TransactionDocument;
 using Xunit;
-using Bridge = part004::Module1;
+using Bridge = nativeBridge::Module1;
 
 public unsafe class HandleSlotTests
 {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Bridges.Tests
 {
-    // Here SessionHandle is 008's class, not 004's global native struct of that name.
+    // Here SessionHandle is CaldaVel.AssureID.JavaPlatformSDK's class, not AssureID.NativeBridge's global native struct of that name.
     using SessionHandle = CaldaVel.AssureID.SDK.SessionHandle;
 
     public unsafe class JavaBridgeTests

@@ -1,5 +1,5 @@
 // Stand-in for the ID-document SDK's event argument types (namespace CaldaVel.AssureID.SDK.Events)
-// that the bridges 004_part and 008_CaldaVelAssureIDSDK hold in handles or pass on.
+// that the bridges AssureID.NativeBridge and CaldaVel.AssureID.JavaPlatformSDK hold in handles or pass on.
 using System;
 
 namespace CaldaVel.AssureID.SDK.Events

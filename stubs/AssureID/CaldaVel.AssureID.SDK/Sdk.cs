@@ -1,5 +1,5 @@
 // Stand-in for the ID-document SDK's managed assembly CaldaVel.AssureID.SDK (namespace
-// CaldaVel.AssureID.SDK): only the types that the bridges 004_part and 008_CaldaVelAssureIDSDK use.
+// CaldaVel.AssureID.SDK): only the types that the bridges AssureID.NativeBridge and CaldaVel.AssureID.JavaPlatformSDK use.
 // A collection keeps the items it is given and gives them back by index.
 using System.Collections.ObjectModel;
 

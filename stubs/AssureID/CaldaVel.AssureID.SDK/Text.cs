@@ -1,5 +1,5 @@
 // Stand-in for the ID-document SDK's recognised-text types (namespace CaldaVel.AssureID.SDK.Text)
-// that 008_CaldaVelAssureIDSDK serializes. A collection keeps the items it is given.
+// that CaldaVel.AssureID.JavaPlatformSDK serializes. A collection keeps the items it is given.
 using System.Collections.ObjectModel;
 
 namespace CaldaVel.AssureID.SDK.Text

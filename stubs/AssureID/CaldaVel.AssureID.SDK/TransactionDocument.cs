@@ -1,6 +1,6 @@
 // Stand-in for the ID-document SDK's transaction and document types (namespace
-// CaldaVel.AssureID.SDK.TransactionDocument) that the bridges 004_part and 008_CaldaVelAssureIDSDK
-// use. No Bitmap here: 004 uses System.Drawing.Bitmap. A collection keeps the items it is given.
+// CaldaVel.AssureID.SDK.TransactionDocument) that the bridges AssureID.NativeBridge and CaldaVel.AssureID.JavaPlatformSDK
+// use. No Bitmap here: AssureID.NativeBridge uses System.Drawing.Bitmap. A collection keeps the items it is given.
 using System.Collections.ObjectModel;
 
 namespace CaldaVel.AssureID.SDK.TransactionDocument

@@ -1,4 +1,4 @@
-// Stand-in for the native C++ structs that 004_part's Module1 points at: the handle structs (and the
+// Stand-in for the native C++ structs that AssureID.NativeBridge's Module1 points at: the handle structs (and the
 // short-named ia/ib/ic) whose first eight bytes are the GCHandle slot, the structs of the no-op
 // members, and the ATL structs of ForwardToHandle. Plain placeholders of the native layout: eight
 // bytes each, allocated and owned by the native host.

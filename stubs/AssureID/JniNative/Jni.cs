@@ -1,4 +1,4 @@
-// Stand-in for the Java VM side of 008_CaldaVelAssureIDSDK's bridge: the native JNI calls it makes
+// Stand-in for the Java VM side of CaldaVel.AssureID.JavaPlatformSDK's bridge: the native JNI calls it makes
 // as global::Module1.a/ut/ur/us/uq, and the opaque native types it points at (ph, pi, pj, pk, pl,
 // pm, pn) as plain placeholders. One VM: it keeps every object it is given or makes (class, text,
 // bytes, array elements), the references to them and a pending exception per environment, and
