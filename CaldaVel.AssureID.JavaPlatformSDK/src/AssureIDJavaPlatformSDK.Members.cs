@@ -27,10 +27,10 @@ namespace CaldaVel.AssureID.SDK
 		/// A native AssureIDException carrying the message of the managed one, to be raised on the
 		/// native side.
 		/// </summary>
-		public static unsafe pi* ToNativeException(ph* env, System.Exception ex)
+		public static unsafe _jobject* ToNativeException(JNIEnv_* env, System.Exception ex)
 		{
-			pn* type = FindNativeType(env, "CaldaVel/AssureID/SDK/AssureIDException");
-			return global::Module1.a(env, type, ToNativeString(env, ex.Message));
+			_jclass* type = FindNativeType(env, "CaldaVel/AssureID/SDK/AssureIDException");
+			return global::Module1.NewThrowable(env, type, ToNativeString(env, ex.Message));
 		}
 	}
 
@@ -39,9 +39,9 @@ namespace CaldaVel.AssureID.SDK
 		/// <summary>
 		/// A new native object of the cached ReaderInfo class.
 		/// </summary>
-		internal static unsafe pi* ToJobject(ph* pjniEnv, ReaderInfo readerInfo)
+		internal static unsafe _jobject* ToJobject(JNIEnv_* pjniEnv, ReaderInfo readerInfo)
 		{
-			return global::Module1.a(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/ReaderInfo"));
+			return global::Module1.AllocObject(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/ReaderInfo"));
 		}
 	}
 }
@@ -52,9 +52,9 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		/// <summary>
 		/// A new native object of the cached Document class.
 		/// </summary>
-		internal static unsafe pi* ToJobject(ph* pjniEnv, Document document)
+		internal static unsafe _jobject* ToJobject(JNIEnv_* pjniEnv, Document document)
 		{
-			return global::Module1.a(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/Document"));
+			return global::Module1.AllocObject(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/Document"));
 		}
 	}
 
@@ -63,9 +63,9 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		/// <summary>
 		/// A new native object of the cached DocumentType class.
 		/// </summary>
-		internal static unsafe pi* ToJobject(ph* pjniEnv, DocumentType documentType)
+		internal static unsafe _jobject* ToJobject(JNIEnv_* pjniEnv, DocumentType documentType)
 		{
-			return global::Module1.a(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentType"));
+			return global::Module1.AllocObject(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentType"));
 		}
 	}
 
@@ -74,9 +74,9 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		/// <summary>
 		/// A new native object of the cached DocumentAlert class.
 		/// </summary>
-		internal static unsafe pi* ToJobject(ph* pjniEnv, DocumentAlert documentAlert)
+		internal static unsafe _jobject* ToJobject(JNIEnv_* pjniEnv, DocumentAlert documentAlert)
 		{
-			return global::Module1.a(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentAlert"));
+			return global::Module1.AllocObject(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentAlert"));
 		}
 	}
 
@@ -85,9 +85,9 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		/// <summary>
 		/// A new native object of the cached DocumentField class.
 		/// </summary>
-		internal static unsafe pi* ToJobject(ph* pjniEnv, DocumentField documentField)
+		internal static unsafe _jobject* ToJobject(JNIEnv_* pjniEnv, DocumentField documentField)
 		{
-			return global::Module1.a(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentField"));
+			return global::Module1.AllocObject(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentField"));
 		}
 	}
 
@@ -96,9 +96,9 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		/// <summary>
 		/// A new native object of the cached DocumentImage class.
 		/// </summary>
-		internal static unsafe pi* ToJobject(ph* pjniEnv, DocumentImage documentImage)
+		internal static unsafe _jobject* ToJobject(JNIEnv_* pjniEnv, DocumentImage documentImage)
 		{
-			return global::Module1.a(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentImage"));
+			return global::Module1.AllocObject(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentImage"));
 		}
 	}
 
@@ -107,9 +107,9 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		/// <summary>
 		/// A new native object of the cached DocumentRegion class.
 		/// </summary>
-		internal static unsafe pi* ToJobject(ph* pjniEnv, DocumentRegion documentRegion)
+		internal static unsafe _jobject* ToJobject(JNIEnv_* pjniEnv, DocumentRegion documentRegion)
 		{
-			return global::Module1.a(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentRegion"));
+			return global::Module1.AllocObject(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentRegion"));
 		}
 	}
 
@@ -118,9 +118,9 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		/// <summary>
 		/// A new native object of the cached DocumentProperty class.
 		/// </summary>
-		internal static unsafe pi* ToJobject(ph* pjniEnv, DocumentProperty documentProperty)
+		internal static unsafe _jobject* ToJobject(JNIEnv_* pjniEnv, DocumentProperty documentProperty)
 		{
-			return global::Module1.a(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentProperty"));
+			return global::Module1.AllocObject(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentProperty"));
 		}
 	}
 }
@@ -131,9 +131,9 @@ namespace CaldaVel.AssureID.SDK.Text
 		/// <summary>
 		/// A new native object of the cached TextParagraph class.
 		/// </summary>
-		internal static unsafe pi* ToJobject(ph* pjniEnv, TextParagraph textParagraph)
+		internal static unsafe _jobject* ToJobject(JNIEnv_* pjniEnv, TextParagraph textParagraph)
 		{
-			return global::Module1.a(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/Text/TextParagraph"));
+			return global::Module1.AllocObject(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/Text/TextParagraph"));
 		}
 	}
 
@@ -142,9 +142,9 @@ namespace CaldaVel.AssureID.SDK.Text
 		/// <summary>
 		/// A new native object of the cached TextCharacter class.
 		/// </summary>
-		internal static unsafe pi* ToJobject(ph* pjniEnv, TextCharacter textCharacter)
+		internal static unsafe _jobject* ToJobject(JNIEnv_* pjniEnv, TextCharacter textCharacter)
 		{
-			return global::Module1.a(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/Text/TextCharacter"));
+			return global::Module1.AllocObject(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/Text/TextCharacter"));
 		}
 	}
 
@@ -153,9 +153,9 @@ namespace CaldaVel.AssureID.SDK.Text
 		/// <summary>
 		/// A new native object of the cached TextLine class.
 		/// </summary>
-		internal static unsafe pi* ToJobject(ph* pjniEnv, TextLine textLine)
+		internal static unsafe _jobject* ToJobject(JNIEnv_* pjniEnv, TextLine textLine)
 		{
-			return global::Module1.a(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/Text/TextLine"));
+			return global::Module1.AllocObject(pjniEnv, NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/Text/TextLine"));
 		}
 	}
 }

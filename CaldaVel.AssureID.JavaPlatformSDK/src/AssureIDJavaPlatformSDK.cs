@@ -21,21 +21,21 @@ namespace CaldaVel.AssureID.SDK
 
 		public byte DocumentDetectEnabled { get; set; }
 
-		public unsafe pi* DocumentTriggerMode { get; set; }
+		public unsafe _jobject* DocumentTriggerMode { get; set; }
 
-		public unsafe pi* DuplexMode { get; set; }
+		public unsafe _jobject* DuplexMode { get; set; }
 
 		private AssureIDSession session;
 
 		private unsafe pl* nativePointer;
 
-		private unsafe pi* nativeObject;
+		private unsafe _jobject* nativeObject;
 
 		/// <summary>
 		/// The int is the value of a GCHandle made earlier for this object. A bad value throws,
 		/// which is reported back as a native exception, and null is returned.
 		/// </summary>
-		public static unsafe SessionHandle FromHandle(ph* env, int handle)
+		public static unsafe SessionHandle FromHandle(JNIEnv_* env, int handle)
 		{
 			try
 			{
@@ -46,7 +46,7 @@ namespace CaldaVel.AssureID.SDK
 			{
 				// The exception is raised on the native side and not rethrown here, so callers
 				// must check for a null result.
-				global::Module1.a(env, NativeInterop.ToNativeException(env, ex));
+				global::Module1.Throw(env, NativeInterop.ToNativeException(env, ex));
 			}
 			return null;
 		}
@@ -191,18 +191,18 @@ namespace CaldaVel.AssureID.SDK
 		/// Copies the managed bytes to unmanaged memory and from there into a new native byte array
 		/// of the same length; the temporary buffer is always freed, even on failure.
 		/// </summary>
-		public static unsafe pm* CreateNativeBuffer(ph* env, byte[] data)
+		public static unsafe _jbyteArray* CreateNativeBuffer(JNIEnv_* env, byte[] data)
 		{
 			IntPtr buffer = IntPtr.Zero;
-			pm* array = null;
+			_jbyteArray* array = null;
 			try
 			{
 				buffer = Marshal.AllocHGlobal(data.Length);
 				Marshal.Copy(data, 0, buffer, data.Length);
 				// With an empty input the native array has length zero and the copy writes
 				// nothing.
-				array = global::Module1.ut(env, data.Length);
-				global::Module1.a(env, array, 0, data.Length, (sbyte*)buffer.ToPointer());
+				array = global::Module1.NewByteArray(env, data.Length);
+				global::Module1.SetByteArrayRegion(env, array, 0, data.Length, (sbyte*)buffer.ToPointer());
 			}
 			finally
 			{
@@ -218,9 +218,9 @@ namespace CaldaVel.AssureID.SDK
 		/// Gives null when the cache was never built or when the name is absent, and callers pass
 		/// that straight on to array creation.
 		/// </summary>
-		public static unsafe pn* FindNativeType(ph* env, string name)
+		public static unsafe _jclass* FindNativeType(JNIEnv_* env, string name)
 		{
-			pn* type = null;
+			_jclass* type = null;
 			// No lock protects typeCache, so init, release and lookups are expected not to run at
 			// the same time.
 			if (typeCache != null)
@@ -228,7 +228,7 @@ namespace CaldaVel.AssureID.SDK
 				IntPtr reference;
 				if (typeCache.TryGetValue(name, out reference))
 				{
-					type = (pn*)reference.ToPointer();
+					type = (_jclass*)reference.ToPointer();
 				}
 			}
 			return type;
@@ -238,7 +238,7 @@ namespace CaldaVel.AssureID.SDK
 		/// Null in gives null out. The character buffer borrowed from the native string is released
 		/// in finally so it is not left pinned when conversion throws.
 		/// </summary>
-		public static unsafe string ReadNativeString(ph* env, pk* value)
+		public static unsafe string ReadNativeString(JNIEnv_* env, _jstring* value)
 		{
 			if (value == null)
 			{
@@ -248,7 +248,7 @@ namespace CaldaVel.AssureID.SDK
 			string result;
 			try
 			{
-				chars = (char*)global::Module1.a(env, value, null);
+				chars = (char*)global::Module1.GetStringChars(env, value, null);
 				// PtrToStringUni reads up to a zero terminator, so the result depends on the
 				// borrowed buffer ending in one.
 				result = Marshal.PtrToStringUni((IntPtr)chars);
@@ -257,7 +257,7 @@ namespace CaldaVel.AssureID.SDK
 			{
 				if (chars != null)
 				{
-					global::Module1.a(env, value, (ushort*)chars);
+					global::Module1.ReleaseStringChars(env, value, (ushort*)chars);
 				}
 			}
 			return result;
@@ -267,20 +267,20 @@ namespace CaldaVel.AssureID.SDK
 		/// The length is passed as value.Length, a count of UTF-16 units, not bytes; for example
 		/// "ab" is sent as 2.
 		/// </summary>
-		public static unsafe pk* ToNativeString(ph* env, string value)
+		public static unsafe _jstring* ToNativeString(JNIEnv_* env, string value)
 		{
 			if (value == null)
 			{
 				return null;
 			}
 			IntPtr buffer = IntPtr.Zero;
-			pk* result;
+			_jstring* result;
 			try
 			{
 				// StringToHGlobalUni adds a terminator, but only value.Length units are passed on,
 				// so the terminator is not part of the result.
 				buffer = Marshal.StringToHGlobalUni(value);
-				result = global::Module1.a(env, (ushort*)buffer.ToPointer(), value.Length);
+				result = global::Module1.NewString(env, (ushort*)buffer.ToPointer(), value.Length);
 			}
 			finally
 			{
@@ -292,7 +292,7 @@ namespace CaldaVel.AssureID.SDK
 			return result;
 		}
 
-		public static unsafe void ReleaseTypeCache(ph* env)
+		public static unsafe void ReleaseTypeCache(JNIEnv_* env)
 		{
 			if (typeCache != null)
 			{
@@ -300,14 +300,14 @@ namespace CaldaVel.AssureID.SDK
 				{
 					// Each cached pointer is a global reference from InitializeTypeCache, so it
 					// has to be released explicitly or the class can never be unloaded.
-					global::Module1.us(env, (pi*)reference.ToPointer());
+					global::Module1.DeleteGlobalRef(env, (_jobject*)reference.ToPointer());
 				}
 				// Setting null is what lets InitializeTypeCache rebuild the cache on a later call.
 				typeCache = null;
 			}
 		}
 
-		public static unsafe void InitializeTypeCache(ph* env)
+		public static unsafe void InitializeTypeCache(JNIEnv_* env)
 		{
 			// Runs once only: later calls do nothing until ReleaseTypeCache sets the cache back to
 			// null, so a second init never leaks a second set of global references.
@@ -370,7 +370,7 @@ namespace CaldaVel.AssureID.SDK
 					IntPtr ansiName = Marshal.StringToHGlobalAnsi(typeName);
 					try
 					{
-						pn* type = global::Module1.a(env, (sbyte*)ansiName.ToPointer());
+						_jclass* type = global::Module1.FindClass(env, (sbyte*)ansiName.ToPointer());
 						// A name that cannot be resolved is left out of the cache, so
 						// FindNativeType returns null for it instead of failing here.
 						if (type != null)
@@ -379,7 +379,7 @@ namespace CaldaVel.AssureID.SDK
 							// valid once the current native call returns; it is turned into a
 							// global reference here so the cached pointer can be used on later
 							// calls and other threads.
-							IntPtr reference = (IntPtr)(void*)global::Module1.uq(env, (pi*)type);
+							IntPtr reference = (IntPtr)(void*)global::Module1.NewGlobalRef(env, (_jobject*)type);
 							typeCache.Add(typeName, reference);
 						}
 					}
@@ -446,21 +446,21 @@ namespace CaldaVel.AssureID.SDK
 		/// Builds a native object array with one slot per reader entry, filled in collection order;
 		/// an empty collection gives an array of length zero.
 		/// </summary>
-		internal static unsafe pj* ToJobject(ph* pjniEnv, ReaderInfoCollection readerInfoCollection)
+		internal static unsafe _jobjectArray* ToJobject(JNIEnv_* pjniEnv, ReaderInfoCollection readerInfoCollection)
 		{
 			int i = 0;
 			// Null when InitializeTypeCache has not run or could not resolve the class, in which
 			// case the array is created with a null element class.
-			pn* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/ReaderInfo");
-			pj* jObject = global::Module1.a(pjniEnv, readerInfoCollection.Count, classDefinition, null);
+			_jclass* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/ReaderInfo");
+			_jobjectArray* jObject = global::Module1.NewObjectArray(pjniEnv, readerInfoCollection.Count, classDefinition, null);
 			for (; i < readerInfoCollection.Count; i++)
 			{
-				pi* pNative = ToJobject(pjniEnv, readerInfoCollection[i]);
-				global::Module1.a(pjniEnv, jObject, i, pNative);
+				_jobject* pNative = ToJobject(pjniEnv, readerInfoCollection[i]);
+				global::Module1.SetObjectArrayElement(pjniEnv, jObject, i, pNative);
 				// Each element's local reference is deleted once it is stored in the array;
 				// otherwise a large collection could use up the local reference table of the
 				// current native frame.
-				global::Module1.ur(pjniEnv, pNative);
+				global::Module1.DeleteLocalRef(pjniEnv, pNative);
 			}
 			return jObject;
 		}
@@ -567,16 +567,16 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		{
 		}
 
-		internal static unsafe pj* ToJobject(ph* pjniEnv, DocumentCollection documentCollection)
+		internal static unsafe _jobjectArray* ToJobject(JNIEnv_* pjniEnv, DocumentCollection documentCollection)
 		{
 			int i = 0;
-			pn* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/Document");
-			pj* jObject = global::Module1.a(pjniEnv, documentCollection.Count, classDefinition, null);
+			_jclass* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/Document");
+			_jobjectArray* jObject = global::Module1.NewObjectArray(pjniEnv, documentCollection.Count, classDefinition, null);
 			for (; i < documentCollection.Count; i++)
 			{
-				pi* pNative = ToJobject(pjniEnv, documentCollection[i]);
-				global::Module1.a(pjniEnv, jObject, i, pNative);
-				global::Module1.ur(pjniEnv, pNative);
+				_jobject* pNative = ToJobject(pjniEnv, documentCollection[i]);
+				global::Module1.SetObjectArrayElement(pjniEnv, jObject, i, pNative);
+				global::Module1.DeleteLocalRef(pjniEnv, pNative);
 			}
 			return jObject;
 		}
@@ -588,16 +588,16 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		{
 		}
 
-		internal static unsafe pj* ToJobject(ph* pjniEnv, DocumentTypeCollection documentTypeCollection)
+		internal static unsafe _jobjectArray* ToJobject(JNIEnv_* pjniEnv, DocumentTypeCollection documentTypeCollection)
 		{
 			int i = 0;
-			pn* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentType");
-			pj* jObject = global::Module1.a(pjniEnv, documentTypeCollection.Count, classDefinition, null);
+			_jclass* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentType");
+			_jobjectArray* jObject = global::Module1.NewObjectArray(pjniEnv, documentTypeCollection.Count, classDefinition, null);
 			for (; i < documentTypeCollection.Count; i++)
 			{
-				pi* pNative = ToJobject(pjniEnv, documentTypeCollection[i]);
-				global::Module1.a(pjniEnv, jObject, i, pNative);
-				global::Module1.ur(pjniEnv, pNative);
+				_jobject* pNative = ToJobject(pjniEnv, documentTypeCollection[i]);
+				global::Module1.SetObjectArrayElement(pjniEnv, jObject, i, pNative);
+				global::Module1.DeleteLocalRef(pjniEnv, pNative);
 			}
 			return jObject;
 		}
@@ -616,16 +616,16 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		{
 		}
 
-		internal static unsafe pj* ToJobject(ph* pjniEnv, DocumentAlertCollection documentAlertCollection)
+		internal static unsafe _jobjectArray* ToJobject(JNIEnv_* pjniEnv, DocumentAlertCollection documentAlertCollection)
 		{
 			int i = 0;
-			pn* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentAlert");
-			pj* jObject = global::Module1.a(pjniEnv, documentAlertCollection.Count, classDefinition, null);
+			_jclass* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentAlert");
+			_jobjectArray* jObject = global::Module1.NewObjectArray(pjniEnv, documentAlertCollection.Count, classDefinition, null);
 			for (; i < documentAlertCollection.Count; i++)
 			{
-				pi* pNative = ToJobject(pjniEnv, documentAlertCollection[i]);
-				global::Module1.a(pjniEnv, jObject, i, pNative);
-				global::Module1.ur(pjniEnv, pNative);
+				_jobject* pNative = ToJobject(pjniEnv, documentAlertCollection[i]);
+				global::Module1.SetObjectArrayElement(pjniEnv, jObject, i, pNative);
+				global::Module1.DeleteLocalRef(pjniEnv, pNative);
 			}
 			return jObject;
 		}
@@ -651,16 +651,16 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		{
 		}
 
-		internal static unsafe pj* ToJobject(ph* pjniEnv, DocumentFieldCollection documentFieldCollection)
+		internal static unsafe _jobjectArray* ToJobject(JNIEnv_* pjniEnv, DocumentFieldCollection documentFieldCollection)
 		{
 			int i = 0;
-			pn* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentField");
-			pj* jObject = global::Module1.a(pjniEnv, documentFieldCollection.Count, classDefinition, null);
+			_jclass* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentField");
+			_jobjectArray* jObject = global::Module1.NewObjectArray(pjniEnv, documentFieldCollection.Count, classDefinition, null);
 			for (; i < documentFieldCollection.Count; i++)
 			{
-				pi* pNative = ToJobject(pjniEnv, documentFieldCollection[i]);
-				global::Module1.a(pjniEnv, jObject, i, pNative);
-				global::Module1.ur(pjniEnv, pNative);
+				_jobject* pNative = ToJobject(pjniEnv, documentFieldCollection[i]);
+				global::Module1.SetObjectArrayElement(pjniEnv, jObject, i, pNative);
+				global::Module1.DeleteLocalRef(pjniEnv, pNative);
 			}
 			return jObject;
 		}
@@ -672,16 +672,16 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		{
 		}
 
-		internal static unsafe pj* ToJobject(ph* pjniEnv, DocumentImageCollection documentImageCollection)
+		internal static unsafe _jobjectArray* ToJobject(JNIEnv_* pjniEnv, DocumentImageCollection documentImageCollection)
 		{
 			int i = 0;
-			pn* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentImage");
-			pj* jObject = global::Module1.a(pjniEnv, documentImageCollection.Count, classDefinition, null);
+			_jclass* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentImage");
+			_jobjectArray* jObject = global::Module1.NewObjectArray(pjniEnv, documentImageCollection.Count, classDefinition, null);
 			for (; i < documentImageCollection.Count; i++)
 			{
-				pi* pNative = ToJobject(pjniEnv, documentImageCollection[i]);
-				global::Module1.a(pjniEnv, jObject, i, pNative);
-				global::Module1.ur(pjniEnv, pNative);
+				_jobject* pNative = ToJobject(pjniEnv, documentImageCollection[i]);
+				global::Module1.SetObjectArrayElement(pjniEnv, jObject, i, pNative);
+				global::Module1.DeleteLocalRef(pjniEnv, pNative);
 			}
 			return jObject;
 		}
@@ -693,16 +693,16 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		{
 		}
 
-		internal static unsafe pj* ToJobject(ph* pjniEnv, DocumentRegionCollection documentRegionCollection)
+		internal static unsafe _jobjectArray* ToJobject(JNIEnv_* pjniEnv, DocumentRegionCollection documentRegionCollection)
 		{
 			int i = 0;
-			pn* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentRegion");
-			pj* jObject = global::Module1.a(pjniEnv, documentRegionCollection.Count, classDefinition, null);
+			_jclass* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentRegion");
+			_jobjectArray* jObject = global::Module1.NewObjectArray(pjniEnv, documentRegionCollection.Count, classDefinition, null);
 			for (; i < documentRegionCollection.Count; i++)
 			{
-				pi* pNative = ToJobject(pjniEnv, documentRegionCollection[i]);
-				global::Module1.a(pjniEnv, jObject, i, pNative);
-				global::Module1.ur(pjniEnv, pNative);
+				_jobject* pNative = ToJobject(pjniEnv, documentRegionCollection[i]);
+				global::Module1.SetObjectArrayElement(pjniEnv, jObject, i, pNative);
+				global::Module1.DeleteLocalRef(pjniEnv, pNative);
 			}
 			return jObject;
 		}
@@ -723,16 +723,16 @@ namespace CaldaVel.AssureID.SDK.Text
 		{
 		}
 
-		internal static unsafe pj* ToJobject(ph* pjniEnv, TextParagraphCollection textParagraphCollection)
+		internal static unsafe _jobjectArray* ToJobject(JNIEnv_* pjniEnv, TextParagraphCollection textParagraphCollection)
 		{
 			int i = 0;
-			pn* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/Text/TextParagraph");
-			pj* jObject = global::Module1.a(pjniEnv, textParagraphCollection.Count, classDefinition, null);
+			_jclass* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/Text/TextParagraph");
+			_jobjectArray* jObject = global::Module1.NewObjectArray(pjniEnv, textParagraphCollection.Count, classDefinition, null);
 			for (; i < textParagraphCollection.Count; i++)
 			{
-				pi* pNative = ToJobject(pjniEnv, textParagraphCollection[i]);
-				global::Module1.a(pjniEnv, jObject, i, pNative);
-				global::Module1.ur(pjniEnv, pNative);
+				_jobject* pNative = ToJobject(pjniEnv, textParagraphCollection[i]);
+				global::Module1.SetObjectArrayElement(pjniEnv, jObject, i, pNative);
+				global::Module1.DeleteLocalRef(pjniEnv, pNative);
 			}
 			return jObject;
 		}
@@ -744,16 +744,16 @@ namespace CaldaVel.AssureID.SDK.Text
 		{
 		}
 
-		internal static unsafe pj* ToJobject(ph* pjniEnv, TextCharacterCollection textCharacterCollection)
+		internal static unsafe _jobjectArray* ToJobject(JNIEnv_* pjniEnv, TextCharacterCollection textCharacterCollection)
 		{
 			int i = 0;
-			pn* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/Text/TextCharacter");
-			pj* jObject = global::Module1.a(pjniEnv, textCharacterCollection.Count, classDefinition, null);
+			_jclass* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/Text/TextCharacter");
+			_jobjectArray* jObject = global::Module1.NewObjectArray(pjniEnv, textCharacterCollection.Count, classDefinition, null);
 			for (; i < textCharacterCollection.Count; i++)
 			{
-				pi* pNative = ToJobject(pjniEnv, textCharacterCollection[i]);
-				global::Module1.a(pjniEnv, jObject, i, pNative);
-				global::Module1.ur(pjniEnv, pNative);
+				_jobject* pNative = ToJobject(pjniEnv, textCharacterCollection[i]);
+				global::Module1.SetObjectArrayElement(pjniEnv, jObject, i, pNative);
+				global::Module1.DeleteLocalRef(pjniEnv, pNative);
 			}
 			return jObject;
 		}
@@ -765,16 +765,16 @@ namespace CaldaVel.AssureID.SDK.Text
 		{
 		}
 
-		internal static unsafe pj* ToJobject(ph* pjniEnv, TextLineCollection textLineCollection)
+		internal static unsafe _jobjectArray* ToJobject(JNIEnv_* pjniEnv, TextLineCollection textLineCollection)
 		{
 			int i = 0;
-			pn* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/Text/TextLine");
-			pj* jObject = global::Module1.a(pjniEnv, textLineCollection.Count, classDefinition, null);
+			_jclass* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/Text/TextLine");
+			_jobjectArray* jObject = global::Module1.NewObjectArray(pjniEnv, textLineCollection.Count, classDefinition, null);
 			for (; i < textLineCollection.Count; i++)
 			{
-				pi* pNative = ToJobject(pjniEnv, textLineCollection[i]);
-				global::Module1.a(pjniEnv, jObject, i, pNative);
-				global::Module1.ur(pjniEnv, pNative);
+				_jobject* pNative = ToJobject(pjniEnv, textLineCollection[i]);
+				global::Module1.SetObjectArrayElement(pjniEnv, jObject, i, pNative);
+				global::Module1.DeleteLocalRef(pjniEnv, pNative);
 			}
 			return jObject;
 		}
@@ -844,23 +844,23 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		{
 		}
 
-		internal static unsafe pj* ToJobject(ph* pjniEnv, DocumentObjectCollection documentObjectCollection)
+		internal static unsafe _jobjectArray* ToJobject(JNIEnv_* pjniEnv, DocumentObjectCollection documentObjectCollection)
 		{
 			int i = 0;
-			pn* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentObject");
-			pj* jObject = global::Module1.a(pjniEnv, documentObjectCollection.Count, classDefinition, null);
+			_jclass* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentObject");
+			_jobjectArray* jObject = global::Module1.NewObjectArray(pjniEnv, documentObjectCollection.Count, classDefinition, null);
 			for (; i < documentObjectCollection.Count; i++)
 			{
-				pi* pNative = ToJobject(pjniEnv, documentObjectCollection[i]);
-				global::Module1.a(pjniEnv, jObject, i, pNative);
-				global::Module1.ur(pjniEnv, pNative);
+				_jobject* pNative = ToJobject(pjniEnv, documentObjectCollection[i]);
+				global::Module1.SetObjectArrayElement(pjniEnv, jObject, i, pNative);
+				global::Module1.DeleteLocalRef(pjniEnv, pNative);
 			}
 			return jObject;
 		}
 
-		internal static unsafe pi* ToJobject(ph* pjniEnv, DocumentObject documentObject)
+		internal static unsafe _jobject* ToJobject(JNIEnv_* pjniEnv, DocumentObject documentObject)
 		{
-			pi* pNative = null;
+			_jobject* pNative = null;
 			// Matching is on the exact runtime type, so a subclass of one of these four types does
 			// not match and gives null.
 			Type type = documentObject.GetType();
@@ -898,16 +898,16 @@ namespace CaldaVel.AssureID.SDK.TransactionDocument
 		{
 		}
 
-		internal static unsafe pj* ToJobject(ph* pjniEnv, DocumentPropertyCollection documentProperyCollection)
+		internal static unsafe _jobjectArray* ToJobject(JNIEnv_* pjniEnv, DocumentPropertyCollection documentProperyCollection)
 		{
 			int i = 0;
-			pn* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentProperty");
-			pj* jObject = global::Module1.a(pjniEnv, documentProperyCollection.Count, classDefinition, null);
+			_jclass* classDefinition = NativeInterop.FindNativeType(pjniEnv, "CaldaVel/AssureID/SDK/TransactionDocument/DocumentProperty");
+			_jobjectArray* jObject = global::Module1.NewObjectArray(pjniEnv, documentProperyCollection.Count, classDefinition, null);
 			for (; i < documentProperyCollection.Count; i++)
 			{
-				pi* pNative = ToJobject(pjniEnv, documentProperyCollection[i]);
-				global::Module1.a(pjniEnv, jObject, i, pNative);
-				global::Module1.ur(pjniEnv, pNative);
+				_jobject* pNative = ToJobject(pjniEnv, documentProperyCollection[i]);
+				global::Module1.SetObjectArrayElement(pjniEnv, jObject, i, pNative);
+				global::Module1.DeleteLocalRef(pjniEnv, pNative);
 			}
 			return jObject;
 		}

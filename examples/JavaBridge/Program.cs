@@ -11,7 +11,7 @@ static unsafe class Program
 {
     static int Main()
     {
-        ph env;
+        JNIEnv_ env;
         NativeInterop.InitializeTypeCache(&env);
 
         SessionHandle session = new SessionHandle();

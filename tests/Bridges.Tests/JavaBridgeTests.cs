@@ -18,7 +18,7 @@ namespace Bridges.Tests
         [Fact]
         public void FromHandle_GivesSession_BadHandleRaisesNativeExceptionAndGivesNull()
         {
-            ph env;
+            JNIEnv_ env;
             NativeInterop.InitializeTypeCache(&env);
             SessionHandle session = new SessionHandle();
             GCHandle good = GCHandle.Alloc(session);
@@ -45,7 +45,7 @@ namespace Bridges.Tests
         [Fact]
         public void CollectionSerializer_ArrayInOrder_ExactTypesOnly_ElementReferencesDeleted()
         {
-            ph env;
+            JNIEnv_ env;
             NativeInterop.InitializeTypeCache(&env);
             DocumentObjectCollection objects = new DocumentObjectCollection { new DocumentField(), new DocumentAlert(), new SubRegion() };
             int before = Module1.LiveReferences;

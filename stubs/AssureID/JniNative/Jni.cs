@@ -1,6 +1,6 @@
 // Stand-in for the Java VM side of CaldaVel.AssureID.JavaPlatformSDK's bridge: the native JNI calls it makes
-// as global::Module1.a/ut/ur/us/uq, and the opaque native types it points at (ph, pi, pj, pk, pl,
-// pm, pn) as plain placeholders. One VM: it keeps every object it is given or makes (class, text,
+// as global::Module1 calls named as in JNI, and the opaque native types it points at (JNIEnv_,
+// _jobject, _jobjectArray, _jstring, pl, _jbyteArray, _jclass) as plain placeholders. One VM: it keeps every object it is given or makes (class, text,
 // bytes, array elements), the references to them and a pending exception per environment, and
 // reports them back to the host through Get, LiveReferences and ExceptionOccurred.
 using System;
@@ -9,19 +9,19 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
-public struct ph { private long reserved; }
+public struct JNIEnv_ { private long reserved; }
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
-public struct pi { private long reserved; }
+public struct _jobject { private long reserved; }
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
-public struct pj { private long reserved; }
+public struct _jobjectArray { private long reserved; }
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
-public struct pk { private long reserved; }
+public struct _jstring { private long reserved; }
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
 public struct pl { private long reserved; }
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
-public struct pm { private long reserved; }
+public struct _jbyteArray { private long reserved; }
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
-public struct pn { private long reserved; }
+public struct _jclass { private long reserved; }
 
 /// <summary>An object of the stand-in VM.</summary>
 public sealed class JavaObject
@@ -75,18 +75,18 @@ public static unsafe class Module1
     // ---- calls made by the bridge ----
 
     /// <summary>Class lookup by its narrow name; gives a local reference.</summary>
-    public static pn* a(ph* env, sbyte* name) => (pn*)NewReference(new JavaObject { ClassName = new string(name) });
+    public static _jclass* FindClass(JNIEnv_* env, sbyte* name) => (_jclass*)NewReference(new JavaObject { ClassName = new string(name) });
 
     /// <summary>New global reference to the object.</summary>
-    public static pi* uq(ph* env, pi* value)
+    public static _jobject* NewGlobalRef(JNIEnv_* env, _jobject* value)
     {
         void* reference = NewReference(Deref(value));
         lock (sync) globals.Add((long)reference);
-        return (pi*)reference;
+        return (_jobject*)reference;
     }
 
     /// <summary>Deletes a global reference.</summary>
-    public static void us(ph* env, pi* value)
+    public static void DeleteGlobalRef(JNIEnv_* env, _jobject* value)
     {
         lock (sync)
         {
@@ -97,7 +97,7 @@ public static unsafe class Module1
     }
 
     /// <summary>Deletes a local reference; a null reference is let be.</summary>
-    public static void ur(ph* env, pi* value)
+    public static void DeleteLocalRef(JNIEnv_* env, _jobject* value)
     {
         lock (sync)
         {
@@ -107,40 +107,40 @@ public static unsafe class Module1
     }
 
     /// <summary>New byte array of the length.</summary>
-    public static pm* ut(ph* env, int length) => (pm*)NewReference(new JavaObject { ClassName = "[B", Bytes = new byte[length] });
+    public static _jbyteArray* NewByteArray(JNIEnv_* env, int length) => (_jbyteArray*)NewReference(new JavaObject { ClassName = "[B", Bytes = new byte[length] });
 
     /// <summary>Copies the bytes into the byte array from the start index on.</summary>
-    public static void a(ph* env, pm* array, int start, int length, sbyte* bytes) => Marshal.Copy((IntPtr)bytes, Deref(array).Bytes, start, length);
+    public static void SetByteArrayRegion(JNIEnv_* env, _jbyteArray* array, int start, int length, sbyte* bytes) => Marshal.Copy((IntPtr)bytes, Deref(array).Bytes, start, length);
 
     /// <summary>New string of the UTF-16 units.</summary>
-    public static pk* a(ph* env, ushort* chars, int length) => (pk*)NewReference(new JavaObject { ClassName = "java/lang/String", Text = new string((char*)chars, 0, length) });
+    public static _jstring* NewString(JNIEnv_* env, ushort* chars, int length) => (_jstring*)NewReference(new JavaObject { ClassName = "java/lang/String", Text = new string((char*)chars, 0, length) });
 
     /// <summary>Lends the string's characters, zero-terminated, until they are given back.</summary>
-    public static ushort* a(ph* env, pk* value, byte* isCopy) => (ushort*)Marshal.StringToHGlobalUni(Deref(value).Text);
+    public static ushort* GetStringChars(JNIEnv_* env, _jstring* value, byte* isCopy) => (ushort*)Marshal.StringToHGlobalUni(Deref(value).Text);
 
     /// <summary>Takes back the characters lent for the string.</summary>
-    public static void a(ph* env, pk* value, void* chars) => Marshal.FreeHGlobal((IntPtr)chars);
+    public static void ReleaseStringChars(JNIEnv_* env, _jstring* value, void* chars) => Marshal.FreeHGlobal((IntPtr)chars);
 
     /// <summary>New object array of the element class, each slot set to the initial element.</summary>
-    public static pj* a(ph* env, int length, pn* elementClass, pi* initial)
+    public static _jobjectArray* NewObjectArray(JNIEnv_* env, int length, _jclass* elementClass, _jobject* initial)
     {
         JavaObject[] elements = new JavaObject[length];
         for (int i = 0; i < length; i++)
             elements[i] = Deref(initial);
-        return (pj*)NewReference(new JavaObject { ClassName = "[L" + Deref(elementClass)?.ClassName + ";", Elements = elements });
+        return (_jobjectArray*)NewReference(new JavaObject { ClassName = "[L" + Deref(elementClass)?.ClassName + ";", Elements = elements });
     }
 
     /// <summary>Stores the object in the array slot.</summary>
-    public static void a(ph* env, pj* array, int index, pi* value) => Deref(array).Elements[index] = Deref(value);
+    public static void SetObjectArrayElement(JNIEnv_* env, _jobjectArray* array, int index, _jobject* value) => Deref(array).Elements[index] = Deref(value);
 
     /// <summary>New object of the class, not constructed.</summary>
-    public static pi* a(ph* env, pn* type) => (pi*)NewReference(new JavaObject { ClassName = ClassObject(type).ClassName });
+    public static _jobject* AllocObject(JNIEnv_* env, _jclass* type) => (_jobject*)NewReference(new JavaObject { ClassName = ClassObject(type).ClassName });
 
     /// <summary>New throwable of the class, constructed with the message.</summary>
-    public static pi* a(ph* env, pn* type, pk* message) => (pi*)NewReference(new JavaObject { ClassName = ClassObject(type).ClassName, Text = Deref(message)?.Text });
+    public static _jobject* NewThrowable(JNIEnv_* env, _jclass* type, _jstring* message) => (_jobject*)NewReference(new JavaObject { ClassName = ClassObject(type).ClassName, Text = Deref(message)?.Text });
 
     /// <summary>Raises the throwable in the environment; it stays pending until cleared.</summary>
-    public static int a(ph* env, pi* throwable)
+    public static int Throw(JNIEnv_* env, _jobject* throwable)
     {
         JavaObject value = Deref(throwable);
         lock (sync) pending[(long)env] = value;
@@ -159,12 +159,12 @@ public static unsafe class Module1
     }
 
     /// <summary>The exception pending in the environment, or null.</summary>
-    public static JavaObject ExceptionOccurred(ph* env)
+    public static JavaObject ExceptionOccurred(JNIEnv_* env)
     {
         lock (sync) return pending.TryGetValue((long)env, out JavaObject value) ? value : null;
     }
 
-    public static void ExceptionClear(ph* env)
+    public static void ExceptionClear(JNIEnv_* env)
     {
         lock (sync) pending.Remove((long)env);
     }
