@@ -9,7 +9,7 @@ internal partial class Module1
         // A null out pointer returns E_POINTER; the result is cleared first so the caller never
         // sees an uninitialized interface pointer on failure.
         if (result == null)
-            return -2147467261;
+            return E_POINTER;
         *(int*)result = 0;
         // The wrapper for the nested object is cached at offset 44 and is created only when the
         // cache check reports it is still empty; later calls reuse it.
@@ -42,7 +42,7 @@ internal partial class Module1
     {
         int hr = 0;
         if (result == null)
-            return -2147467261;
+            return E_POINTER;
         *(int*)result = 0;
         // Same lazy-cache pattern as the document accessor, with the TransactionInfo wrapper
         // cached at offset 48.
@@ -104,7 +104,7 @@ internal partial class Module1
         // Value getters return E_INVALIDARG for a null out pointer, unlike the object getters,
         // which return E_POINTER.
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -122,7 +122,7 @@ internal partial class Module1
     internal static unsafe int a(h5* self, double* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *result = 0.0;
         try
         {
@@ -143,7 +143,7 @@ internal partial class Module1
     {
         int hr = 0;
         if (result == null)
-            return -2147467261;
+            return E_POINTER;
         *(int*)result = 0;
         h5* cached = (h5*)((nint)self + 40);
         if (a((ATL.ed*)cached, 0))
@@ -253,7 +253,7 @@ internal partial class Module1
     internal static unsafe int k(av* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -270,7 +270,7 @@ internal partial class Module1
     internal static unsafe int j(av* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -287,7 +287,7 @@ internal partial class Module1
     internal static unsafe int i(av* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -304,7 +304,7 @@ internal partial class Module1
     internal static unsafe int h(av* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -321,7 +321,7 @@ internal partial class Module1
     internal static unsafe int g(av* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -338,7 +338,7 @@ internal partial class Module1
     internal static unsafe int a(av* self, short* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *result = 0;
         try
         {
@@ -359,7 +359,7 @@ internal partial class Module1
     internal static unsafe int f(av* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -376,7 +376,7 @@ internal partial class Module1
     internal static unsafe int e(av* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -393,7 +393,7 @@ internal partial class Module1
     internal static unsafe int d(av* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -410,7 +410,7 @@ internal partial class Module1
     internal static unsafe int c(av* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -427,7 +427,7 @@ internal partial class Module1
     internal static unsafe int b(av* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -444,7 +444,7 @@ internal partial class Module1
     internal static unsafe int a(av* self, DocumentClass* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -460,7 +460,7 @@ internal partial class Module1
     internal static unsafe int a(av* self, DocumentIssuerType* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -476,7 +476,7 @@ internal partial class Module1
     internal static unsafe int a(av* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -500,7 +500,7 @@ internal partial class Module1
     internal static unsafe int a(az* self, int* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *result = 0;
         // The call is made on the object that starts 12 bytes before this one, and its HRESULT is
         // returned unchanged.
@@ -594,7 +594,7 @@ internal partial class Module1
     {
         int hr = 0;
         if (result == null)
-            return -2147467261;
+            return E_POINTER;
         *(int*)result = 0;
         id* cached = (id*)((nint)self + 40);
         if (a((ATL.bz*)cached, 0))
@@ -621,7 +621,7 @@ internal partial class Module1
     internal static unsafe int b(id* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -638,7 +638,7 @@ internal partial class Module1
     internal static unsafe int a(id* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -699,7 +699,7 @@ internal partial class Module1
     internal static unsafe int c(a2* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -716,7 +716,7 @@ internal partial class Module1
     internal static unsafe int d(a2* self, short* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *result = 0;
         try
         {
@@ -736,7 +736,7 @@ internal partial class Module1
     internal static unsafe int d(a2* self, double* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *result = 0.0;
         try
         {
@@ -753,7 +753,7 @@ internal partial class Module1
     internal static unsafe int b(a2* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -770,7 +770,7 @@ internal partial class Module1
     internal static unsafe int c(a2* self, short* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *result = 0;
         try
         {
@@ -789,7 +789,7 @@ internal partial class Module1
     internal static unsafe int c(a2* self, double* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *result = 0.0;
         try
         {
@@ -806,7 +806,7 @@ internal partial class Module1
     internal static unsafe int b(a2* self, short* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *result = 0;
         try
         {
@@ -825,7 +825,7 @@ internal partial class Module1
     internal static unsafe int b(a2* self, double* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *result = 0.0;
         try
         {
@@ -842,7 +842,7 @@ internal partial class Module1
     internal static unsafe int a(a2* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -859,7 +859,7 @@ internal partial class Module1
     internal static unsafe int a(a2* self, short* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *result = 0;
         try
         {
@@ -878,7 +878,7 @@ internal partial class Module1
     internal static unsafe int a(a2* self, double* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *result = 0.0;
         try
         {
@@ -903,7 +903,7 @@ internal partial class Module1
     {
         int hr = 0;
         if (result == null)
-            return -2147467261;
+            return E_POINTER;
         *(int*)result = 0;
         ea* cached = (ea*)((nint)self + 40);
         if (a((ATL.bz*)cached, 0))
@@ -937,7 +937,7 @@ internal partial class Module1
     internal static unsafe int b(ei* self, PlatformState* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -953,7 +953,7 @@ internal partial class Module1
     internal static unsafe int a(ei* self, PlatformState* result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -976,7 +976,7 @@ internal partial class Module1
     internal static unsafe int d(a4* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -993,7 +993,7 @@ internal partial class Module1
     internal static unsafe int c(a4* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {
@@ -1010,7 +1010,7 @@ internal partial class Module1
     internal static unsafe int b(a4* self, char** result)
     {
         if (result == null)
-            return -2147024809;
+            return E_INVALIDARG;
         *(int*)result = 0;
         try
         {

@@ -91,7 +91,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -117,7 +117,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -142,7 +142,7 @@ internal partial class Module1
 		int result;
 		if (value == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -166,7 +166,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -196,7 +196,7 @@ internal partial class Module1
 		int num = 0;
 		if (ppUnkCollection == null)
 		{
-			num = -2147467261;
+			num = E_POINTER;
 		}
 		else
 		{
@@ -235,7 +235,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -260,7 +260,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -284,7 +284,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -308,7 +308,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -333,7 +333,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -358,7 +358,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -468,7 +468,7 @@ internal partial class Module1
 		int result;
 		if (pdwCount == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -619,7 +619,7 @@ internal partial class Module1
 		int num = 0;
 		if (alert == null)
 		{
-			num = -2147467261;
+			num = E_POINTER;
 		}
 		else
 		{
@@ -656,7 +656,7 @@ internal partial class Module1
 		int num = 0;
 		if (documentInfo == null)
 		{
-			num = -2147467261;
+			num = E_POINTER;
 		}
 		else
 		{
@@ -691,7 +691,7 @@ internal partial class Module1
 		int num = 0;
 		if (transactionInfo == null)
 		{
-			num = -2147467261;
+			num = E_POINTER;
 		}
 		else
 		{
@@ -771,7 +771,7 @@ internal partial class Module1
 		int result;
 		if (pdwCount == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -865,7 +865,7 @@ internal partial class Module1
 		int num = 0;
 		if (document == null)
 		{
-			num = -2147467261;
+			num = E_POINTER;
 		}
 		else
 		{
@@ -902,7 +902,7 @@ internal partial class Module1
 		int num = 0;
 		if (transactionInfo == null)
 		{
-			num = -2147467261;
+			num = E_POINTER;
 		}
 		else
 		{
@@ -969,7 +969,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -994,7 +994,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -1024,7 +1024,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -1049,7 +1049,7 @@ internal partial class Module1
 		int num = 0;
 		if (opValue == null)
 		{
-			num = -2147467261;
+			num = E_POINTER;
 		}
 		else
 		{
@@ -1086,7 +1086,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -1113,7 +1113,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -1137,7 +1137,7 @@ internal partial class Module1
 		int result;
 		if (propertyValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -1162,7 +1162,7 @@ internal partial class Module1
 		int result;
 		if (opValue == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{
@@ -1258,7 +1258,7 @@ internal partial class Module1
 		int result;
 		if (pdwCount == null)
 		{
-			result = -2147024809;
+			result = E_INVALIDARG;
 		}
 		else
 		{

@@ -69,7 +69,7 @@ internal partial class Module1
     {
         if (result == null)
         {
-            return -2147024809;
+            return E_INVALIDARG;
         }
         *result = 0;
         try
@@ -90,7 +90,7 @@ internal partial class Module1
     {
         if (result == null)
         {
-            return -2147024809;
+            return E_INVALIDARG;
         }
         *result = 0;
         try
@@ -109,7 +109,7 @@ internal partial class Module1
     {
         if (result == null)
         {
-            return -2147024809;
+            return E_INVALIDARG;
         }
         *result = 0;
         try
@@ -128,7 +128,7 @@ internal partial class Module1
     {
         if (result == null)
         {
-            return -2147024809;
+            return E_INVALIDARG;
         }
         *result = 0f;
         try
@@ -147,7 +147,7 @@ internal partial class Module1
     {
         if (result == null)
         {
-            return -2147024809;
+            return E_INVALIDARG;
         }
         *result = 0f;
         try
@@ -166,7 +166,7 @@ internal partial class Module1
     {
         if (result == null)
         {
-            return -2147024809;
+            return E_INVALIDARG;
         }
         *result = 0;
         try
@@ -220,7 +220,7 @@ internal partial class Module1
         {
             // E_POINTER for a null out-pointer. The scalar getters return E_INVALIDARG in the same
             // case.
-            return -2147467261;
+            return E_POINTER;
         }
         *result = null;
         fy* slotPtr = (fy*)((byte*)thisPtr + 40);
@@ -256,7 +256,7 @@ internal partial class Module1
         int num = 0;
         if (result == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         *result = null;
         fy* slotPtr = (fy*)((byte*)thisPtr + 44);
@@ -334,7 +334,7 @@ internal partial class Module1
     {
         if (count < 1)
         {
-            return -2147024809;
+            return E_INVALIDARG;
         }
         ((int*)thisPtr)[16 / 4] += (int) count;
         // The sum is computed in int. A very large count can wrap it negative, which then passes
@@ -543,7 +543,7 @@ internal partial class Module1
     {
         if (result == null)
         {
-            return -2147024809;
+            return E_INVALIDARG;
         }
         *result = 0;
         try
@@ -575,7 +575,7 @@ internal partial class Module1
         int num = 0;
         if (result == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         *result = null;
         at* slotPtr = (at*)((byte*)thisPtr + 40);
@@ -606,7 +606,7 @@ internal partial class Module1
         int num = 0;
         if (result == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         *result = null;
         at* slotPtr = (at*)((byte*)thisPtr + 0x40);
@@ -637,7 +637,7 @@ internal partial class Module1
         int num = 0;
         if (result == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         *result = null;
         at* slotPtr = (at*)((byte*)thisPtr + 0x2c);
@@ -668,7 +668,7 @@ internal partial class Module1
         int num = 0;
         if (result == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         *result = null;
         at* slotPtr = (at*)((byte*)thisPtr + 0x30);
@@ -699,7 +699,7 @@ internal partial class Module1
         int num = 0;
         if (result == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         *result = null;
         at* slotPtr = (at*)((byte*)thisPtr + 0x34);
@@ -730,7 +730,7 @@ internal partial class Module1
         int num = 0;
         if (result == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         *result = null;
         at* slotPtr = (at*)((byte*)thisPtr + 0x38);
@@ -761,7 +761,7 @@ internal partial class Module1
         int num = 0;
         if (result == null)
         {
-            return -2147467261;
+            return E_POINTER;
         }
         *result = null;
         at* slotPtr = (at*)((byte*)thisPtr + 60);

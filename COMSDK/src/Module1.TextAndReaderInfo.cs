@@ -16,7 +16,7 @@ unsafe internal partial class Module1 {
     /// </summary>
     internal static int SDKReaderInfoIsCalibrated_(sdk_ReaderInfo* self, short* pbvis) {
         if (pbvis == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *pbvis = 0;
@@ -44,7 +44,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKReaderInfoGetDeviceCalibrationDate_(sdk_ReaderInfo* self, double* date) {
         if (date == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *date = 0.0;
@@ -64,7 +64,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKReaderInfoGetDocumentTriggerMode_(sdk_ReaderInfo* self, DocumentTriggerType* triggerMode) {
         if (triggerMode == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *triggerMode = 0;
@@ -82,7 +82,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKReaderInfoIsDocumentDetectEnabled_(sdk_ReaderInfo* self, short* pbvis) {
         if (pbvis == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *pbvis = 0;
@@ -105,7 +105,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKReaderInfoGetDuplexMode_(sdk_ReaderInfo* self, DuplexModeType* duplexMode) {
         if (duplexMode == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *duplexMode = 0;
@@ -121,7 +121,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKReaderInfoGetStatus_(sdk_ReaderInfo* self, ReaderStatus* status) {
         if (status == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *status = 0;
@@ -137,7 +137,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKReaderInfoHasDocument_(sdk_ReaderInfo* self, short* pbvis) {
         if (pbvis == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *pbvis = 0;
@@ -160,7 +160,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKReaderInfoGetDeviceVersion_(sdk_ReaderInfo* self, char** bstrDeviceVersion) {
         if (bstrDeviceVersion == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *(int*)bstrDeviceVersion = 0;
@@ -193,7 +193,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKReaderInfoCollectionGetCount_(sdk_ReaderInfoCollection* self, int* pnCount) {
         if (pnCount == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *pnCount = 0;
@@ -276,7 +276,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKReaderKeyRequestEventArgsGetUncorrectedKey_(sdk_ReaderKeyRequestEventArgs* self, char** bstrUncorrectedKey) {
         if (bstrUncorrectedKey == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *(int*)bstrUncorrectedKey = 0;
@@ -300,7 +300,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKReaderStatusEventArgsGetStatus_(sdk_ReaderStatusEventArgs* self, ReaderStatus* status) {
         if (status == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *status = 0;
@@ -322,7 +322,7 @@ unsafe internal partial class Module1 {
         int status = 0;
 
         if (ppReaderInfo == null) {
-            return unchecked((int)0x80004003);
+            return E_POINTER;
         }
 
         *(int*)ppReaderInfo = 0;
@@ -363,7 +363,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKTextCharacterGetContents_(sdk_TextCharacter* self, char** bstrContent) {
         if (bstrContent == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *(int*)bstrContent = 0;
@@ -381,7 +381,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKTextCharacterGetConfidenceLevel_(sdk_TextCharacter* self, double* pdConfidence) {
         if (pdConfidence == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *pdConfidence = 0.0;
@@ -432,7 +432,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKTextCharacterCollectionGetCount_(sdk_TextCharacterCollection* self, int* pnCharacters) {
         if (pnCharacters == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *pnCharacters = 0;
@@ -578,7 +578,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKTextLineGetContents_(sdk_TextLine* self, char** bstrContent) {
         if (bstrContent == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *(int*)bstrContent = 0;
@@ -596,7 +596,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKTextLineGetConfidenceLevel_(sdk_TextLine* self, double* pdConfidence) {
         if (pdConfidence == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *pdConfidence = 0.0;
@@ -614,7 +614,7 @@ unsafe internal partial class Module1 {
         int status = 0;
 
         if (ppCharacters == null) {
-            return unchecked((int)0x80004003);
+            return E_POINTER;
         }
 
         *(int*)ppCharacters = 0;
@@ -709,7 +709,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKTextLineCollectionGetCount_(sdk_TextLineCollection* self, int* pnLines) {
         if (pnLines == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *pnLines = 0;
@@ -845,7 +845,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKTextParagraphGetContents_(sdk_TextParagraph* self, char** bstrContent) {
         if (bstrContent == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *(int*)bstrContent = 0;
@@ -863,7 +863,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKTextParagraphGetConfidenceLevel_(sdk_TextParagraph* self, double* pdConfidence) {
         if (pdConfidence == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *pdConfidence = 0.0;
@@ -881,7 +881,7 @@ unsafe internal partial class Module1 {
         int status = 0;
 
         if (ppLines == null) {
-            return unchecked((int)0x80004003);
+            return E_POINTER;
         }
 
         *(int*)ppLines = 0;
@@ -970,7 +970,7 @@ unsafe internal partial class Module1 {
 
     internal static int SDKTextParagraphCollectionGetCount_(sdk_TextParagraphCollection* self, int* pnParagraphs) {
         if (pnParagraphs == null) {
-            return unchecked((int)0x80070057);
+            return E_INVALIDARG;
         }
 
         *pnParagraphs = 0;

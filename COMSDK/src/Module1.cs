@@ -188,7 +188,7 @@ unsafe partial class Module1
     {
         // A null out pointer yields E_INVALIDARG before anything is written. The out value is then
         // zeroed so a caller sees a defined value even if the session getter throws.
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *(int*)pVal = 0;
         try
         {
@@ -216,7 +216,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetAutoDispose(AdminObject* pthisBIO, short* pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *pVal = 0;
         try
         {
@@ -253,7 +253,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetDocumentTriggerMode(AdminObject* pthisBIO, DocumentTriggerType* pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *(int*)pVal = 0;
         try
         {
@@ -281,7 +281,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetDocumentDetectEnabled(AdminObject* pthisBIO, short* pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *pVal = 0;
         try
         {
@@ -314,7 +314,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetTransactionMode(AdminObject* pthisBIO, TransactionModeType* pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *(int*)pVal = 0;
         try
         {
@@ -345,7 +345,7 @@ unsafe partial class Module1
         int __hresult = 0;
         // Interface out parameters report a null pointer as E_POINTER, whereas value out
         // parameters use E_INVALIDARG.
-        if (pVal == null) return -2147467261;
+        if (pVal == null) return E_POINTER;
         *(int*)pVal = 0;
         try
         {
@@ -367,7 +367,7 @@ unsafe partial class Module1
     internal static unsafe int GetCurrentDocument(AdminObject* pthisBIO, DocumentInterface** pVal)
     {
         int __hresult = 0;
-        if (pVal == null) return -2147467261;
+        if (pVal == null) return E_POINTER;
         *(int*)pVal = 0;
         try
         {
@@ -384,7 +384,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetIsConnected(AdminObject* pthisBIO, short* pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *pVal = 0;
         try
         {
@@ -454,7 +454,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetPlatformStatus(AdminObject* pthisBIO, PlatformState* pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *(int*)pVal = 0;
         try
         {
@@ -470,7 +470,7 @@ unsafe partial class Module1
     internal static unsafe int SetReaderAccessKey(AdminObject* pthisBIO, char* accessKey)
     {
         // A null BSTR is rejected with E_INVALIDARG instead of being passed on as a null string.
-        if (accessKey == null) return -2147024809;
+        if (accessKey == null) return E_INVALIDARG;
         try
         {
             IntPtr __temp_0001 = (IntPtr)accessKey;
@@ -487,7 +487,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetOrientationCorrection(AdminObject* pthisBIO, short* pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *pVal = 0;
         try
         {
@@ -520,7 +520,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetSoftwareVersion(AdminObject* pthisBIO, char** pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *(int*)pVal = 0;
         try
         {
@@ -536,7 +536,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetLibraryVersion(AdminObject* pthisBIO, char** pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *(int*)pVal = 0;
         try
         {
@@ -553,7 +553,7 @@ unsafe partial class Module1
     internal static unsafe int GetLicenseInfo(AdminObject* pthisBIO, LicenseInfoInterface** pVal)
     {
         int __hresult = 0;
-        if (pVal == null) return -2147467261;
+        if (pVal == null) return E_POINTER;
         *(int*)pVal = 0;
         try
         {
@@ -583,7 +583,7 @@ unsafe partial class Module1
 
     internal static unsafe int ResetDevice(AdminObject* pthisBIO, char* deviceName)
     {
-        if (deviceName == null) return -2147024809;
+        if (deviceName == null) return E_INVALIDARG;
         try
         {
             IntPtr __temp_0001 = (IntPtr)deviceName;
@@ -598,7 +598,7 @@ unsafe partial class Module1
 
     internal static unsafe int TriggerNewDocumentOnDevice(AdminObject* pthisBIO, char* deviceName)
     {
-        if (deviceName == null) return -2147024809;
+        if (deviceName == null) return E_INVALIDARG;
         try
         {
             IntPtr __temp_0001 = (IntPtr)deviceName;
@@ -613,7 +613,7 @@ unsafe partial class Module1
 
     internal static unsafe int ScanUnknownDocumentOnDevice(AdminObject* pthisBIO, char* deviceName)
     {
-        if (deviceName == null) return -2147024809;
+        if (deviceName == null) return E_INVALIDARG;
         try
         {
             IntPtr __temp_0001 = (IntPtr)deviceName;
@@ -628,7 +628,7 @@ unsafe partial class Module1
 
     internal static unsafe int SetDocumentTriggerMode(AdminObject* pthisBIO, char* deviceName, DocumentTriggerType triggerMode)
     {
-        if (deviceName == null) return -2147024809;
+        if (deviceName == null) return E_INVALIDARG;
         try
         {
             IntPtr __temp_0001 = (IntPtr)deviceName;
@@ -643,7 +643,7 @@ unsafe partial class Module1
 
     internal static unsafe int SetDocumentDetectEnabled(AdminObject* pthisBIO, char* deviceName, short enabled)
     {
-        if (deviceName == null) return -2147024809;
+        if (deviceName == null) return E_INVALIDARG;
         try
         {
             // Unlike the property setters, this treats any nonzero value as enabled. For example,
@@ -661,7 +661,7 @@ unsafe partial class Module1
 
     internal static unsafe int SetDuplexMode(AdminObject* pthisBIO, char* deviceName, DuplexModeType duplexMode)
     {
-        if (deviceName == null) return -2147024809;
+        if (deviceName == null) return E_INVALIDARG;
         try
         {
             IntPtr __temp_0001 = (IntPtr)deviceName;
@@ -679,8 +679,8 @@ unsafe partial class Module1
         int __hresult = 0;
         // The device name is validated before the out pointer, so a call with both arguments null
         // reports E_INVALIDARG rather than E_POINTER.
-        if (deviceName == null) return -2147024809;
-        if (pVal == null) return -2147467261;
+        if (deviceName == null) return E_INVALIDARG;
+        if (pVal == null) return E_POINTER;
         *(int*)pVal = 0;
         try
         {
@@ -702,7 +702,7 @@ unsafe partial class Module1
     internal static unsafe int GetActiveReaders(AdminObject* pthisBIO, ReaderInfosInterface** pVal)
     {
         int __hresult = 0;
-        if (pVal == null) return -2147467261;
+        if (pVal == null) return E_POINTER;
         *(int*)pVal = 0;
         try
         {
@@ -720,7 +720,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetAuthenticationSensitivity(AdminObject* pthisBIO, AuthenticationSensitivityType* pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *(int*)pVal = 1;
         try
         {
@@ -749,7 +749,7 @@ unsafe partial class Module1
     internal static unsafe int GetDocumentTypes(AdminObject* pthisBIO, DocumentTypesInterface** pVal)
     {
         int __hresult = 0;
-        if (pVal == null) return -2147467261;
+        if (pVal == null) return E_POINTER;
         *(int*)pVal = 0;
         try
         {
@@ -767,7 +767,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetClassificationMode(AdminObject* pthisBIO, ClassificationMode* pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *(int*)pVal = 2;
         try
         {
@@ -796,7 +796,7 @@ unsafe partial class Module1
     internal static unsafe int GetManualDocumentType(AdminObject* pthisBIO, DocumentTypeInterface** pVal)
     {
         int __hresult = 0;
-        if (pVal == null) return -2147467261;
+        if (pVal == null) return E_POINTER;
         *(int*)pVal = 0;
         try
         {
@@ -839,7 +839,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetContactlessChipReadEnabled(AdminObject* pthisBIO, short* pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *pVal = 0;
         try
         {
@@ -885,7 +885,7 @@ unsafe partial class Module1
 
     internal static unsafe int GetPresentationCorrection(AdminObject* pthisBIO, short* pVal)
     {
-        if (pVal == null) return -2147024809;
+        if (pVal == null) return E_INVALIDARG;
         *pVal = 0;
         try
         {
