@@ -655,20 +655,20 @@ namespace Calrefen.EPass
 			var dg = passport.ReadDatagroup(datagroupNumber);
 
 			IntPtr Handle = IntPtr.Zero;
-			IntPtr subtypeData;
-			IntPtr tsData;
+			IntPtr timestampData;
+			IntPtr imageDataPointer;
 			int imagesCount;
-			int imageformat, imageLength, imageType;
-			Assert(ePassNative.EPassGetImage(dg.Length, dg, out imagesCount, out tsData, out imageLength,
-				out imageformat, out imageType, out subtypeData, out Handle));
+			int imageformat, imageLength, subtype;
+			Assert(ePassNative.EPassGetImage(dg.Length, dg, out imagesCount, out imageDataPointer, out imageLength,
+				out imageformat, out subtype, out timestampData, out Handle));
 			var images = new List<BiometricImage>();
 			if (imagesCount > 0)
 			{
 				var format = (Types.ImageFormat)imageformat;
 				String ts;
-				if (subtypeData != IntPtr.Zero)
+				if (timestampData != IntPtr.Zero)
 				{
-					ts = (subtypeData != IntPtr.Zero ? Marshal.PtrToStringAnsi(subtypeData) : ""); 
+					ts = (timestampData != IntPtr.Zero ? Marshal.PtrToStringAnsi(timestampData) : ""); 
 				}
 				else
 				{
@@ -677,7 +677,7 @@ namespace Calrefen.EPass
 
 				// A reported image with no data pointer or no positive length is rejected as a
 				// decoding failure.
-				if (tsData == IntPtr.Zero || imageLength <= 0)
+				if (imageDataPointer == IntPtr.Zero || imageLength <= 0)
 				{
 					ePassNative.EPassFree(Handle);
 					throw new EPassException(Types.Result.DecodingFailed, "No image data available!");
@@ -685,8 +685,8 @@ namespace Calrefen.EPass
 				else
 				{
 					byte[] bdata = new byte[imageLength];
-					Marshal.Copy(tsData, bdata, 0, imageLength);
-					images.Add(new BiometricImage(bdata, format, imageType, ts));
+					Marshal.Copy(imageDataPointer, bdata, 0, imageLength);
+					images.Add(new BiometricImage(bdata, format, subtype, ts));
 				}
 
 				if (imagesCount > 1)
@@ -697,12 +697,12 @@ namespace Calrefen.EPass
 					{
 						IntPtr tsD = IntPtr.Zero;
 						IntPtr HImage = IntPtr.Zero;
-						int ifor, Ilength, Itype;
+						int ifor, Ilength, Isubtype;
 						int result = ePassNative.EPassGetAdditionalImage(Handle, i, out HImage,
-							out Ilength, out ifor, out Itype, out tsD);
+							out Ilength, out ifor, out Isubtype, out tsD);
 						Assert(result);
 						format = (Types.ImageFormat)ifor;
-						if (subtypeData != IntPtr.Zero)
+						if (timestampData != IntPtr.Zero)
 						{
 							ts = (tsD != IntPtr.Zero ? Marshal.PtrToStringAnsi(tsD) : ""); 
 						}
@@ -720,7 +720,7 @@ namespace Calrefen.EPass
 						}
 						byte[] imageData = new byte[Ilength];
 						Marshal.Copy(HImage, imageData, 0, Ilength);
-						images.Add(new BiometricImage(imageData, format, Itype, ts));
+						images.Add(new BiometricImage(imageData, format, Isubtype, ts));
 					}
 				}
 			}
@@ -744,27 +744,27 @@ namespace Calrefen.EPass
 			var dg = passport.ReadDatagroup(datagroupNumber);
 
 			IntPtr Handle = IntPtr.Zero;
-			IntPtr subtypeData;
-			IntPtr tsData;
+			IntPtr timestampData;
+			IntPtr imageDataPointer;
 			int imagesCount;
-			int imageformat, imageLength, imageType;
-			Assert(ePassNative.EPassGetIDLImages(dg.Length, dg, out imagesCount, out tsData, out imageLength,
-				out imageformat, out imageType, out subtypeData, out Handle));
+			int imageformat, imageLength, subtype;
+			Assert(ePassNative.EPassGetIDLImages(dg.Length, dg, out imagesCount, out imageDataPointer, out imageLength,
+				out imageformat, out subtype, out timestampData, out Handle));
 			var images = new List<BiometricImage>();
 			if (imagesCount > 0)
 			{
 				var format = (Types.ImageFormat)imageformat;
 				String ts;
-				if (subtypeData != IntPtr.Zero)
+				if (timestampData != IntPtr.Zero)
 				{
-					ts = (subtypeData != IntPtr.Zero ? Marshal.PtrToStringAnsi(subtypeData) : ""); 
+					ts = (timestampData != IntPtr.Zero ? Marshal.PtrToStringAnsi(timestampData) : ""); 
 				}
 				else
 				{
 					ts = "";
 				}
 
-				if (tsData == IntPtr.Zero || imageLength <= 0)
+				if (imageDataPointer == IntPtr.Zero || imageLength <= 0)
 				{
 					ePassNative.EPassFree(Handle);
 					throw new EPassException(Types.Result.DecodingFailed, "No image data available!");
@@ -772,8 +772,8 @@ namespace Calrefen.EPass
 				else
 				{
 					byte[] bdata = new byte[imageLength];
-					Marshal.Copy(tsData, bdata, 0, imageLength);
-					images.Add(new BiometricImage(bdata, format, imageType, ts));
+					Marshal.Copy(imageDataPointer, bdata, 0, imageLength);
+					images.Add(new BiometricImage(bdata, format, subtype, ts));
 				}
 
 				if (imagesCount > 1)
@@ -782,12 +782,12 @@ namespace Calrefen.EPass
 					{
 						IntPtr tsD = IntPtr.Zero;
 						IntPtr HImage = IntPtr.Zero;
-						int ifor, Ilength, Itype;
+						int ifor, Ilength, Isubtype;
 						int result = ePassNative.EPassGetAdditionalIDLImage(Handle, i, out HImage,
-							out Ilength, out ifor, out Itype, out tsD);
+							out Ilength, out ifor, out Isubtype, out tsD);
 						Assert(result);
 						format = (Types.ImageFormat)ifor;
-						if (subtypeData != IntPtr.Zero)
+						if (timestampData != IntPtr.Zero)
 						{
 							ts = (tsD != IntPtr.Zero ? Marshal.PtrToStringAnsi(tsD) : ""); 
 						}
@@ -803,7 +803,7 @@ namespace Calrefen.EPass
 						}
 						byte[] imageData = new byte[Ilength];
 						Marshal.Copy(HImage, imageData, 0, Ilength);
-						images.Add(new BiometricImage(imageData, format, Itype, ts));
+						images.Add(new BiometricImage(imageData, format, Isubtype, ts));
 					}
 				}
 			}
