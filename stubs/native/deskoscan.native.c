@@ -700,6 +700,7 @@ static void *update_worker(void *arg)
     int valid = stub_find_value(u->data, u->size, "FirmwareVersion", version, sizeof(version))
         && version[0] >= '0' && version[0] <= '9' && strchr(version, '.');
     pthread_mutex_lock(&mu);
+    if (!valid) u->h->busy = 0;   /* the update is over once its last progress is posted */
     post_progress(u->h, 1, steps, valid ? RES_PENDING : RES_FAIL,
                   valid ? "Checking firmware image" : "Firmware image not recognised (no FirmwareVersion=major.minor)");
     pthread_mutex_unlock(&mu);
@@ -707,6 +708,7 @@ static void *update_worker(void *arg)
         usleep(20000);
         pthread_mutex_lock(&mu);
         if (u->h->abort) {
+            u->h->busy = 0;
             post_progress(u->h, step, steps, RES_FAIL, "Firmware update aborted");
             valid = 0;
         } else if (step < steps) {
@@ -721,13 +723,11 @@ static void *update_worker(void *arg)
             stub_state_set(DEV, "FirmwareCompileTime", time_);
             snprintf(message, sizeof(message), "Firmware %s installed", version);
             stub_log(4, message);
+            u->h->busy = 0;
             post_progress(u->h, step, steps, RES_SUCCESS, message);
         }
         pthread_mutex_unlock(&mu);
     }
-    pthread_mutex_lock(&mu);
-    u->h->busy = 0;
-    pthread_mutex_unlock(&mu);
     free(u->data);
     free(u);
     return NULL;
