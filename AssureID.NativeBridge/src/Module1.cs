@@ -239,9 +239,9 @@ internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecuritySafeCritical]
-    unsafe internal static ia* AllocLicenseInfoHandle(ia* handle)
+    unsafe internal static LicenseInfoHandle* AllocLicenseInfoHandle(LicenseInfoHandle* handle)
     {
-        // The ia slot follows the same eight-byte layout as the other handle structs.
+        // The LicenseInfoHandle slot follows the same eight-byte layout as the other handle structs.
         IntPtr h = (IntPtr)System.Runtime.InteropServices.GCHandle.Alloc(null);
         *(long*)handle = (long)h.ToPointer();
         return handle;
@@ -250,7 +250,7 @@ internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    unsafe internal static void FreeLicenseInfoHandle(ia* handle)
+    unsafe internal static void FreeLicenseInfoHandle(LicenseInfoHandle* handle)
     {
         IntPtr h = new System.IntPtr(*(long*)handle);
         System.Runtime.InteropServices.GCHandle h2 = (System.Runtime.InteropServices.GCHandle)h;
@@ -261,7 +261,7 @@ internal partial class Module1
 
 
     [System.Security.SecuritySafeCritical]
-    unsafe internal static LicenseInfo GetLicenseInfoTarget(ia* handle)
+    unsafe internal static LicenseInfo GetLicenseInfoTarget(LicenseInfoHandle* handle)
     {
         IntPtr h = new System.IntPtr(*(long*)handle);
         System.Runtime.InteropServices.GCHandle h2 = (System.Runtime.InteropServices.GCHandle)h;
@@ -274,9 +274,9 @@ internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecuritySafeCritical]
-    unsafe internal static ib* AllocReaderInfoHandle(ib* handle)
+    unsafe internal static ReaderInfoHandle* AllocReaderInfoHandle(ReaderInfoHandle* handle)
     {
-        // The ib slot follows the same eight-byte layout and the same Alloc/Free pairing.
+        // The ReaderInfoHandle slot follows the same eight-byte layout and the same Alloc/Free pairing.
         IntPtr h = (IntPtr)System.Runtime.InteropServices.GCHandle.Alloc(null);
         *(long*)handle = (long)h.ToPointer();
         return handle;
@@ -285,7 +285,7 @@ internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    unsafe internal static void FreeReaderInfoHandle(ib* handle)
+    unsafe internal static void FreeReaderInfoHandle(ReaderInfoHandle* handle)
     {
         IntPtr h = new System.IntPtr(*(long*)handle);
         System.Runtime.InteropServices.GCHandle h2 = (System.Runtime.InteropServices.GCHandle)h;
@@ -295,7 +295,7 @@ internal partial class Module1
 
 
     [System.Security.SecuritySafeCritical]
-    unsafe internal static ReaderInfo GetReaderInfoTarget(ib* handle)
+    unsafe internal static ReaderInfo GetReaderInfoTarget(ReaderInfoHandle* handle)
     {
         IntPtr h = new System.IntPtr(*(long*)handle);
         System.Runtime.InteropServices.GCHandle h2 = (System.Runtime.InteropServices.GCHandle)h;
@@ -309,9 +309,9 @@ internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecuritySafeCritical]
-    unsafe internal static ic* AllocReaderInfoCollectionHandle(ic* handle)
+    unsafe internal static ReaderInfoCollectionHandle* AllocReaderInfoCollectionHandle(ReaderInfoCollectionHandle* handle)
     {
-        // The ic slot follows the same eight-byte layout and the same Alloc/Free pairing.
+        // The ReaderInfoCollectionHandle slot follows the same eight-byte layout and the same Alloc/Free pairing.
         IntPtr h = (IntPtr)System.Runtime.InteropServices.GCHandle.Alloc(null);
         *(long*)handle = (long)h.ToPointer();
         return handle;
@@ -319,7 +319,7 @@ internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    unsafe internal static void FreeReaderInfoCollectionHandle(ic* handle)
+    unsafe internal static void FreeReaderInfoCollectionHandle(ReaderInfoCollectionHandle* handle)
     {
         IntPtr h = new System.IntPtr(*(long*)handle);
         System.Runtime.InteropServices.GCHandle h2 = (System.Runtime.InteropServices.GCHandle)h;
@@ -329,7 +329,7 @@ internal partial class Module1
 
 
     [System.Security.SecuritySafeCritical]
-    unsafe internal static ReaderInfoCollection GetReaderInfoCollectionTarget(ic* handle)
+    unsafe internal static ReaderInfoCollection GetReaderInfoCollectionTarget(ReaderInfoCollectionHandle* handle)
     {
         IntPtr h = new System.IntPtr(*(long*)handle);
         System.Runtime.InteropServices.GCHandle h2 = (System.Runtime.InteropServices.GCHandle)h;
@@ -390,7 +390,7 @@ internal partial class Module1
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    unsafe internal static ia* SetLicenseInfoTarget(ia* handle, LicenseInfo target)
+    unsafe internal static LicenseInfoHandle* SetLicenseInfoTarget(LicenseInfoHandle* handle, LicenseInfo target)
     {
         IntPtr h = new System.IntPtr(*(long*)handle);
         System.Runtime.InteropServices.GCHandle h2 = (System.Runtime.InteropServices.GCHandle)h;
@@ -402,7 +402,7 @@ internal partial class Module1
 
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    unsafe internal static ib* SetReaderInfoTarget(ib* handle, ReaderInfo target)
+    unsafe internal static ReaderInfoHandle* SetReaderInfoTarget(ReaderInfoHandle* handle, ReaderInfo target)
     {
         IntPtr h = new System.IntPtr(*(long*)handle);
         System.Runtime.InteropServices.GCHandle h2 = (System.Runtime.InteropServices.GCHandle)h;
@@ -414,7 +414,7 @@ internal partial class Module1
 
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    unsafe internal static ic* SetReaderInfoCollectionTarget(ic* handle, ReaderInfoCollection target)
+    unsafe internal static ReaderInfoCollectionHandle* SetReaderInfoCollectionTarget(ReaderInfoCollectionHandle* handle, ReaderInfoCollection target)
     {
         IntPtr h = new System.IntPtr(*(long*)handle);
         System.Runtime.InteropServices.GCHandle h2 = (System.Runtime.InteropServices.GCHandle)h;

@@ -1,5 +1,5 @@
-// Stand-in for the native C++ structs that AssureID.NativeBridge's Module1 points at: the handle structs (and the
-// short-named ia/ib/ic) whose first eight bytes are the GCHandle slot, the structs of the no-op
+// Stand-in for the native C++ structs that AssureID.NativeBridge's Module1 points at: the handle structs
+// whose first eight bytes are the GCHandle slot, the structs of the no-op
 // members, and the ATL structs of ForwardToHandle. Plain placeholders of the native layout: eight
 // bytes each, allocated and owned by the native host.
 using System.Runtime.CompilerServices;
@@ -48,11 +48,11 @@ public struct ClassificationDetailsHandle { private long reserved; }
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
 public struct BitmapHandle { private long reserved; }
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
-public struct ia { private long reserved; }
+public struct LicenseInfoHandle { private long reserved; }
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
-public struct ib { private long reserved; }
+public struct ReaderInfoHandle { private long reserved; }
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
-public struct ic { private long reserved; }
+public struct ReaderInfoCollectionHandle { private long reserved; }
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
 public struct DocumentEventArgsHandle { private long reserved; }
 [StructLayout(LayoutKind.Sequential, Size = 8), NativeCppClass]
