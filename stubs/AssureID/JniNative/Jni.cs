@@ -1,8 +1,9 @@
-// Stand-in for the Java VM side of CaldaVel.AssureID.JavaPlatformSDK's bridge: the native JNI calls it makes
-// as global::Module1 calls named as in JNI, and the opaque native types it points at (JNIEnv_,
-// _jobject, _jobjectArray, _jstring, pl, _jbyteArray, _jclass) as plain placeholders. One VM: it keeps every object it is given or makes (class, text,
-// bytes, array elements), the references to them and a pending exception per environment, and
-// reports them back to the host through Get, LiveReferences and ExceptionOccurred.
+// Stand-in for the Java VM side of CaldaVel.AssureID.JavaPlatformSDK's bridge: the native JNI
+// calls it makes on global::Module1 under their JNI names, and the opaque native types it points
+// at (JNIEnv_, _jobject, _jobjectArray, _jstring, pl, _jbyteArray, _jclass) as plain placeholders.
+// One VM: it keeps every object it is given or makes (class, text, bytes, array elements), the
+// references to them and a pending exception per environment, and reports them back to the host
+// through Get, LiveReferences and ExceptionOccurred.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
