@@ -51,7 +51,7 @@ namespace Calrefen.ePass
         /// <param name="timeout">The timeout in milliseconds</param>
         public static ReaderState GetReaderState(string readername, int timeout)
         {
-            return (ReaderState)ePassNative.ePassGetReaderStateChanged(readername, timeout);
+            return ePassNative.ePassGetReaderStateChanged(readername, timeout);
         }
 
         /// <summary>
@@ -314,7 +314,7 @@ namespace Calrefen.ePass
                 if (handle == IntPtr.Zero) return Result.Succeeded;
 
                 // call CB, mapping to C# objects
-                return Func != null ? (Result)Func(Type, new MapObject(handle, true)) : Result.Succeeded;
+                return Func != null ? Func(Type, new MapObject(handle, true)) : Result.Succeeded;
             }
         }
 
@@ -353,7 +353,7 @@ namespace Calrefen.ePass
                 if (handle == IntPtr.Zero) return Result.Succeeded;
 
                 // call CB, mapping to C# objects
-                return Func != null ? (Result)Func(new LoggingInfo(handle)) : Result.Succeeded;
+                return Func != null ? Func(new LoggingInfo(handle)) : Result.Succeeded;
             }
         }
 

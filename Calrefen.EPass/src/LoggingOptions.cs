@@ -18,7 +18,7 @@ namespace Calrefen.EPass
         /// </summary>
         public LoggingOptions()
         {
-            this.value = (UInt32)0;
+            this.value = 0;
         }
         /// <summary>
         /// Setzt den Wert value mit dem Wert flags

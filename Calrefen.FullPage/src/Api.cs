@@ -423,7 +423,7 @@ namespace Calrefen.FullPage {
 			byte[] array = new byte[size];
 			var gcHandle = GCHandle.Alloc(array, GCHandleType.Pinned);
 			try {
-				PsaException.Assert(Dll.GetPropertyString(key, gcHandle.AddrOfPinnedObject(), (Int32)size));
+				PsaException.Assert(Dll.GetPropertyString(key, gcHandle.AddrOfPinnedObject(), size));
 			}
 			finally {
 				gcHandle.Free();

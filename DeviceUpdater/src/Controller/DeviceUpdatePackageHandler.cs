@@ -141,7 +141,7 @@ namespace DeviceUpdater.Controller
                                     {
                                         if (typeof(DeviceUpdateStepFirmware).IsAssignableFrom(o.GetType()))
                                         {
-                                            deviceUpdateSteps.Add((DeviceUpdateStep)((DeviceUpdateStepFirmware)o));
+                                            deviceUpdateSteps.Add((DeviceUpdateStepFirmware)o);
                                             break;
                                         }
                                     }
@@ -149,7 +149,7 @@ namespace DeviceUpdater.Controller
                                     {
                                         if (typeof(DeviceUpdateStepConfiguration).IsAssignableFrom(o.GetType()))
                                         {
-                                            deviceUpdateSteps.Add((DeviceUpdateStep)((DeviceUpdateStepConfiguration)o));
+                                            deviceUpdateSteps.Add((DeviceUpdateStepConfiguration)o);
                                             break;
                                         }
                                     }
@@ -160,7 +160,7 @@ namespace DeviceUpdater.Controller
                                     {
                                         if (typeof(DeviceUpdateStepConfiguration).IsAssignableFrom(o.GetType()))
                                         {
-                                            deviceUpdateSteps.Add((DeviceUpdateStep)((DeviceUpdateStepConfiguration)o));
+                                            deviceUpdateSteps.Add((DeviceUpdateStepConfiguration)o);
                                             break;
                                         }
                                     }
@@ -168,7 +168,7 @@ namespace DeviceUpdater.Controller
                                     {
                                         if (typeof(DeviceUpdateStepFirmware).IsAssignableFrom(o.GetType()))
                                         {
-                                            deviceUpdateSteps.Add((DeviceUpdateStep)((DeviceUpdateStepFirmware)o));
+                                            deviceUpdateSteps.Add((DeviceUpdateStepFirmware)o);
                                             break;
                                         }
                                     }
@@ -178,7 +178,7 @@ namespace DeviceUpdater.Controller
                             {
                                 if (typeof(DeviceUpdateStepDisplayFont).IsAssignableFrom(o.GetType()))
                                 {
-                                    deviceUpdateSteps.Add((DeviceUpdateStep)((DeviceUpdateStepDisplayFont)o));
+                                    deviceUpdateSteps.Add((DeviceUpdateStepDisplayFont)o);
                                     break;
                                 }
                             }
@@ -186,7 +186,7 @@ namespace DeviceUpdater.Controller
                             {
                                 if (typeof(DeviceUpdateStepDisplayImage).IsAssignableFrom(o.GetType()))
                                 {
-                                    deviceUpdateSteps.Add((DeviceUpdateStep)((DeviceUpdateStepDisplayImage)o));
+                                    deviceUpdateSteps.Add((DeviceUpdateStepDisplayImage)o);
                                 }
                             }
                         }
@@ -280,7 +280,7 @@ namespace DeviceUpdater.Controller
                     Directory.CreateDirectory(deviceUpdatePackage.DupSettings.UpdateLogDir);
                 }
 
-                updateLogWriter = (TextWriter)new StreamWriter(deviceUpdatePackage.DupSettings.UpdateLogDir + ((deviceUpdatePackage.DupSettings.UpdateLogDir.EndsWith("\\") == true) ? "" : "\\") + FileName + ".log");
+                updateLogWriter = new StreamWriter(deviceUpdatePackage.DupSettings.UpdateLogDir + ((deviceUpdatePackage.DupSettings.UpdateLogDir.EndsWith("\\") == true) ? "" : "\\") + FileName + ".log");
             }
         }
 
