@@ -21,7 +21,7 @@ namespace Calrefen
                 light.Add(new Light(this, Scan.Light.Infrared));
                 light.Add(new Light(this, Scan.Light.Visible));
                 light.Add(new Light(this, Scan.Light.Ultraviolet));
-                ApiException.AssertTrue(ScanApiNative.DeviceSnapshotSetFormat(parent.handle, 1u));
+                ApiException.AssertTrue(ScanApiNative.DeviceSnapshotSetFormat(parent.handle, ScanApiNative.ImageFormatBmp));
             }
             /// <summary>
             /// Clear all previous settings
@@ -84,19 +84,19 @@ namespace Calrefen
                 {
                     if (ImageFormat.Bmp.Equals(value))
                     {
-                        ScanApiNative.DeviceSnapshotSetFormat(parent.handle, 1u);
+                        ScanApiNative.DeviceSnapshotSetFormat(parent.handle, ScanApiNative.ImageFormatBmp);
                     }
                     else if (ImageFormat.Jpeg.Equals(value))
                     {
-                        ScanApiNative.DeviceSnapshotSetFormat(parent.handle, 2u);
+                        ScanApiNative.DeviceSnapshotSetFormat(parent.handle, ScanApiNative.ImageFormatJpeg);
                     }
                     else if (ImageFormat.Png.Equals(value))
                     {
-                        ScanApiNative.DeviceSnapshotSetFormat(parent.handle, 4u);
+                        ScanApiNative.DeviceSnapshotSetFormat(parent.handle, ScanApiNative.ImageFormatPng);
                     }
                     else
                     {
-                        ScanApiNative.DeviceSnapshotSetFormat(parent.handle, 1u);
+                        ScanApiNative.DeviceSnapshotSetFormat(parent.handle, ScanApiNative.ImageFormatBmp);
                     }
                 }
             }
