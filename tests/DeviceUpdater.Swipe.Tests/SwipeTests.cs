@@ -61,8 +61,7 @@ namespace DeviceUpdater.Tests
             Assert.Contains(program.Messages, m => m.StartsWith(ConnectQuestion));
             ShowsInfo("MPR8200 SwipeReader", "0x1AC2", "0x0030", "MPR8200DevAPI", "1.0");
 
-            // the swipe reader reports the end of a boot loader update as the end of a firmware update
-            Jobs("MPR8200", ValidationResult.Valid, h => program.Controller.FirmwareUpdateFinished += h, "Firmware updated: Device firmware successfully updated!");
+            Jobs("MPR8200", ValidationResult.Valid, h => program.Controller.BootloaderUpdateFinished += h, "Bootloader updated: Device bootloader successfully updated!");
 
             // each update let the reader go: it restarted in VCOM mode and each connect switched it to vendor mode
             Assert.Contains("DEVAPI Reset: mpr8200 restarted", Logged());
@@ -75,7 +74,7 @@ namespace DeviceUpdater.Tests
         [Fact]
         public void T2_CompositeBgr04IsFoundAfterTheUserDeclinesTheSwipeReader()
         {
-            Jobs("BGR04", ValidationResult.Valid, h => program.Controller.FirmwareUpdateFinished += h, "Firmware updated: Device firmware successfully updated!", "No");
+            Jobs("BGR04", ValidationResult.Valid, h => program.Controller.BootloaderUpdateFinished += h, "Bootloader updated: Device bootloader successfully updated!", "No");
             ShowsInfo("BGR04 Composite Device", "0x1AC2", "0x0101", "MPR8200DevAPI", "2.5");
             Assert.Equal(2, program.Messages.Count(m => m.StartsWith(ConnectQuestion)));
             log.Clear();

@@ -49,6 +49,7 @@ namespace DeviceUpdater.Model.Device
         protected int vCom_PID = 0x1D;
 
         private SwipeReaderUpdateInfoHandler updateInfoHandler = new SwipeReaderUpdateInfoHandler();
+        private bool bootloaderUpdate;
 
         private static readonly ILog log = LogManager.GetLogger(typeof(SwipeReaderDevice));
 
@@ -474,6 +475,7 @@ namespace DeviceUpdater.Model.Device
                 }
 
                 LogHelper.UpdateStart = System.DateTime.Now;
+                bootloaderUpdate = false;
 
                 bool success = ApiIntf.UpdateFirmwareExDotNet(firmwareData, firmwareData.Length, false,
                                     updateInfoHandler, new OptionalData());
@@ -520,6 +522,7 @@ namespace DeviceUpdater.Model.Device
                     BootloaderUpdateProgressChanged(this, new UpdateProgressChangedEventArgs(0));
                 }
 
+                bootloaderUpdate = true;
                 bool success = ApiIntf.UpdateFirmwareExDotNet(bootloaderData, bootloaderData.Length, true,
                                     updateInfoHandler, new OptionalData());
 
@@ -566,9 +569,10 @@ namespace DeviceUpdater.Model.Device
                 log.Debug(LogUtils.GetParamLog("e", e));
             }
 
-            if (FirmwareUpdateProgressChanged != null)
+            EventHandler<UpdateProgressChangedEventArgs> progressChanged = bootloaderUpdate ? BootloaderUpdateProgressChanged : FirmwareUpdateProgressChanged;
+            if (progressChanged != null)
             {
-                FirmwareUpdateProgressChanged(this, e);
+                progressChanged(this, e);
             }
 
             if (log.IsDebugEnabled)
@@ -586,9 +590,10 @@ namespace DeviceUpdater.Model.Device
                 log.Debug(LogUtils.GetParamLog("e", e));
             }
 
-            if (FirmwareUpdateFinished != null)
+            EventHandler<UpdateFinishedEventArgs> finished = bootloaderUpdate ? BootloaderUpdateFinished : FirmwareUpdateFinished;
+            if (finished != null)
             {
-                FirmwareUpdateFinished(this, e);
+                finished(this, e);
             }
 
             if (log.IsDebugEnabled)
