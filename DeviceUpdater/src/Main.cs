@@ -541,11 +541,16 @@ namespace DeviceUpdater
 
                         // The flag is set and the buttons refreshed before SetConfig, so the
                         // buttons are disabled during the transfer. Device_ConfigUpdateFinished
-                        // clears the flag when the controller reports the end.
+                        // clears the flag when the controller reports the end, or at once when
+                        // the transfer could not be started.
                         updateInProgress = true;
                         UpdateGui();
 
-                        MainController.Instance.SetConfig(config);
+                        if (!MainController.Instance.SetConfig(config))
+                        {
+                            Device_ConfigUpdateFinished(this, new UpdateFinishedEventArgs(false));
+                            UpdateGui();
+                        }
                     }
                 }
                 else
@@ -646,11 +651,12 @@ namespace DeviceUpdater
                         // transfer runs. Device_FirmwareUpdateFinished clears the flag.
                         updateInProgress = true;
                         UpdateGui();
-                        // SetFirmware returns whether the transfer was started. On false,
-                        // UpdateGui runs again. On true, completion arrives later through
-                        // FirmwareUpdateFinished.
+                        // SetFirmware returns whether the transfer was started. On false, the
+                        // update ends at once as a failed one and UpdateGui runs again. On true,
+                        // completion arrives later through FirmwareUpdateFinished.
                         if (!MainController.Instance.SetFirmware(firmware))
                         {
+                            Device_FirmwareUpdateFinished(this, new UpdateFinishedEventArgs(false));
                             UpdateGui();
                         }
                     }
@@ -815,11 +821,15 @@ namespace DeviceUpdater
                         fs.Close();
 
                         // Set before SetBootloader so the buttons are disabled during the
-                        // transfer. Device_BootloaderUpdateFinished clears the flag, and the
-                        // call's result is not checked here.
+                        // transfer. Device_BootloaderUpdateFinished clears the flag, also at once
+                        // when the transfer could not be started.
                         updateInProgress = true;
                         UpdateGui();
-                        MainController.Instance.SetBootloader(bootloader);
+                        if (!MainController.Instance.SetBootloader(bootloader))
+                        {
+                            Device_BootloaderUpdateFinished(this, new UpdateFinishedEventArgs(false));
+                            UpdateGui();
+                        }
                     }
                 }
                 else

@@ -80,7 +80,18 @@ namespace DeviceUpdater.Tests
         }
 
         [Fact]
-        public void T3_DisconnectLetsTheScannerGo()
+        public void T3_BootloaderTheScannerCannotTakeEndsAsAFailedUpdate()
+        {
+            program.SetField("adminMode", true);   // Shift + double-click on the logo
+            program.OnUi(() => program.Form.UpdateGui());
+            program.Choose("btnDeviceSetBootloader_Click", Write("ICON_BOOT_1_2.ldr", "BootloaderVersion=1.2"));
+            ProgramHost.WaitFor(() => program.Messages.Contains("Bootloader update failed: Device bootloader update failed!"));
+            ProgramHost.WaitFor(() => program.OnUi(() => program.Field<Button>("btnDeviceSetBootloader").Enabled && program.Field<ToolStripItem>("tsmiConnection").Enabled));
+            program.SetField("adminMode", false);
+        }
+
+        [Fact]
+        public void T4_DisconnectLetsTheScannerGo()
         {
             program.Click("tsmiConnection_Click");
             Assert.Equal("No device", program.Status);
