@@ -353,6 +353,7 @@ namespace DeviceUpdater.Model.Device
             try
             {
                 device.Reboot();
+                rebootSuccessful = true;
             }
             catch (Exception exception)
             {
