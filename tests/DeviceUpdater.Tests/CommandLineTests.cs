@@ -7,7 +7,7 @@ namespace DeviceUpdater.Tests
     /// <summary>DeviceUpdater package.dup and /dump, as a script starts them.</summary>
     public class CommandLineTests
     {
-        private const string DdaSetup = "<OriginalDeviceSetup BeginWith=\"Firmware\" ForceFwUpdate=\"true\"><SetupRegex>^0x1ADE_0x0201_</SetupRegex>" +
+        private const string DdaSetup = "<OriginalDeviceSetup BeginWith=\"Firmware\" ForceFwUpdate=\"true\"><SetupRegex>^0x1ADE_0x0201_00000002\\.0000000A$</SetupRegex>" +
             "<Firmware>SR_2.7.ldr</Firmware><Configuration>SR_config.xml</Configuration></OriginalDeviceSetup>";
 
         [Fact]
@@ -17,6 +17,7 @@ namespace DeviceUpdater.Tests
             string folder = Package.Folder(execMode);
             string package = Package.Make(folder, execMode, Path.Combine(folder, "log"), DdaSetup,
                 "Firmware/SR_2.7.ldr", "FirmwareVersion=2.7\n", "Configuration/SR_config.xml", "<configuration>" + execMode + "</configuration>");
+            File.WriteAllText(Path.Combine(folder, "ddasr.state"), "FirmwareVersion=2.10\n");   // matched as 00000002.0000000A
 
             Assert.Equal((int)DupReturnCodes.DUP_SUCCESS, Package.Run("ddasr", folder, package));
 
@@ -51,6 +52,35 @@ namespace DeviceUpdater.Tests
             string log = File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "log"), "DUP_*.log").Single());
             Assert.Contains("Updating device with DisplayImage", log);
             Assert.Contains("Updating device with DisplayFont", log);
+
+            // the QueueBuster restarts after each step and is found again
+            folder = Package.Folder("reboot");
+            package = Package.Make(folder, "Silent", Path.Combine(folder, "log"),
+                "<OriginalDeviceSetup><SetupRegex>^0x1ADE_0x000F_</SetupRegex><DisplayImage Order=\"1\" Page=\"1\" Pos=\"2\" Reboot=\"true\">logo.bmp</DisplayImage>" +
+                "<DisplayFont Order=\"2\" Reboot=\"true\">font.pgm</DisplayFont></OriginalDeviceSetup>",
+                "DisplayImages/logo.bmp", image.ToArray(), "DisplayFont/font.pgm", "P5 1 1 255 x");
+            Assert.Equal((int)DupReturnCodes.DUP_SUCCESS, Package.Run("queuebuster", folder, package));
+            log = File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "log"), "DUP_*.log").Single());
+            Assert.Equal(2, log.Split(new[] { "Device reconnected" }, System.StringSplitOptions.None).Length - 1);
+        }
+
+        [Fact]
+        public void PackageStepThatFailsStopsThePackageWithAnError()
+        {
+            string folder = Package.Folder("failing");
+            string package = Package.Make(folder, "Silent", Path.Combine(folder, "log"),
+                "<OriginalDeviceSetup><SetupRegex>^0x1AC2_0x000F_</SetupRegex><RfidConfiguration Order=\"1\">rfid.xml</RfidConfiguration>" +
+                "<DisplayFont Order=\"2\">font.pgm</DisplayFont></OriginalDeviceSetup>",
+                "RfidConfiguration/rfid.xml", "<RfidConfig><Antenna/></RfidConfig>", "DisplayFont/font.pgm", "P5 1 1 255 x");
+            Assert.Equal((int)DupReturnCodes.DUP_ERROR, Package.Run("pagescan", folder, package));
+            string log = File.ReadAllText(Directory.GetFiles(Path.Combine(folder, "log"), "DUP_*.log").Single());
+            Assert.DoesNotContain("Updating device with DisplayFont", log);
+
+            // a firmware file the reader refuses fails after the transfer has started
+            folder = Package.Folder("refused");
+            package = Package.Make(folder, "Unattended", Path.Combine(folder, "log"), "<OriginalDeviceSetup ForceFwUpdate=\"true\"><SetupRegex>^0x1ADE_0x0201_</SetupRegex>" +
+                "<Firmware>SR_2.7.ldr</Firmware></OriginalDeviceSetup>", "Firmware/SR_2.7.ldr", "no version\n");
+            Assert.Equal((int)DupReturnCodes.DUP_ERROR, Package.Run("ddasr", folder, package));
         }
 
         [Fact]

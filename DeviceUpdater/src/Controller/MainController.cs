@@ -1239,6 +1239,7 @@ namespace DeviceUpdater.Controller
             {
                 if (asyncDupHandlingErrorMessage != "")
                 {
+                    dupExitCode = DupReturnCodes.DUP_ERROR;
                     DupHandlingErrorMessage = asyncDupHandlingErrorMessage;
                     DupHandlingErrorTitle = "Device update failed";
                     DupHandlingErrorIcon = MessageBoxIcon.Hand;
@@ -1275,6 +1276,11 @@ namespace DeviceUpdater.Controller
                 {
                     UpdatePackageFinished(this, new DeviceUpdater.Model.Device.UpdateFinishedEventArgs(false));
                 }
+                dupExitCode = DupReturnCodes.DUP_ERROR;
+                DupHandlingErrorMessage = ex.Message;
+                DupHandlingErrorTitle = "Device update failed";
+                DupHandlingErrorIcon = MessageBoxIcon.Hand;
+                nextDupHandlingStep = DeviceUpdatePackageHandlingSteps.Error;
             }
             if (dupHandlingInProgress)
             {
@@ -1454,6 +1460,9 @@ namespace DeviceUpdater.Controller
                                 break;
                             case DeviceUpdateStepType.DisplayImage:
                                 DeviceUpdateStepDisplayImage image = (DeviceUpdateStepDisplayImage)updateElement;
+                                Timeout = 0;
+                                WaitDuration = 15000;
+                                Interval = 1000;
                                 waitForDisconnect = image.Reboot;
                                 log.Info("Updating device with " + updateType.ToString() + ": " + image.Value);
                                 deviceUpdatePackageHandler.AddUpdateLogLine("Updating device with " + updateType.ToString() + ": " + image.Value);
@@ -1618,6 +1627,7 @@ namespace DeviceUpdater.Controller
                 if (WaitDuration == Timeout)
                 {
                     log.Error("Update Timeout Expired (" + Timeout.ToString() + "ms)");
+                    dupExitCode = DupReturnCodes.DUP_ERROR_TIMEOUT;
                     DupHandlingErrorMessage = "Update timeout expired";
                     DupHandlingErrorTitle = "Device udpate failed";
                     DupHandlingErrorIcon = MessageBoxIcon.Hand;

@@ -296,6 +296,7 @@ namespace DeviceUpdater.Model.Device
                 if (this.device != null)
                 {
                     this.device.Reset();
+                    this.Disconnect();
 
                     status = true;
                 }
@@ -342,8 +343,8 @@ namespace DeviceUpdater.Model.Device
                         this.pcbRev = "";
                     }
 
-                    this.firmwareMajorHex = string.Format("{0:X}", this.device.FirmwareVersion.Substring(0, this.device.FirmwareVersion.IndexOf("."))).PadLeft(8, '0');
-                    this.firmwareMinorHex = string.Format("{0:X}", this.device.FirmwareVersion.Substring(this.device.FirmwareVersion.IndexOf(".") + 1)).PadLeft(8, '0');
+                    this.firmwareMajorHex = string.Format("{0:X}", Convert.ToInt32(this.device.FirmwareVersion.Substring(0, this.device.FirmwareVersion.IndexOf(".")))).PadLeft(8, '0');
+                    this.firmwareMinorHex = string.Format("{0:X}", Convert.ToInt32(this.device.FirmwareVersion.Substring(this.device.FirmwareVersion.IndexOf(".") + 1))).PadLeft(8, '0');
 
                     this.firmwareMajor = this.device.FirmwareVersion.Substring(0, this.device.FirmwareVersion.IndexOf("."));
                     this.firmwareMinor = this.device.FirmwareVersion.Substring(this.device.FirmwareVersion.IndexOf(".") + 1);
