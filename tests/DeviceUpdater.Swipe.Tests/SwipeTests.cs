@@ -61,7 +61,7 @@ namespace DeviceUpdater.Tests
             Assert.Contains(program.Messages, m => m.StartsWith(ConnectQuestion));
             ShowsInfo("MPR8200 SwipeReader", "0x1AC2", "0x0030", "MPR8200DevAPI", "1.0");
 
-            Jobs("MPR8200", ValidationResult.Valid, h => program.Controller.BootloaderUpdateFinished += h, "Bootloader updated: Device bootloader successfully updated!");
+            Jobs("MPR8200", ValidationResult.Valid);
 
             // each update let the reader go: it restarted in VCOM mode and each connect switched it to vendor mode
             Assert.Contains("DEVAPI Reset: mpr8200 restarted", Logged());
@@ -74,7 +74,7 @@ namespace DeviceUpdater.Tests
         [Fact]
         public void T2_CompositeBgr04IsFoundAfterTheUserDeclinesTheSwipeReader()
         {
-            Jobs("BGR04", ValidationResult.Valid, h => program.Controller.BootloaderUpdateFinished += h, "Bootloader updated: Device bootloader successfully updated!", "No");
+            Jobs("BGR04", ValidationResult.Valid, "No");
             ShowsInfo("BGR04 Composite Device", "0x1AC2", "0x0101", "MPR8200DevAPI", "2.5");
             Assert.Equal(2, program.Messages.Count(m => m.StartsWith(ConnectQuestion)));
             log.Clear();
@@ -85,7 +85,7 @@ namespace DeviceUpdater.Tests
         [Fact]
         public void T3_DdaSwipeReaderWorksItsJobs()
         {
-            Jobs("SR", ValidationResult.Valid, h => program.Controller.BootloaderUpdateFinished += h, "Bootloader updated: Device bootloader successfully updated!", "No", "No", "No");
+            Jobs("SR", ValidationResult.Valid, "No", "No", "No");
             ShowsInfo("DDA SwipeReader", "0x1ADE", "0x0201", "CalrefenDeviceApi", "2.5");
             Assert.Equal("SR0000001", program.Text("txtDeviceSerialNo"));
             Assert.Equal("1.0", program.Text("txtDevicePcbRev"));
@@ -97,7 +97,7 @@ namespace DeviceUpdater.Tests
         [Fact]
         public void T4_QueueBusterWorksItsJobsThoughNoFileNameRuleIsKnownForIt()
         {
-            Jobs("QB", ValidationResult.NotDefined, h => program.Controller.BootloaderUpdateFinished += h, "Bootloader updated: Device bootloader successfully updated!", "No", "No");
+            Jobs("QB", ValidationResult.NotDefined, "No", "No");
             ShowsInfo("unknown", "0x1ADE", "0x000F", "CalrefenDeviceApi", "2.5");
             Assert.Contains(program.Messages, m => m.StartsWith(DdaConnectQuestion) && m.Contains("-QueueBuster"));
             Assert.True(program.Controller.SetFont(Write("font.pgm", "P5 8 8 255")));
@@ -111,7 +111,7 @@ namespace DeviceUpdater.Tests
         /// the user connects it again (declining the devices found before it). A file name rule that
         /// isn't known for the device makes the program ask before each update.
         /// </summary>
-        private void Jobs(string prefix, ValidationResult rule, Action<EventHandler<UpdateFinishedEventArgs>> bootloaderFinished, string bootloaderMessage, params string[] declines)
+        private void Jobs(string prefix, ValidationResult rule, params string[] declines)
         {
             program.SetField("adminMode", false);
             if (program.Controller.Device == null)
@@ -142,7 +142,7 @@ namespace DeviceUpdater.Tests
             // admin mode (Shift + double-click on the logo) skips the file name rules
             program.SetField("adminMode", true);
             string bootloader = Write(prefix + "_BOOT_1_2.ldr", "BootloaderVersion=1.2\r\n");
-            Update(bootloaderFinished, "btnDeviceSetBootloader_Click", bootloader, bootloaderMessage, ValidationResult.Valid);
+            Update(h => program.Controller.BootloaderUpdateFinished += h, "btnDeviceSetBootloader_Click", bootloader, "Bootloader updated: Device bootloader successfully updated!", ValidationResult.Valid);
             program.SetField("adminMode", false);
 
             Connect(declines);
